@@ -1,0 +1,150 @@
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Welnovik.App.Services;
+using Welnovik.Core.Hardware;
+using Welnovik.Data.Entities;
+using Welnovik.Data.Repos;
+
+namespace Welnovik.App.ViewModels;
+
+/// <summary>
+/// Displays a completed sale receipt with print / drawer / new-sale actions.
+/// Loaded by passing ?localId=&lt;invoice local id&gt; from the POS page.
+/// </summary>
+public partial class ReceiptViewModel : ObservableObject, IQueryAttributable
+{
+    private readonly InvoiceRepository _invoices;
+    private readonly IReceiptPrinter _printer;
+    private readonly IAuthService _auth;
+    private readonly LocalizationManager _l10n;
+
+    /// <summary>Currency used for formatting receipt amounts.</summary>
+    public string Currency => _l10n.Currency;
+
+    /// <summary>
+    /// Host-provided close hook. The receipt page (which runs in its own window) registers
+    /// this to close its window; when null we fall back to Shell navigation back.
+    /// </summary>
+    public Action? RequestClose { get; set; }
+
+    private async Task GoBackAsync()
+    {
+        if (RequestClose is not null)
+        {
+            RequestClose();
+            return;
+        }
+        // Falls back to the absolute POS route rather than popping one level, so a new sale always
+        // lands on the POS page.
+        await Shell.Current.GoToAsync("//pos");
+    }
+
+    [ObservableProperty] private bool isBusy;
+    [ObservableProperty] private string? statusMessage;
+    [ObservableProperty] private bool printerAvailable;
+
+    [ObservableProperty] private Invoice? invoice;
+    public ObservableCollection<InvoiceItem> Items { get; } = new();
+    public ObservableCollection<InvoicePayment> Payments { get; } = new();
+
+    public ReceiptViewModel(InvoiceRepository invoices, IReceiptPrinter printer, IAuthService auth, LocalizationManager l10n)
+    {
+        _invoices = invoices;
+        _printer = printer;
+        _auth = auth;
+        _l10n = l10n;
+    }
+
+    public async void ApplyQueryAttributes(IDictionary<string, object> query)
+    {
+        // Values that are not a GUID are ignored, and nothing is loaded.
+        if (query.TryGetValue("localId", out var val) && Guid.TryParse(val?.ToString(), out var localId))
+            await LoadAsync(localId);
+    }
+
+    [RelayCommand]
+    public async Task LoadAsync(Guid localId)
+    {
+        IsBusy = true;
+        try
+        {
+            Invoice = await _invoices.GetAsync(localId);
+            if (Invoice is null) { StatusMessage = "الفاتورة غير موجودة"; return; }
+
+            var items = await _invoices.GetItemsAsync(localId);
+            var payments = await _invoices.GetPaymentsAsync(localId);
+            Items.Clear(); foreach (var i in items) Items.Add(i);
+            Payments.Clear(); foreach (var p in payments) Payments.Add(p);
+
+            // Printer availability is checked again on every load so the print action reflects the
+            // current device state.
+            PrinterAvailable = await _printer.IsAvailableAsync();
+        }
+        finally { IsBusy = false; }
+    }
+
+    [RelayCommand]
+    public async Task PrintAsync()
+    {
+        if (Invoice is null) return;
+        IsBusy = true;
+        try
+        {
+            // The receipt is built from the loaded Items collection, and the e-invoice UUID is
+            // used as the QR payload.
+            var doc = new ReceiptDocument
+            {
+                Header = "Welnovik",
+                InvoiceNo = Invoice.InvoiceNo,
+                IssuedAt = Invoice.IssuedAt,
+                CashierName = _auth.CurrentUser?.FullName,
+                CustomerName = null,
+                Subtotal = Invoice.Subtotal,
+                TaxTotal = Invoice.TaxTotal,
+                GrandTotal = Invoice.GrandTotal,
+                Paid = Invoice.PaidAmount,
+                Change = Invoice.ChangeAmount,
+                PaymentMethod = Invoice.PaymentMethod,
+                QrPayload = Invoice.EInvoiceUuid,
+                Footer = "Welnovik.example",
+                Lines = Items.Select(i => new ReceiptLine
+                {
+                    Name = i.NameSnapshot,
+                    Quantity = i.Quantity,
+                    UnitPrice = i.UnitPrice,
+                    LineTotal = i.LineTotal
+                }).ToList()
+            };
+            // The status message changes only after the printer call completes. A printer error
+            // shows in the status text and is not rethrown.
+            await _printer.PrintAsync(doc);
+            StatusMessage = "تمت الطباعة";
+        }
+        catch (Exception ex)
+        {
+            StatusMessage = $"فشلت الطباعة: {ex.Message}";
+        }
+        finally { IsBusy = false; }
+    }
+
+    [RelayCommand]
+    public async Task OpenDrawerAsync()
+    {
+        // Opening the drawer needs no loaded invoice and does not set IsBusy, so it can be used
+        // while other work is running.
+        try
+        {
+            await _printer.OpenDrawerAsync();
+            StatusMessage = "تم فتح الدرج";
+        }
+        catch (Exception ex)
+        {
+            StatusMessage = $"فشل فتح الدرج: {ex.Message}";
+        }
+    }
+
+    [RelayCommand]
+    public async Task NewSaleAsync()
+        => await GoBackAsync();
+}

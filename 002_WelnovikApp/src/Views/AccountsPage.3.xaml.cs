@@ -1,0 +1,9 @@
+using Welnovik.App.Resources.Strings;
+using Welnovik.App.Services;
+using Welnovik.App.ViewModels;
+
+namespace Welnovik.App.Views;
+
+public partial class AccountsPage : ContentView, IWindowContent
+{
+}

@@ -1,0 +1,18 @@
+using Welnovik.App.Services;
+using Welnovik.Core.Abstractions;
+using Welnovik.Core.Enums;
+using Welnovik.Data.Entities;
+
+namespace Welnovik.App.Views;
+
+public partial class PosPage
+{
+}
+
+public partial class InvoicesPage
+{
+}
+
+public partial class InvoiceDetailPage
+{
+}
