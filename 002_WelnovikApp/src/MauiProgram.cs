@@ -1,5 +1,7 @@
 using Microsoft.Extensions.Logging;
+#if WINDOWS
 using Microsoft.UI.Xaml.Controls;
+#endif
 using Refit;
 using Welnovik.App.Services;
 using Welnovik.Api;
@@ -33,6 +35,7 @@ public static class MauiProgram
 				fonts.AddFont("Inter-Regular.ttf", "Inter");
 			});
 
+#if WINDOWS
 		// Desktop polish — hide the pane-toggle button (the hamburger) and the back button
 		// since we already have the sidebar visible.
 		Microsoft.Maui.Controls.Handlers.ShellHandler.Mapper.AppendToMapping("FlyoutBehavior", (h, _) =>
@@ -45,6 +48,7 @@ public static class MauiProgram
 				nv.IsBackButtonVisible = NavigationViewBackButtonVisible.Collapsed;
 			}
 		});
+#endif
 
 		// Local + Api
 		builder.Services.AddSingleton<SqliteLocalDb>();

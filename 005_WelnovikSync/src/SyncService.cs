@@ -109,10 +109,10 @@ public sealed class SyncService
         };
 
         await _outbox.EnqueueAsync(
-            entityType: "invoice",
-            operation: "create",
+            entity: "invoice",
+            op: "create",
             payloadJson: JsonSerializer.Serialize(payload, JsonOpts),
-            localRef: localId);
+            localEntityId: localId);
 
         FlushSoon();
         return localId;
@@ -226,10 +226,10 @@ public sealed class SyncService
         var jsonPayload = BuildPayload(payload, localRefs);
 
         await _outbox.EnqueueAsync(
-            entityType: "invoice",
-            operation: "refund",
+            entity: "invoice",
+            op: "refund",
             payloadJson: jsonPayload,
-            localRef: localId);
+            localEntityId: localId);
 
         FlushSoon();
         return localId;
@@ -299,10 +299,10 @@ public sealed class SyncService
         var jsonPayload = BuildPayload(payload, localRefs);
 
         await _outbox.EnqueueAsync(
-            entityType: "customer_payment",
-            operation: "create",
+            entity: "customer_payment",
+            op: "create",
             payloadJson: jsonPayload,
-            localRef: payment.LocalId);
+            localEntityId: payment.LocalId);
 
         FlushSoon();
         return payment.LocalId;
@@ -352,10 +352,10 @@ public sealed class SyncService
         };
 
         await _outbox.EnqueueAsync(
-            entityType: "supplier_payment",
-            operation: "create",
+            entity: "supplier_payment",
+            op: "create",
             payloadJson: JsonSerializer.Serialize(payload, JsonOpts),
-            localRef: payment.LocalId);
+            localEntityId: payment.LocalId);
 
         FlushSoon();
         return payment.LocalId;
@@ -412,10 +412,10 @@ public sealed class SyncService
         };
 
         await _outbox.EnqueueAsync(
-            entityType: "purchase_order",
-            operation: "create",
+            entity: "purchase_order",
+            op: "create",
             payloadJson: JsonSerializer.Serialize(payload, JsonOpts),
-            localRef: localId);
+            localEntityId: localId);
 
         FlushSoon();
         return localId;
@@ -485,10 +485,10 @@ public sealed class SyncService
         };
 
         await _outbox.EnqueueAsync(
-            entityType: "purchase_order",
-            operation: "receive",
+            entity: "purchase_order",
+            op: "receive",
             payloadJson: JsonSerializer.Serialize(payload, JsonOpts),
-            localRef: localPo?.LocalId);
+            localEntityId: localPo?.LocalId);
 
         FlushSoon();
     }
@@ -534,8 +534,8 @@ public sealed class SyncService
         };
 
         await _outbox.EnqueueAsync(
-            entityType: "stock_adjustment",
-            operation: "create",
+            entity: "stock_adjustment",
+            op: "create",
             payloadJson: JsonSerializer.Serialize(payload, JsonOpts));
 
         FlushSoon();
@@ -600,8 +600,8 @@ public sealed class SyncService
         };
 
         await _outbox.EnqueueAsync(
-            entityType: "stock_transfer",
-            operation: "create",
+            entity: "stock_transfer",
+            op: "create",
             payloadJson: JsonSerializer.Serialize(payload, JsonOpts));
 
         FlushSoon();
@@ -625,10 +625,10 @@ public sealed class SyncService
         };
 
         await _outbox.EnqueueAsync(
-            entityType: "attendance",
-            operation: "check_in",
+            entity: "attendance",
+            op: "check_in",
             payloadJson: JsonSerializer.Serialize(payload, JsonOpts),
-            localRef: entry.LocalId);
+            localEntityId: entry.LocalId);
 
         FlushSoon();
         return entry.LocalId;
@@ -656,10 +656,10 @@ public sealed class SyncService
         };
 
         await _outbox.EnqueueAsync(
-            entityType: "customer",
-            operation: "create",
+            entity: "customer",
+            op: "create",
             payloadJson: JsonSerializer.Serialize(payload, JsonOpts),
-            localRef: customer.LocalId);
+            localEntityId: customer.LocalId);
 
         FlushSoon();
         return customer.LocalId;

@@ -1,4 +1,5 @@
 using Microsoft.Maui.Controls.Shapes;
+using Path = Microsoft.Maui.Controls.Shapes.Path;
 using Welnovik.App.Services;
 
 namespace Welnovik.App.Controls;

@@ -1,4 +1,3 @@
-using Welnovik.Core.DTOs;
 using Welnovik.Core.Models;
 
 namespace Welnovik.App.Services;

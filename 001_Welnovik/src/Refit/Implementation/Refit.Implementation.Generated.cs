@@ -117,7 +117,7 @@ static readonly global::System.Type[]  ______typeParameters0 = new global::Syste
 static readonly global::System.Type[]  ______typeParameters1 = new global::System.Type[]{ typeof(long), typeof(object), typeof(global::System.Threading.CancellationToken) };
 
         /// <inheritdoc />
-        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<object>> UpdateAsync(long id, [global::Refit.Body(bodySerializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
+        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<object>> UpdateAsync(long id, [global::Refit.Body(serializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
         {
 
             // The payload is typed object, so any shape is serialized as the request body. A null
@@ -133,7 +133,7 @@ static readonly global::System.Type[]  ______typeParameters1 = new global::Syste
 static readonly global::System.Type[]  ______typeParameters2 = new global::System.Type[]{ typeof(object), typeof(global::System.Threading.CancellationToken) };
 
         /// <inheritdoc />
-        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<object>> CreateAsync([global::Refit.Body(bodySerializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
+        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<object>> CreateAsync([global::Refit.Body(serializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
         {
 
             // The cancellation token rides in the argument array like any other value. The builder
@@ -277,7 +277,7 @@ static readonly global::System.Type[]  ______typeParameters1 = new global::Syste
 static readonly global::System.Type[]  ______typeParameters2 = new global::System.Type[]{ typeof(object), typeof(global::System.Threading.CancellationToken) };
 
         /// <inheritdoc />
-        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<object>> CreateAsync([global::Refit.Body(bodySerializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
+        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<object>> CreateAsync([global::Refit.Body(serializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
         {
 
             // Creating an expense sends the payload as the whole body. Nothing here checks for
@@ -294,7 +294,7 @@ static readonly global::System.Type[]  ______typeParameters2 = new global::Syste
 static readonly global::System.Type[]  ______typeParameters3 = new global::System.Type[]{ typeof(long), typeof(object), typeof(global::System.Threading.CancellationToken) };
 
         /// <inheritdoc />
-        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<object>> VoidAsync(long id, [global::Refit.Body(bodySerializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
+        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<object>> VoidAsync(long id, [global::Refit.Body(serializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
         {
 
             // The id goes into the route and the payload into the body. Their positions here must
@@ -420,7 +420,7 @@ static readonly global::System.Type[]  ______typeParameters8 = new global::Syste
         }
 
         /// <inheritdoc />
-        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<global::Welnovik.Core.Models.MemberDetail>> CreateAsync([global::Refit.Body(bodySerializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
+        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<global::Welnovik.Core.Models.MemberDetail>> CreateAsync([global::Refit.Body(serializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
         {
 
             // Create, update, renew and freeze all return the full MemberDetail. Callers can
@@ -431,7 +431,7 @@ static readonly global::System.Type[]  ______typeParameters8 = new global::Syste
         }
 
         /// <inheritdoc />
-        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<global::Welnovik.Core.Models.MemberDetail>> UpdateAsync(long id, [global::Refit.Body(bodySerializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
+        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<global::Welnovik.Core.Models.MemberDetail>> UpdateAsync(long id, [global::Refit.Body(serializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
         {
 
             // The id goes into the route and the payload is serialized as the body.
@@ -441,7 +441,7 @@ static readonly global::System.Type[]  ______typeParameters8 = new global::Syste
         }
 
         /// <inheritdoc />
-        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<global::Welnovik.Core.Models.MemberDetail>> RenewAsync(long id, [global::Refit.Body(bodySerializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
+        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<global::Welnovik.Core.Models.MemberDetail>> RenewAsync(long id, [global::Refit.Body(serializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
         {
 
             // Renewal sends its terms as an untyped payload. The envelope returns the member as it
@@ -452,7 +452,7 @@ static readonly global::System.Type[]  ______typeParameters8 = new global::Syste
         }
 
         /// <inheritdoc />
-        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<global::Welnovik.Core.Models.MemberDetail>> FreezeAsync(long id, [global::Refit.Body(bodySerializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
+        public async global::System.Threading.Tasks.Task<global::Welnovik.Core.Models.ApiEnvelope<global::Welnovik.Core.Models.MemberDetail>> FreezeAsync(long id, [global::Refit.Body(serializationMethod: global::Refit.BodySerializationMethod.Serialized)] object payload, global::System.Threading.CancellationToken ct)
         {
 
             // Freezing takes a payload. Unfreezing below takes only the id, so the two are not

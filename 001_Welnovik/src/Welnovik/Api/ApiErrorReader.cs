@@ -22,7 +22,7 @@ public static class ApiErrorReader
     {
         // Only Refit ApiException carries a response body. Transport failures and other exceptions
         // return null so that callers can check IsUnreachable.
-        if (ex is not ApiException ae) return null;
+        if (ex is not Refit.ApiException ae) return null;
         try
         {
             // A null Content is replaced with an empty string, which makes Deserialize throw. That
