@@ -84,8 +84,13 @@ public sealed class OfflineSeeder
             new Product { ServerId = 19, Sku = "P-1102", Barcode = "6224000440025", NameAr = "سكر ١كجم", CostPrice = 18.00m, SalePrice = 22.00m, MinStock = 25, StockQuantity = 9, CategoryId = 5, IsActive = true, SyncStatus = SyncStatus.Synced },
             new Product { ServerId = 20, Sku = "P-1103", Barcode = "6224000440032", NameAr = "زيت عباد ١لتر", CostPrice = 62.00m, SalePrice = 78.00m, MinStock = 20, StockQuantity = 7, CategoryId = 5, IsActive = true, SyncStatus = SyncStatus.Synced }
         };
-        // Barcodes are plain strings, so any leading digits are kept exactly as written.
-        foreach (var p in products) await conn.InsertAsync(p);
+        // Barcodes are plain strings, so any leading digits are kept exactly as written. Each
+        // product's stock is also the main branch's product_stock balance, as CurrentQtyAsync reads.
+        foreach (var p in products)
+        {
+            await conn.InsertAsync(p);
+            await conn.InsertAsync(new ProductStock { ProductId = p.ServerId!.Value, BranchId = branch.ServerId!.Value, Quantity = p.StockQuantity });
+        }
 
         // Tier is free text: "vip", "wholesale" and "regular" are the values used here. A nonzero
         // CurrentBalance, such as 2360, gives a customer an open balance.

@@ -51,8 +51,8 @@ public class SqliteLocalDb
     /// </summary>
     private static string FileNameFor(string key)
     {
-        // The empty key and the two apex hosts all share one file name.
-        if (key is "" or "welnovik.example" or "www.welnovik.example") return "welnovik.db";
+        // The empty key and the apex hosts all share one file name.
+        if (key is "" or "welnovik.example" or "www.welnovik.example" or "welnovik.com" or "www.welnovik.com") return "welnovik.db";
         // The mapping is not one-to-one. For example, "a:b" and "a/b" both become "a_b" and would
         // share a file. A character outside ASCII that counts as a letter is kept as it is.
         var safe = new string(key.Select(c => char.IsLetterOrDigit(c) || c == '.' || c == '-' ? c : '_').ToArray());
@@ -125,9 +125,10 @@ public class SqliteLocalDb
             string baseDir;
             try
             {
-                baseDir = Path.Combine(
-                    Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
-                    "برنامج حسابات");
+                var docs = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+                // No Documents folder (""): use a rooted folder, never the working directory.
+                if (docs == "") docs = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
+                baseDir = Path.Combine(docs, "برنامج حسابات");
                 Directory.CreateDirectory(baseDir);
             }
             catch

@@ -40,9 +40,9 @@ public static class ApiErrorReader
 
     /// <summary>Transport-level failure (no server at all) — distinct from a server error.</summary>
     public static bool IsUnreachable(Exception ex)
-        => ex is HttpRequestException or TaskCanceledException or TimeoutException;
+        => ex is HttpRequestException or TaskCanceledException or TimeoutException or Refit.ApiRequestException;
 
     /// <summary>Display string: server message → transport message → caller's fallback.</summary>
     public static string Message(Exception ex, string fallback)
-        => Read(ex)?.Message ?? (IsUnreachable(ex) ? "لا يوجد اتصال بالخادم" : ex.Message ?? fallback);
+        => Read(ex)?.Message ?? (IsUnreachable(ex) ? "لا يوجد اتصال بالخادم" : fallback);
 }
