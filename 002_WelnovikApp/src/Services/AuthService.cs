@@ -77,6 +77,7 @@ namespace Welnovik.App.Services
             }
             catch (HttpRequestException) { /* no network → offline fallback below */ }
             catch (TaskCanceledException) { /* timeout → offline fallback below */ }
+            catch (Refit.ApiRequestException) { /* Refit's wrapped transport failure → offline fallback below */ }
             catch (Refit.ApiException ex)
             {
                 ApiError? err = null;
