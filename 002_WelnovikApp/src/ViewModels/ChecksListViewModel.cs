@@ -34,9 +34,9 @@ public partial class ChecksListViewModel(IChecksApi api) : ObservableObject
             var env = await api.ListAsync(
                 direction: string.IsNullOrEmpty(DirectionFilter) ? null : DirectionFilter,
                 status: string.IsNullOrEmpty(StatusFilter) ? null : StatusFilter,
-                search: string.IsNullOrWhiteSpace(SearchText) ? null : SearchText,
+                q: string.IsNullOrWhiteSpace(SearchText) ? null : SearchText,
                 page: 1,
-                pageSize: 100,
+                per_page: 100,
                 ct: ct);
             // Rows are cleared only after success, so a failed load keeps the previous list.
             if (!env.Ok) { ErrorMessage = env.Error?.Message ?? "تعذّر تحميل الشيكات"; return; }
@@ -63,7 +63,7 @@ public partial class ChecksListViewModel(IChecksApi api) : ObservableObject
     public void OpenCheck(CheckRow? row)
     {
         if (row is null) return;
-        Nav.Open<CheckDetailPage>(new() { ["id"] = row.Id }, key: $"check-{row.Id}", replace: "screen");
+        Nav.Open<CheckDetailPage>(new Dictionary<string, object?> { ["id"] = row.Id }, key: $"check-{row.Id}", variant: "screen");
     }
 
     [RelayCommand]

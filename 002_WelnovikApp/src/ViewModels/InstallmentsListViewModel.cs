@@ -99,9 +99,12 @@ public partial class InstallmentsListViewModel : ObservableObject
 /// (plan_id, customer_name, invoice_no, grand_total, paid_amount, remaining,
 /// overdue_count, paid_count, remaining_count).
 /// </summary>
-public sealed class InstallmentPlanRow
+public class InstallmentPlanRow
 {
     [JsonPropertyName("plan_id")] public long PlanId { get; set; }
+    /// <summary>The plan's customer and invoice, needed to collect an instalment.</summary>
+    [JsonPropertyName("customer_id")] public long? CustomerId { get; set; }
+    [JsonPropertyName("invoice_id")] public long? InvoiceId { get; set; }
     [JsonPropertyName("customer_name")] public string? CustomerName { get; set; }
     /// <summary>
     /// When the field is absent this stays ""; an explicit JSON null sets it to null.

@@ -16,6 +16,21 @@ using Welnovik.Data.Entities;
 public partial class CheckDetailPage : ContentView, IWindowContent
 {
     /// <summary>
+    /// Nav applies the query ({id}) to BindingContext after resolving the page, so it must be set
+    /// here; the view model then loads the cheque itself.
+    /// </summary>
+    public CheckDetailPage(CheckDetailViewModel vm)
+    {
+        InitializeComponent();
+        BindingContext = vm;
+    }
+
+    public string Title => "تفاصيل الشيك";
+    public event Action? RequestClose;
+    public Task OnActivatedAsync() => Task.CompletedTask;
+    public Task OnClosingAsync() => Task.CompletedTask;
+
+    /// <summary>
     /// Looks a key up in the application-wide resources only; returns null when there is no current
     /// application or no such key, so styles and colours set from it are simply left unset.
     /// </summary>
@@ -240,7 +255,7 @@ public partial class CheckDetailPage : ContentView, IWindowContent
         var selectedSupplierLabel = new Label { FontSize = 12 };
         selectedSupplierLabel.SetBinding(Label.TextProperty, new Binding("SelectedSupplier.Name", stringFormat: "المحدد: {0}"));
         selectedSupplierLabel.SetValue(Label.TextColorProperty, FindResource("Success"));
-        selectedSupplierLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("SelectedSupplier", converter: stringToBool));
+        selectedSupplierLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("SelectedSupplier.Name", converter: stringToBool));
 
         var endorseCancelButton = new Button { AutomationId = "CheckEndorseCancelButton", Text = "إلغاء" };
         endorseCancelButton.SetValue(VisualElement.StyleProperty, FindResource("SecondaryButton"));
@@ -293,6 +308,64 @@ public partial class CheckDetailPage : ContentView, IWindowContent
         rootGrid.Children.Add(endorseOverlay);
 
         Content = rootGrid;
+    }
+
+    /// <summary>
+    /// One journal line of the cheque (a CheckJournalEntryRow): number, date, description, debit.
+    /// </summary>
+    private static object LoadJournalEntryTemplate()
+    {
+        var row = new Grid
+        {
+            Padding = new Thickness(0, 8),
+            ColumnSpacing = 12,
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto),
+            },
+        };
+
+        var entryNoLabel = new Label { FontFamily = "JetBrainsMono", FontSize = 11, WidthRequest = 80 };
+        entryNoLabel.SetBinding(Label.TextProperty, new Binding(nameof(CheckJournalEntryRow.EntryNo)));
+        entryNoLabel.SetValue(Label.TextColorProperty, FindResource("Success"));
+        row.Add(entryNoLabel, 0);
+
+        var dateLabel = new Label { FontFamily = "JetBrainsMono", FontSize = 11, WidthRequest = 80 };
+        dateLabel.SetBinding(Label.TextProperty, new Binding(nameof(CheckJournalEntryRow.EntryDate), stringFormat: "{0:dd/MM/yyyy}"));
+        dateLabel.SetValue(Label.TextColorProperty, FindResource("TextTertiary"));
+        row.Add(dateLabel, 1);
+
+        var descriptionLabel = new Label { FontSize = 12, LineBreakMode = LineBreakMode.TailTruncation };
+        descriptionLabel.SetBinding(Label.TextProperty, new Binding(nameof(CheckJournalEntryRow.Description)));
+        row.Add(descriptionLabel, 2);
+
+        var debitLabel = new Label { FontFamily = "JetBrainsMono", FontSize = 12 };
+        debitLabel.SetBinding(Label.TextProperty, new Binding(nameof(CheckJournalEntryRow.TotalDebit), stringFormat: "{0:N2}"));
+        row.Add(debitLabel, 3);
+
+        return row;
+    }
+
+    /// <summary>
+    /// One supplier in the endorse search results. The list has no selection binding, so tapping
+    /// the row is the only way to pick: it runs the view model's PickSupplierCommand with the row.
+    /// </summary>
+    private static object LoadSupplierTemplate()
+    {
+        var nameLabel = new Label { FontSize = 13, Padding = new Thickness(4, 8) };
+        nameLabel.SetBinding(Label.TextProperty, new Binding(nameof(Supplier.Name)));
+
+        var tap = new TapGestureRecognizer();
+        tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(
+            nameof(CheckDetailViewModel.PickSupplierCommand),
+            source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(CheckDetailViewModel))));
+        tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+        nameLabel.GestureRecognizers.Add(tap);
+
+        return nameLabel;
     }
 
     /// <summary>

@@ -5,9 +5,6 @@ namespace Welnovik.App.Views;
 
 public partial class InstallmentSalePage : ContentView, IWindowContent
 {
-    public InstallmentSalePage()
-        => InitializeComponent();
-
     /// <summary>
     /// Closing is delegated to whoever subscribed to RequestClose; nothing happens if none did.
     /// </summary>
@@ -52,7 +49,7 @@ public partial class InstallmentSalePage : ContentView, IWindowContent
         var products = new CollectionView { HeightRequest = 160 };
         products.SetBinding(ItemsView.ItemsSourceProperty, nameof(InstallmentSaleViewModel.VisibleProducts));
 
-        var cart = new CollectionView { HeightRequest = 160 };
+        var cart = new CollectionView { HeightRequest = 160, ItemTemplate = new DataTemplate(new bw().LoadDataTemplate) };
         cart.SetBinding(ItemsView.ItemsSourceProperty, nameof(InstallmentSaleViewModel.Cart));
 
         Entry NumberEntry(string path, string placeholder)
@@ -82,7 +79,7 @@ public partial class InstallmentSalePage : ContentView, IWindowContent
         var finalTotal = TotalLabel(nameof(InstallmentSaleViewModel.FinalGrandTotal), "Grand total");
         var financedTotal = TotalLabel(nameof(InstallmentSaleViewModel.FinancedTotal), "Financed");
 
-        var preview = new CollectionView { HeightRequest = 200 };
+        var preview = new CollectionView { HeightRequest = 200, ItemTemplate = ScheduleRowTemplate() };
         preview.SetBinding(ItemsView.ItemsSourceProperty, nameof(InstallmentSaleViewModel.Preview));
 
         var error = new Label { TextColor = Colors.Red };

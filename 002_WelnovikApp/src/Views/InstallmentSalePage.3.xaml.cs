@@ -1,10 +1,8 @@
 using System.Runtime.CompilerServices;
 using Welnovik.App.Controls;
-using Welnovik.App.Messages;
 using Welnovik.App.Services;
 using Welnovik.App.ViewModels;
 using Welnovik.Data.Entities;
-using Welnovik.Data.Enums;
 using Welnovik.Sync;
 
 namespace Welnovik.App.Views;

@@ -9,17 +9,7 @@ namespace Welnovik.App.Views;
 
 public partial class InstallmentSalePage : ContentView, IWindowContent
 {
-    public event Action<IWindowContent>? CloseRequested;
-
-    Sale? _sale;
-    /// <summary>
-    /// The null-coalescing assignment stores only a non-null result, so a null from Base.Record is
-    /// fetched again on every access.
-    /// </summary>
-    Sale? Sale => _sale ??= Base.Record<Sale>();
     InstallmentSaleViewModel Vm => (InstallmentSaleViewModel)this.BindingContext;
-
-    public InstallmentSalePage() => InitializeComponent();
 
     /// <summary>
     /// The factory runs once per row, so each row gets its own Grid and Labels.
