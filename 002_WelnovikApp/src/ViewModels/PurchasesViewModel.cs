@@ -48,7 +48,7 @@ public partial class PurchasesViewModel : ObservableObject
     [RelayCommand]
     public void NewPurchase()
     {
-        Nav.Open<NewPurchaseModalPage>(queryParams: null, route: "new-purchase", style: "modal");
+        Nav.Open<NewPurchaseModalPage>(null, "new-purchase", "modal");
     }
 
     // شاشة الاستلام الموحّدة (توحيد 3: دمج مخزون+تسلّم) — بدل التوست/الانتقال بلا صفحة.
@@ -59,7 +59,7 @@ public partial class PurchasesViewModel : ObservableObject
         if (row.DeliveryStatus is "received" or "cancelled") return;
         // The order id is part of the route, so each order gets its own route.
         Nav.Open<PurchaseReceiveModalPage>(new Dictionary<string, object> { ["id"] = row.Id },
-            route: "purchase-receive-" + row.Id, style: "modal");
+            key: "purchase-receive-" + row.Id, variant: "modal");
     }
 
     // C4: مرتجع مشتريات.
@@ -69,7 +69,7 @@ public partial class PurchasesViewModel : ObservableObject
         // A return needs goods already received, so pending and cancelled orders are skipped.
         if (row.DeliveryStatus is "pending" or "cancelled") return;
         Nav.Open<PurchaseReturnModalPage>(new Dictionary<string, object> { ["id"] = row.Id },
-            route: "purchase-return-" + row.Id, style: "modal");
+            key: "purchase-return-" + row.Id, variant: "modal");
     }
 
     [RelayCommand]
@@ -81,7 +81,7 @@ public partial class PurchasesViewModel : ObservableObject
         try
         {
             // Only the first 25 orders load, so the tiles cover just those.
-            var env = await _api.ListAsync(page: 1, pageSize: 25);
+            var env = await _api.ListAsync(page: 1, per_page: 25);
             if (!env.Ok)
             {
                 ErrorMessage = env.Error?.Message ?? "تعذّر التحميل";

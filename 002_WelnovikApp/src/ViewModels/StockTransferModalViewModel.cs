@@ -57,7 +57,7 @@ public partial class StockTransferModalViewModel(
     public async Task SearchProductsAsync()
     {
         if (string.IsNullOrWhiteSpace(ProductSearch)) { SearchResults.Clear(); return; }
-        var rows = await _products.SearchAsync(ProductSearch, take: 10);
+        var rows = await _products.SearchAsync(ProductSearch, limit: 10);
         SearchResults.Clear();
         // Products without a server id are dropped, so added lines carry a real product id.
         foreach (var p in rows.Where(p => p.ServerId > 0)) SearchResults.Add(p);
