@@ -91,6 +91,6 @@ public partial class ExpenseDetailViewModel(IExpensesApi api, IDialogService dia
     public void OpenCheck()
     {
         if (Expense?.CheckId is { } id and > 0)
-            Nav.Open<CheckDetailPage>(new() { ["id"] = id }, "check-" + id, surface: "screen");
+            Nav.Open<CheckDetailPage>(new Dictionary<string, object?> { ["id"] = id }, "check-" + id, variant: "screen");
     }
 }

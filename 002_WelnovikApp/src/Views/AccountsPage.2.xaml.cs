@@ -3,34 +3,12 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Welnovik.App.Services;
 using Welnovik.App.ViewModels;
-using Welnovik.App.Views.Components;
 
 namespace Welnovik.App.Views;
 
 public partial class AccountsPage : ContentView, IWindowContent
 {
     private VerticalStackLayout contentStack = null!;
-
-    public AccountsPage(AccountsViewModel viewModel, AppHeader header)
-    {
-        InitializeComponent();
-        BindingContext = viewModel;
-        header.BindingContext = viewModel;
-        // InitializeComponent must run first: it creates contentStack, and inserting at 0 keeps
-        // the shared header above the headings.
-        contentStack.Children.Insert(0, header);
-    }
-
-    public string PageId => "accounts";
-
-    public void OnShown() => WindowLayerFix.KickRelayout(this);
-
-    public void OnLanguageChanged()
-    {
-        if (Window is not null) Window.Title = AppLoc.T("Page.Accounts");
-        // The refresh is started without awaiting it.
-        if (BindingContext is Refreshable vm) _ = vm.RefreshAsync();
-    }
 
     private void InitializeComponent()
     {
@@ -239,6 +217,11 @@ public partial class AccountsPage : ContentView, IWindowContent
             return button;
         }
     }
+
+    // Item factories for the three lists: each call builds one fresh row.
+    private object CreateBalanceItem() => CreateAccountTemplate().CreateContent();
+    private object CreateJournalItem() => new JournalEntryRowTemplate { root = this }.LoadDataTemplate();
+    private object CreateTrialBalanceItem() => new TrialBalanceRowTemplate().LoadDataTemplate();
 
     /// <summary>
     /// Returns null when there is no running application, the key is missing or the value has

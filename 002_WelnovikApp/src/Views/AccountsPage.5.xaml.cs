@@ -1,6 +1,9 @@
 namespace Welnovik.App.Views {
     public partial class AccountsPage : global::Microsoft.Maui.Controls.ContentView, global::Welnovik.App.Services.IWindowContent {
         private sealed partial class JournalEntryRowTemplate {
+            /// <summary>The page whose own resources are searched before the application's.</summary>
+            internal object root;
+
             internal object LoadDataTemplate() {
                 global::Microsoft.Maui.Controls.Grid row = new global::Microsoft.Maui.Controls.Grid();
                 // The vertical padding of 8 gives each row 16 units of spacing in total, split

@@ -1,10 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Welnovik.App.Services;
-using Welnovik.App.Services.Messaging;
-using Welnovik.App.Services.Logging;
 using Welnovik.Core.Models;
-using Welnovik.Core.Reporting;
-using Welnovik.Core.Services;
 
 namespace Welnovik.App.Views;
 

@@ -1,5 +1,4 @@
 using Microsoft.Maui.Controls;
-using Welnovik.App.Extensions;
 using Welnovik.App.ViewModels;
 using Welnovik.App.Services;
 using Welnovik.Core.Models;
@@ -8,22 +7,6 @@ namespace Welnovik.App.Views;
 
 public partial class ReportsPage : ContentView, IWindowContent
 {
-    public ReportsPage(ReportsViewModel vm)
-    {
-        try
-        {
-            InitializeComponent();
-            BindingContext = vm;
-            vm.LoadCommand.TryExecute(null);
-        }
-        catch (Exception ex)
-        {
-            // Any failure while building the view or starting the first load replaces the whole
-            // page with an error panel, so the constructor never throws.
-            Content = AppError.Panel(ex, "ReportsPage", ThemeManager.GetBrush("Danger", "#EF4444"));
-        }
-    }
-
     private void InitializeComponent()
     {
         var refresh = new RefreshView();
@@ -108,7 +91,7 @@ public partial class ReportsPage : ContentView, IWindowContent
         };
         snapshot.SetBinding(BindingContextProperty, "Membership.Snapshot");
 
-        var byPlan = new CollectionView();
+        var byPlan = new CollectionView { ItemTemplate = CreatePlanRowTemplate() };
         byPlan.SetBinding(ItemsView.ItemsSourceProperty, "Membership.ByPlan");
 
         var attendance = new HorizontalStackLayout
@@ -122,7 +105,7 @@ public partial class ReportsPage : ContentView, IWindowContent
         };
         attendance.SetBinding(BindingContextProperty, "Membership.Attendance");
 
-        var byGroup = new CollectionView();
+        var byGroup = new CollectionView { ItemTemplate = CreateMembershipGroupRowTemplate() };
         byGroup.SetBinding(ItemsView.ItemsSourceProperty, "Membership.ByGroup");
 
         var membershipSection = new VerticalStackLayout
@@ -188,4 +171,123 @@ public partial class ReportsPage : ContentView, IWindowContent
         button.SetBinding(Button.CommandProperty, nameof(ReportsViewModel.OpenReportCommand));
         return button;
     }
+
+    // Row templates moved from the foreign pieces .5 (plans), .9 (daily sales) and .15 (customer
+    // debts); those files stay out of the build.
+
+    /// <summary>
+    /// Builds one five-column row per plan: the plan label takes the remaining width, and the four
+    /// figures size to their content.
+    /// </summary>
+    private static DataTemplate CreatePlanRowTemplate()
+    {
+        return new DataTemplate(() =>
+        {
+            var grid = new Grid
+            {
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition(GridLength.Star),
+                    new ColumnDefinition(GridLength.Auto),
+                    new ColumnDefinition(GridLength.Auto),
+                    new ColumnDefinition(GridLength.Auto),
+                    new ColumnDefinition(GridLength.Auto)
+                }
+            };
+
+            var plan = new Label();
+            plan.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.PlanLabel);
+            grid.Add(plan, 0);
+
+            var invoices = new Label();
+            invoices.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.Invoices);
+            grid.Add(invoices, 1);
+
+            var renewals = new Label();
+            renewals.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.Renewals);
+            grid.Add(renewals, 2);
+
+            var revenue = new Label();
+            revenue.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.Revenue);
+            grid.Add(revenue, 3);
+
+            var collected = new Label();
+            collected.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.Collected);
+            grid.Add(collected, 4);
+
+            return grid;
+        });
+    }
+
+    /// <summary>Daily sales row: date, invoice count, grand total, tax.</summary>
+    private static DataTemplate CreateHistoryRowTemplate() => new(() =>
+    {
+        var grid = new Grid
+        {
+            ColumnSpacing = 12,
+            Padding = new Thickness(8, 4),
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto),
+            },
+        };
+
+        var dateLabel = new Label();
+        dateLabel.SetBinding(Label.TextProperty, static (DailySalesRow r) => r.SaleDate, stringFormat: "{0:dd MMM yyyy}");
+        grid.Add(dateLabel, 0);
+
+        var invoiceLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
+        invoiceLabel.SetBinding(Label.TextProperty, static (DailySalesRow r) => r.InvoiceCount, stringFormat: "{0:N0}");
+        grid.Add(invoiceLabel, 1);
+
+        var totalLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
+        totalLabel.SetBinding(Label.TextProperty, static (DailySalesRow r) => r.GrandTotal, stringFormat: "{0:N0}");
+        grid.Add(totalLabel, 2);
+
+        var taxLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
+        taxLabel.SetBinding(Label.TextProperty, static (DailySalesRow r) => r.TaxTotal, stringFormat: "{0:N0}");
+        grid.Add(taxLabel, 3);
+
+        return grid;
+    });
+
+    /// <summary>
+    /// Built in code and shared by every use; each row gets its own label and grid instances when
+    /// the template is applied.
+    /// </summary>
+    internal static readonly DataTemplate CustomerDebtRowTemplate = new(() =>
+    {
+        var nameLabel = new Label();
+        nameLabel.SetBinding(Label.TextProperty, static (CustomerDebtRow row) => row.Name);
+
+        var phoneLabel = new Label();
+        phoneLabel.SetBinding(Label.TextProperty, static (CustomerDebtRow row) => row.Phone);
+
+        var lastInvoiceLabel = new Label();
+        lastInvoiceLabel.SetBinding(Label.TextProperty, static (CustomerDebtRow row) => row.LastInvoiceText);
+
+        var balanceLabel = new Label();
+        balanceLabel.SetBinding(Label.TextProperty, static (CustomerDebtRow row) => row.CurrentBalance);
+
+        // The name column takes the remaining width, and the phone, last invoice and balance
+        // columns size to their content.
+        var grid = new Grid
+        {
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto)
+            }
+        };
+        grid.Add(nameLabel, 0);
+        grid.Add(phoneLabel, 1);
+        grid.Add(lastInvoiceLabel, 2);
+        grid.Add(balanceLabel, 3);
+        return grid;
+    });
 }

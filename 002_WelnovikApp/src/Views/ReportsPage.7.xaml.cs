@@ -2,11 +2,9 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Welnovik.App.Services;
 using Welnovik.App.ViewModels;
-using Welnovik.App.Views.Controls;
 using Welnovik.Core.Models;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Graphics;
-using Welnovik.Core.Interfaces;
 
 namespace Welnovik.App.Views;
 

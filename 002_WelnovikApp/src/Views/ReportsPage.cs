@@ -1,16 +1,8 @@
 namespace Welnovik.App.Views;
 
-using WinRT;
 using global::System;
 using global::System.Runtime;
-using global::WinRT.Interop;
 using global::Microsoft.Maui.Controls;
-using global::Microsoft.UI.Xaml.Controls.Primitives;
-using global::Microsoft.UI.Xaml.Data;
-using global::Microsoft.UI.Xaml.Input;
-using global::Microsoft.UI.Xaml.Interop;
-using global::Microsoft.UI.Xaml.Media;
-using global::Microsoft.UI.Xaml.Media.Animation;
 
 public partial class ReportsPage : global::Microsoft.Maui.Controls.ContentView,
 	global::Welnovik.App.Services.IWindowContent
