@@ -161,7 +161,7 @@ public partial class EmployeesViewModel : ObservableObject
             IsBusy = false;
             await LoadAsync();
         }
-        catch (ApiException ex) { FormError = ApiErrorReader.Message(ex, "تعذّر الحفظ"); }
+        catch (Refit.ApiException ex) { FormError = ApiErrorReader.Message(ex, "تعذّر الحفظ"); }
         catch (Exception ex) { FormError = ex.Message; }
         finally { IsBusy = false; }
     }
@@ -180,7 +180,7 @@ public partial class EmployeesViewModel : ObservableObject
             if (!r.Ok) { await _dialog.AlertAsync("تعذّر التنفيذ", r.Error?.Message ?? verb, "موافق"); return; }
             await LoadAsync();
         }
-        catch (ApiException ex) { await _dialog.AlertAsync("تعذّر التنفيذ", ApiErrorReader.Message(ex, ex.Message), "موافق"); }
+        catch (Refit.ApiException ex) { await _dialog.AlertAsync("تعذّر التنفيذ", ApiErrorReader.Message(ex, ex.Message), "موافق"); }
         catch (Exception ex) { await _dialog.AlertAsync("تعذّر التنفيذ", ex.Message, "موافق"); }
     }
 
@@ -200,7 +200,7 @@ public partial class EmployeesViewModel : ObservableObject
             if (r.Data is System.Text.Json.JsonElement el && el.TryGetProperty("password", out var p)) pwd = p.GetString();
             await _dialog.AlertAsync("كلمة السر المؤقتة", pwd is null ? "تمت إعادة التعيين" : pwd + "\n\nاحفظها — لن تظهر مرة أخرى", "موافق");
         }
-        catch (ApiException ex) { await _dialog.AlertAsync("تعذّر التنفيذ", ApiErrorReader.Message(ex, ex.Message), "موافق"); }
+        catch (Refit.ApiException ex) { await _dialog.AlertAsync("تعذّر التنفيذ", ApiErrorReader.Message(ex, ex.Message), "موافق"); }
         catch (Exception ex) { await _dialog.AlertAsync("تعذّر التنفيذ", ex.Message, "موافق"); }
     }
 }

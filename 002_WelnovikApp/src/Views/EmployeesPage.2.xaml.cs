@@ -284,6 +284,144 @@ public partial class EmployeesPage : ContentView, IWindowContent
         };
     }
 
+    /// <summary>
+    /// One employee row: name and handle, role and branch, status and last login, and the edit,
+    /// activate/deactivate and reset-password buttons. The buttons bind to the page's
+    /// EmployeesViewModel through the ancestor binding context and pass the row itself.
+    /// </summary>
+    private static object CreateEmployeeItem()
+    {
+        var onlineDot = new BoxView
+        {
+            WidthRequest = 8,
+            HeightRequest = 8,
+            CornerRadius = 4,
+            Color = (Color)Resource("Success"),
+            VerticalOptions = LayoutOptions.Center,
+        };
+        onlineDot.SetBinding(VisualElement.IsVisibleProperty, "IsOnline");
+
+        var name = new Label { FontSize = 13, FontAttributes = FontAttributes.Bold, LineBreakMode = LineBreakMode.TailTruncation };
+        name.SetBinding(Label.TextProperty, "FullName");
+
+        var handle = new Label { FontSize = 11, TextColor = (Color)Resource("TextTertiary") };
+        handle.SetBinding(Label.TextProperty, "Handle");
+
+        var role = new Label { FontSize = 11, TextColor = (Color)Resource("TextSecondary") };
+        role.SetBinding(Label.TextProperty, "RoleName");
+
+        var branch = new Label { FontSize = 11, TextColor = (Color)Resource("TextSecondary") };
+        branch.SetBinding(Label.TextProperty, "BranchName");
+
+        var status = new Label { FontSize = 11, FontAttributes = FontAttributes.Bold };
+        status.SetBinding(Label.TextProperty, "StatusLabel");
+
+        var lastLogin = new Label { FontSize = 10, TextColor = (Color)Resource("TextTertiary") };
+        lastLogin.SetBinding(Label.TextProperty, "LastLoginText");
+
+        var info = new VerticalStackLayout
+        {
+            Spacing = 3,
+            Children =
+            {
+                new HorizontalStackLayout { Spacing = 6, Children = { onlineDot, name, handle } },
+                new HorizontalStackLayout { Spacing = 10, Children = { role, branch } },
+                new HorizontalStackLayout { Spacing = 10, Children = { status, lastLogin } },
+            },
+        };
+        Grid.SetColumn(info, 0);
+
+        var buttons = new HorizontalStackLayout
+        {
+            Spacing = 6,
+            VerticalOptions = LayoutOptions.Center,
+            Children =
+            {
+                RowButton("EmployeeEditButton", "تعديل", null, "EditEmployeeCommand"),
+                RowButton("EmployeeToggleActiveButton", null, "ToggleActiveLabel", "ToggleActiveCommand"),
+                RowButton("EmployeeResetPasswordButton", "إعادة تعيين كلمة السر", null, "ResetPasswordCommand"),
+            },
+        };
+        Grid.SetColumn(buttons, 1);
+
+        return new Grid
+        {
+            ColumnDefinitions = new ColumnDefinitionCollection(
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto)),
+            ColumnSpacing = 10,
+            Padding = new Thickness(18, 10),
+            Children = { info, buttons },
+        };
+    }
+
+    /// <summary>A row button bound to a view-model command with the row as its parameter.</summary>
+    private static Button RowButton(string automationId, string? text, string? textPath, string commandPath)
+    {
+        var button = new Button
+        {
+            AutomationId = automationId,
+            Style = (Style)Resource("SecondaryButton"),
+            HeightRequest = 30,
+            Padding = new Thickness(10, 0),
+            FontSize = 11,
+        };
+        if (text is not null) button.Text = text;
+        if (textPath is not null) button.SetBinding(Button.TextProperty, textPath);
+        button.SetBinding(Button.CommandProperty, new Binding(
+            commandPath,
+            source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ViewModels.EmployeesViewModel))));
+        button.SetBinding(Button.CommandParameterProperty, new Binding("."));
+        return button;
+    }
+
+    /// <summary>
+    /// One role row: colour swatch, Arabic name and code, a "system" badge, the permission summary
+    /// and the number of users holding the role.
+    /// </summary>
+    private static object CreateRoleItem()
+    {
+        var swatch = new BoxView
+        {
+            WidthRequest = 10,
+            HeightRequest = 10,
+            CornerRadius = 5,
+            VerticalOptions = LayoutOptions.Center,
+        };
+        swatch.SetBinding(BoxView.ColorProperty, new Binding("ColorHex", converter: (IValueConverter)Resource("HexToColorConverter")));
+
+        var name = new Label { FontSize = 13, FontAttributes = FontAttributes.Bold };
+        name.SetBinding(Label.TextProperty, "NameAr");
+
+        var code = new Label { FontSize = 11, TextColor = (Color)Resource("TextTertiary"), VerticalOptions = LayoutOptions.Center };
+        code.SetBinding(Label.TextProperty, "Code");
+
+        var systemBadge = new Border
+        {
+            Style = (Style)Resource("ZwPillInfo"),
+            Content = new Label { Text = "نظام", FontSize = 9, FontAttributes = FontAttributes.Bold },
+        };
+        systemBadge.SetBinding(VisualElement.IsVisibleProperty, "IsSystem");
+
+        var perms = new Label { FontSize = 11, TextColor = (Color)Resource("TextSecondary") };
+        perms.SetBinding(Label.TextProperty, "PermsSummary");
+
+        var users = new Label { FontSize = 10, TextColor = (Color)Resource("TextTertiary") };
+        users.SetBinding(Label.TextProperty, new Binding("UserCount", stringFormat: "{0} مستخدم"));
+
+        return new VerticalStackLayout
+        {
+            Spacing = 3,
+            Padding = new Thickness(18, 8),
+            Children =
+            {
+                new HorizontalStackLayout { Spacing = 6, Children = { swatch, name, code, systemBadge } },
+                perms,
+                users,
+            },
+        };
+    }
+
     private static VerticalStackLayout FormField(string caption, View input, int row, int column)
     {
         var field = new VerticalStackLayout

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Microsoft.Maui.Controls;
-using Welnovik.App.Models;
 using Welnovik.App.Services;
 using Welnovik.App.ViewModels;
 

@@ -4,7 +4,6 @@ using Microsoft.Maui.Storage;
 using System.IO;
 using Welnovik.App.Services;
 using Welnovik.App.ViewModels;
-using Welnovik.Core.Services;
 
 namespace Welnovik.App.Views;
 
@@ -106,10 +105,10 @@ public partial class SettingsPage : Microsoft.Maui.Controls.ContentView, IWindow
         var cancelButton = new Button { Text = "Cancel" };
         // Cancel and Save only run view-model commands; closing and validation happen there, not
         // in this view.
-        cancelButton.SetBinding(Button.CommandProperty, static (SettingsViewModel vm) => vm.ClosePlanFormCommand);
+        cancelButton.SetBinding(Button.CommandProperty, static (SettingsViewModel vm) => (System.Windows.Input.ICommand)vm.ClosePlanFormCommand);
 
         var saveButton = new Button { Text = "Save" };
-        saveButton.SetBinding(Button.CommandProperty, static (SettingsViewModel vm) => vm.SavePlanCommand);
+        saveButton.SetBinding(Button.CommandProperty, static (SettingsViewModel vm) => (System.Windows.Input.ICommand)vm.SavePlanCommand);
 
         // The form is centred and capped at 480 wide so it stays a dialog-sized card in wide
         // windows.

@@ -35,6 +35,7 @@ public sealed class BranchDto
 public sealed class UnitDto
 {
     [JsonPropertyName("name_ar")] public string NameAr { get; set; } = "";
+    [JsonPropertyName("code")] public string? Code { get; set; }
 }
 
 /// <summary>Category row of /categories; no screen reads its fields yet.</summary>
