@@ -82,7 +82,7 @@ public partial class MembersViewModel : ObservableObject
                 try { GymLabels.SetCatalog((await _plansApi.ListAsync(1)).Data); } catch { /* non-fatal */ }
 
                 var res = await _api.ListAsync(q, status,
-                    page: Page, perPage: PerPage, trashed: ShowInactive ? 1 : null);
+                    page: Page, per_page: PerPage, include_inactive: ShowInactive ? 1 : null);
                 // On a failed response the previous rows and counts stay on screen, and finally
                 // still clears IsBusy.
                 if (!res.Ok)
@@ -195,6 +195,6 @@ public partial class MembersViewModel : ObservableObject
         // Cached members with no server id map to Id 0 in ToRow, so they cannot be opened.
         if (row is null || row.Id <= 0) return;
         // "screen" window → its own OS window
-        Nav.Open<MemberDetailPage>(new() { ["id"] = row.Id }, "member-" + row.Id, "screen");
+        Nav.Open<MemberDetailPage>(new Dictionary<string, object?> { ["id"] = row.Id }, "member-" + row.Id, "screen");
     }
 }

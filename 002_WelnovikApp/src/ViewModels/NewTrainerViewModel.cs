@@ -115,7 +115,7 @@ public partial class NewTrainerViewModel : ObservableObject, IQueryAttributable
                 Specialty = string.IsNullOrWhiteSpace(Specialty) ? null : Specialty.Trim(),
                 Phone = string.IsNullOrWhiteSpace(Phone) ? null : Phone.Trim(),
                 Email = string.IsNullOrWhiteSpace(Email) ? null : Email.Trim(),
-                CommissionPct = NumberInput.TryParseDecimal(CommissionPct, ref d) ? System.Math.Clamp(d, 0m, 100m) : 0m
+                CommissionPct = NumberInput.TryParseDecimal(CommissionPct, out d) ? System.Math.Clamp(d, 0m, 100m) : 0m
             };
 
             ApiEnvelope<TrainerRow> resp;

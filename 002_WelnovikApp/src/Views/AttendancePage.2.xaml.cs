@@ -9,41 +9,6 @@ public partial class AttendancePage : ContentView, Services.IWindowContent
 {
     private Entry ScanEntry;
 
-    public AttendancePage()
-    {
-        InitializeComponent();
-    }
-
-    public Templates.KioskQueryAttributes? Parameters { get; set; }
-
-    public void ActivatePage()
-    {
-        if (BindingContext is not AttendanceViewModel vm) return;
-        vm.ApplyParameters(Parameters);
-        // Parameters are applied before focusing, so the view model is in its requested state when
-        // scanning starts.
-        ScanEntry.Focus();
-    }
-
-    public void DeactivatePage() { }
-
-    protected override void OnBindingContextChanged()
-    {
-        base.OnBindingContextChanged();
-        if (BindingContext is AttendanceViewModel vm)
-        {
-            // The handler is added on every binding-context change and never removed, so each
-            // context assigned keeps its own subscription to this page.
-            vm.PropertyChanged += (_, e) =>
-            {
-                // Focus returns to the scan box after each result, success or failure, so the next
-                // barcode scan lands in the entry without a click.
-                if (e.PropertyName == nameof(AttendanceViewModel.IsLastCheckInSuccess))
-                    ScanEntry.Focus();
-            };
-        }
-    }
-
     [MemberNotNull(nameof(ScanEntry))]
     private void InitializeComponent()
     {
@@ -313,8 +278,7 @@ public partial class AttendancePage : ContentView, Services.IWindowContent
             Padding = new Thickness(20),
             HorizontalTextAlignment = TextAlignment.Center
         };
-        var todayRowTemplate = new TodayRowTemplate { root = this };
-        todayList.ItemTemplate = new DataTemplate(todayRowTemplate.LoadDataTemplate);
+        todayList.ItemTemplate = CreateAttendanceRowTemplate();
         listGrid.Children.Add(todayList);
 
         listCard.Content = listGrid;

@@ -6,12 +6,6 @@ namespace Welnovik.App.Views;
 
 public partial class AttendancePage : ContentView, IWindowContent
 {
-    public AttendancePage(AttendanceViewModel viewModel)
-    {
-        InitializeComponent();
-        BindingContext = viewModel;
-    }
-
     /// <summary>
     /// Each call of the factory builds a fresh row, so no view is shared between items.
     /// </summary>
@@ -127,18 +121,4 @@ public partial class AttendancePage : ContentView, IWindowContent
 
         return row;
     });
-
-    /// <summary>
-    /// Looks in this view's resources first, then the application's; returns null when neither has
-    /// the key.
-    /// </summary>
-    private object? FindResource(string key)
-    {
-        if (Resources.TryGetValue(key, out var value))
-            return value;
-
-        // The out variable is reused, so a miss in both dictionaries must fall through to null
-        // rather than returning the stale value.
-        return Application.Current?.Resources.TryGetValue(key, out value) == true ? value : null;
-    }
 }

@@ -9,19 +9,12 @@ using System.Linq;
 namespace Welnovik.App.Views;
 public partial class MemberDetailPage : ContentView, IWindowContent
 {
-    public MemberDetailPage()
-    {
-        InitializeComponent();
-        // Must run after InitializeComponent, because the named controls are created there.
-        ApplyBindings();
-    }
-
     /// <summary>
     /// All paths are relative, so nothing resolves until a MemberDetailViewModel is set as
     /// BindingContext. A renamed property shows up only as an empty or hidden control, never as an
     /// error.
     /// </summary>
-    private void ApplyBindings()
+    private new void ApplyBindings()
     {
         forEdit.SetBinding(Button.CommandProperty, nameof(MemberDetailViewModel.EditCommand));
         forDeactivate.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.CanDeactivate));

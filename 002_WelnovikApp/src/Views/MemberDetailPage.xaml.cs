@@ -10,6 +10,8 @@ public partial class MemberDetailPage : ContentView, IWindowContent
     public MemberDetailPage(MemberDetailViewModel vm)
     {
         InitializeComponent();
+        // Must run after InitializeComponent, because the named controls are created there.
+        ApplyBindings();
         // The view model is both the binding source and the source of Title.
         BindingContext = _vm = vm;
         // Re-emit Title whenever the member changes so the window's title bar updates.

@@ -9,19 +9,6 @@ namespace Welnovik.App.Views;
 
 public partial class NewMemberPage : ContentView, IWindowContent
 {
-    /// <summary>
-    /// Cast throws if BindingContext is not a NewMemberViewModel, so the context must be set before
-    /// any handler or OnAttached runs.
-    /// </summary>
-    private NewMemberViewModel ViewModel => (NewMemberViewModel)BindingContext;
-
-    public void OnAttached()
-    {
-        ViewModel.Prepare();
-    }
-
-    private async void OnCancelClicked(object s, EventArgs e) => await ViewModel.CancelCommand.ExecuteAsync(null);
-
     private void InitializeComponent()
     {
         AutomationId = "NewMemberPage";

@@ -1,6 +1,4 @@
-using Microsoft.UI.Xaml.Data;
 using System.ComponentModel;
-using WinRT;
 using Welnovik.App.Services;
 using Welnovik.App.ViewModels;
 
@@ -10,8 +8,6 @@ namespace Welnovik.App.Views;
 /// Клиентский раздел «Новый клиент». Реализует IWindowContent, чтобы открываться в FloatingWindow.
 /// Window показывает Title в шапке.
 /// </summary>
-[WinRTRuntimeClassName("Microsoft.UI.Xaml.Data.INotifyPropertyChanged")]
-[WinRTExposedType(typeof(global::WinRT.Welnovik_AppVtableClasses.Welnovik_App_Controls_WindowLayerWinRTTypeDetails))]
 public partial class NewMemberPage : ContentView, IWindowContent
 {
     private readonly NewMemberViewModel _vm = null!;
@@ -52,5 +48,5 @@ public partial class NewMemberPage : ContentView, IWindowContent
     public Task OnActivatedAsync() => _vm.LoadAsync();
     public Task OnClosingAsync() => Task.CompletedTask;
 
-    private void OnCancelClicked(object sender, EventArgs e) => RequestClose?.Invoke();
+    private void OnCancelClicked(object? sender, EventArgs e) => RequestClose?.Invoke();
 }
