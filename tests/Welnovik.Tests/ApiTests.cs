@@ -38,7 +38,7 @@ public class ApiErrorTests
     public async Task No_server_at_all_is_unreachable()
     {
         var ex = await Assert.ThrowsAnyAsync<Exception>(() =>
-            new LocalApi((_, _) => (200, "")) { }.Client<IAuthApi>($"http://127.0.0.1:{LocalApi.FreePort()}/api").MeAsync());
+            LocalApi.For<IAuthApi>($"http://127.0.0.1:{LocalApi.FreePort()}/api").MeAsync());
         Assert.True(ApiErrorReader.IsUnreachable(ex), ex.GetType().FullName);
         Assert.Null(ApiErrorReader.Read(ex));
         Assert.Equal(NoServer, ApiErrorReader.Message(ex, "fallback"));

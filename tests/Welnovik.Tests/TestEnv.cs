@@ -23,6 +23,7 @@ public static class TestEnv
     public static readonly MemPreferences Prefs = new();
     public static readonly MemConnectivity Net = new();
     public static readonly string Root = Path.Combine(Path.GetTempPath(), "welnovik-tests-" + Guid.NewGuid().ToString("N"));
+    public static readonly string Home = Path.Combine(Root, "home");
     public static string Tenant = "";
 
     [ModuleInitializer]
@@ -33,7 +34,7 @@ public static class TestEnv
         Set(typeof(Connectivity), "SetCurrent", Net);
         Set(typeof(FileSystem), "SetCurrent", new MemFileSystem(Path.Combine(Root, "appdata")));
         // The offline store goes under HOME/Documents; keep it in a throw-away folder.
-        UseHome(Path.Combine(Root, "home"), withDocuments: true);
+        UseHome(Home, withDocuments: true);
         SqliteLocalDb.TenantKeyProvider = () => Tenant;
         Environment.SetEnvironmentVariable(ApiBaseResolver.EnvVar, null);
         AppDomain.CurrentDomain.ProcessExit += (_, _) => { try { Directory.Delete(Root, true); } catch { } };
@@ -51,6 +52,12 @@ public static class TestEnv
         foreach (var v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME", "XDG_DOCUMENTS_DIR" })
             Environment.SetEnvironmentVariable(v, null);
         return old;
+    }
+
+    public static async Task WaitFor(Func<bool> condition)
+    {
+        for (var i = 0; i < 200 && !condition(); i++) await Task.Delay(50);
+        Assert.True(condition(), "condition not reached in 10 s");
     }
 
     /// <summary>A store for a fresh tenant, so every test starts from an empty file.</summary>
@@ -149,10 +156,25 @@ public sealed class LocalApi : IDisposable
         }
     }
 
+    public T Client<T>(string? baseAddress = null) => For<T>(baseAddress ?? Base);
+
     /// <summary>A Refit client wired as MauiProgram does: WelnovikJson settings, BearerHandler.</summary>
-    public T Client<T>(string? baseAddress = null) =>
+    public static T For<T>(string baseAddress) =>
         RestService.For<T>(new HttpClient(new BearerHandler { InnerHandler = new HttpClientHandler { UseProxy = false } })
-        { BaseAddress = new Uri(baseAddress ?? Base) }, Settings);
+        { BaseAddress = new Uri(baseAddress) }, Settings);
+
+    /// <summary>Answers a push by applying every op with the given server id.</summary>
+    public static (int, string) Applied(string body, long serverId) => (200, System.Text.Json.JsonSerializer.Serialize(new
+    {
+        ok = true,
+        data = new
+        {
+            results = System.Text.Json.JsonDocument.Parse(body).RootElement.GetProperty("ops").EnumerateArray()
+                .Select(o => new { client_op_id = o.GetProperty("client_op_id").GetString(), status = "applied", server_id = serverId }).ToList(),
+            server_ts = "2026-01-01 00:00:00",
+        },
+    }));
+
 
     public void Dispose() { try { _listener.Stop(); _listener.Close(); } catch { } }
 }
