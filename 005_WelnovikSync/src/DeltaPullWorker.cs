@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
@@ -372,13 +373,13 @@ public sealed class DeltaPullWorker : IDeltaPullWorker
         r.TryGetProperty(k, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetInt64() : null;
 
     /// <summary>
-    /// A missing key, null, or unparseable string all become 0. A string is parsed with the current
-    /// culture, so "1,5" depends on the device locale.
+    /// A missing key, null, or unparseable string all become 0. A string is parsed with the
+    /// invariant culture.
     /// </summary>
     private static decimal Dec(JsonElement r, string k) =>
         !r.TryGetProperty(k, out var v) ? 0m
         : v.ValueKind == JsonValueKind.Number ? v.GetDecimal()
-        : v.ValueKind == JsonValueKind.String && decimal.TryParse(v.GetString(), out var d) ? d
+        : v.ValueKind == JsonValueKind.String && decimal.TryParse(v.GetString(), NumberStyles.Number, CultureInfo.InvariantCulture, out var d) ? d
         : 0m;
 
     /// <summary>
@@ -396,12 +397,12 @@ public sealed class DeltaPullWorker : IDeltaPullWorker
         };
 
     /// <summary>
-    /// Parsed with the current culture. Strings without an offset come back with an unspecified
+    /// Parsed with the invariant culture. Strings without an offset come back with an unspecified
     /// kind, not as UTC.
     /// </summary>
     private static DateTime? Dt(JsonElement r, string k) =>
         r.TryGetProperty(k, out var v) && v.ValueKind == JsonValueKind.String &&
-        DateTime.TryParse(v.GetString(), out var d) ? d : null;
+        DateTime.TryParse(v.GetString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d : null;
 
     // ---- Entity mappers: raw JSON → typed entity ----
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Welnovik.Data;
@@ -400,7 +401,7 @@ public sealed class SyncService
         {
             supplier_id = po.SupplierId,
             branch_id = po.BranchId,
-            expected_at = po.ExpectedAt?.ToString("yyyy-MM-dd"),
+            expected_at = po.ExpectedAt?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
             notes = po.Notes,
             items = itemsList.Select(it => new
             {

@@ -21,7 +21,7 @@ public partial class ChecksListViewModel(IChecksApi api) : ObservableObject
     public ObservableCollection<CheckRow> Checks { get; } = new();
 
     [RelayCommand]
-    public async Task LoadAsync(CancellationToken ct = default)
+    public async Task LoadAsync()
     {
         // A call made while a load runs returns at once; a filter set in that window is not
         // fetched until the next load.
@@ -36,8 +36,7 @@ public partial class ChecksListViewModel(IChecksApi api) : ObservableObject
                 status: string.IsNullOrEmpty(StatusFilter) ? null : StatusFilter,
                 q: string.IsNullOrWhiteSpace(SearchText) ? null : SearchText,
                 page: 1,
-                per_page: 100,
-                ct: ct);
+                per_page: 100);
             // Rows are cleared only after success, so a failed load keeps the previous list.
             if (!env.Ok) { ErrorMessage = env.Error?.Message ?? "تعذّر تحميل الشيكات"; return; }
             Checks.Clear();

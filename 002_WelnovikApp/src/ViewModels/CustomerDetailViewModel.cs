@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Collections.ObjectModel;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -125,8 +126,8 @@ public partial class CustomerDetailViewModel : ObservableObject, IQueryAttributa
         try
         {
             var env = await _api.StatementAsync(ServerId,
-                StatementFrom.ToString("yyyy-MM-dd"),
-                StatementTo.ToString("yyyy-MM-dd"));
+                StatementFrom.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                StatementTo.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             if (!env.Ok) { ErrorMessage = env.Error?.Message ?? "تعذّر تحميل كشف الحساب"; return; }
             var json = JsonSerializer.Serialize(env.Data);
             Statement = JsonSerializer.Deserialize<CustomerStatement>(json, WelnovikJson.Options);

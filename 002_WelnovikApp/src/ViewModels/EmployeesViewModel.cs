@@ -43,13 +43,13 @@ public partial class EmployeesViewModel : ObservableObject
     { _api = api; _settings = settings; _dialog = dialog; }
 
     [RelayCommand]
-    public async Task LoadAsync(CancellationToken ct = default)
+    public async Task LoadAsync()
     {
         if (IsBusy) return;
         IsBusy = true; ErrorMessage = null;
         try
         {
-            var list = await _api.ListAsync(ct);
+            var list = await _api.ListAsync();
             // On failure the existing list is kept unchanged, because Clear only runs after a
             // successful response.
             if (!list.Ok) { ErrorMessage = list.Error?.Message ?? "تعذّر تحميل الموظفين"; return; }
@@ -66,7 +66,7 @@ public partial class EmployeesViewModel : ObservableObject
             HeaderSubText = $"{Employees.Count} موظف · {Employees.Count(e => e.IsActive)} نشط";
 
             // الأدوار في كل تحميل، والفروع عند فراغها
-            var roles = await _api.ListRolesAsync(ct);
+            var roles = await _api.ListRolesAsync();
             // Roles are replaced only when the call succeeds. A failed call leaves the previous
             // roles in place.
             if (roles.Ok)
@@ -80,7 +80,7 @@ public partial class EmployeesViewModel : ObservableObject
             if (Branches.Count == 0)
                 try
                 {
-                    var b = await _settings.ListBranchesAsync(ct);
+                    var b = await _settings.ListBranchesAsync();
                     if (b.Ok) foreach (var br in b.Data ?? new List<BranchDto>()) Branches.Add(br);
                 }
                 catch { /* فرع اختياري */ }

@@ -50,7 +50,7 @@ public partial class ExpensesListViewModel : ObservableObject
     }
 
     [RelayCommand]
-    public async Task LoadAsync(CancellationToken ct = default)
+    public async Task LoadAsync()
     {
         // A call made while a load is running returns at once. A filter set during that load is
         // not applied until the next load.
@@ -64,8 +64,7 @@ public partial class ExpensesListViewModel : ObservableObject
             var envelope = await _api.ListAsync(
                 status: string.IsNullOrEmpty(StatusFilter) ? null : StatusFilter,
                 method: string.IsNullOrEmpty(MethodFilter) ? null : MethodFilter,
-                q: string.IsNullOrWhiteSpace(SearchText) ? null : SearchText,
-                ct: ct);
+                q: string.IsNullOrWhiteSpace(SearchText) ? null : SearchText);
 
             // On failure the previous rows and total stay as they were, because Clear has not run
             // yet.
@@ -91,7 +90,6 @@ public partial class ExpensesListViewModel : ObservableObject
         }
         catch (Exception ex)
         {
-            // Cancellation through ct also lands here and shows its message.
             ErrorMessage = ex.Message;
         }
         finally

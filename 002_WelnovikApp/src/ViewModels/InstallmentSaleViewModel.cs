@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Collections.ObjectModel;
 using System.Text.Json;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -316,7 +317,7 @@ public partial class InstallmentSaleViewModel : ObservableObject
                     periods = Periods,
                     period_length_months = PeriodLengthMonths,
                     extra_pct = ExtraPct,
-                    initial_date = InitialDate.ToString("yyyy-MM-dd"),
+                    initial_date = InitialDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
                     first_payment_method = "cash",
                 },
             };

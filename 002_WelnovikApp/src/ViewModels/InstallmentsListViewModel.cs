@@ -32,7 +32,7 @@ public partial class InstallmentsListViewModel : ObservableObject
     }
 
     [RelayCommand]
-    public async Task LoadAsync(CancellationToken ct = default)
+    public async Task LoadAsync()
     {
         // A call made while a load is running returns at once and loads nothing. This includes the
         // reload from SetFilterAsync, so Filter can change without the list following it.
@@ -44,7 +44,7 @@ public partial class InstallmentsListViewModel : ObservableObject
             // The "all" filter and blank search both go to the server as null. Page 1 with size
             // 100 means at most 100 plans are listed.
             var res = await _api.ListAsync(Filter == "all" ? null : Filter,
-                string.IsNullOrWhiteSpace(SearchText) ? null : SearchText, 1, 100, ct);
+                string.IsNullOrWhiteSpace(SearchText) ? null : SearchText, 1, 100);
             // Plans is cleared only after a successful response, so a failed request keeps the
             // previous rows on screen.
             if (!res.Ok)

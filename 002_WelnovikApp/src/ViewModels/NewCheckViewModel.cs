@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -131,7 +132,7 @@ public partial class NewCheckViewModel : ObservableObject
                 method = "cheque",
                 check_no = CheckNumber,
                 check_bank = string.IsNullOrWhiteSpace(BankName) ? null : BankName,
-                check_due = DueDate.ToString("yyyy-MM-dd"),
+                check_due = DueDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
                 notes = string.IsNullOrWhiteSpace(Notes) ? null : Notes
             };
             // These null-forgiving dereferences are only safe because CanSubmit passed just above.

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -70,7 +71,7 @@ public partial class ReportsViewModel : ObservableObject
         ErrorMessage = null;
         try
         {
-            var r = await _api.ProfitAndLossAsync(FromDate.ToString("yyyy-MM-dd"), ToDate.ToString("yyyy-MM-dd"));
+            var r = await _api.ProfitAndLossAsync(FromDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), ToDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             // Returning here skips the membership block, so Membership keeps whatever the last
             // successful load set.
             if (!r.Ok) { ErrorMessage = r.Error?.Message ?? "تعذّر التحميل"; return; }
@@ -88,7 +89,7 @@ public partial class ReportsViewModel : ObservableObject
                 }
                 catch { }
 
-                var m = await _api.MembershipAsync(FromDate.ToString("yyyy-MM-dd"), ToDate.ToString("yyyy-MM-dd"));
+                var m = await _api.MembershipAsync(FromDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), ToDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 // A failed membership call clears the block, and HasMembership then hides it.
                 Membership = m.Ok ? m.Data : null;
             }
@@ -121,8 +122,8 @@ public partial class ReportsViewModel : ObservableObject
         if (IsBusy) return;
         IsBusy = true;
         ErrorMessage = null;
-        var from = FromDate.ToString("yyyy-MM-dd");
-        var to = ToDate.ToString("yyyy-MM-dd");
+        var from = FromDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        var to = ToDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         try
         {
             switch (key)
@@ -151,7 +152,7 @@ public partial class ReportsViewModel : ObservableObject
                 {
                     // Only the month of FromDate is sent, and ToDate is ignored. A FromDate on the
                     // 20th still returns the whole month.
-                    var r = await _api.VatAsync(FromDate.ToString("yyyy-MM"));
+                    var r = await _api.VatAsync(FromDate.ToString("yyyy-MM", CultureInfo.InvariantCulture));
                     if (!r.Ok) { ErrorMessage = r.Error?.Message; return; }
                     Vat = r.Data;
                     ActiveReportTitle = "ضريبة القيمة المضافة";

@@ -188,7 +188,7 @@ public partial class AccountsPage : ContentView, IWindowContent
         var scroll = new ScrollView { Content = contentStack };
         var refreshView = new RefreshView { Content = scroll };
         refreshView.SetBinding(RefreshView.CommandProperty, "LoadCommand");
-        refreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsBusy");
+        refreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsBusy", BindingMode.OneWay);
         Content = refreshView;
 
         Border KpiCard(string caption, string valuePath, string? colorKey)

@@ -221,7 +221,7 @@ public partial class CustomerDetailPage : ContentView, global::Welnovik.App.Serv
 
         var refreshView = new RefreshView { Content = new ScrollView { Content = invoicesStack } };
         refreshView.SetBinding(RefreshView.CommandProperty, new Binding("LoadCommand"));
-        refreshView.SetBinding(RefreshView.IsRefreshingProperty, new Binding("IsBusy"));
+        refreshView.SetBinding(RefreshView.IsRefreshingProperty, new Binding("IsBusy", BindingMode.OneWay));
 
         // Statement overlay header
         var statementTitle = new Label { Text = "كشف حساب" };

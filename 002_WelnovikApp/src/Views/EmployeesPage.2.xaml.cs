@@ -143,7 +143,7 @@ public partial class EmployeesPage : ContentView, IWindowContent
             },
         };
         refreshView.SetBinding(RefreshView.CommandProperty, "LoadCommand");
-        refreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsBusy");
+        refreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsBusy", BindingMode.OneWay);
 
         // نموذج الموظف
         var formTitle = new Label { Style = (Style)Resource("HeadingMd") };

@@ -16,7 +16,7 @@ namespace Welnovik.App.Views {
 
             var refreshView = new RefreshView();
             refreshView.SetBinding(RefreshView.CommandProperty, new Binding(nameof(MembersViewModel.LoadCommand)));
-            refreshView.SetBinding(RefreshView.IsRefreshingProperty, new Binding(nameof(MembersViewModel.IsBusy)));
+            refreshView.SetBinding(RefreshView.IsRefreshingProperty, new Binding(nameof(MembersViewModel.IsBusy), BindingMode.OneWay));
 
             var layout = new Grid {
                 RowDefinitions = new RowDefinitionCollection(

@@ -11,7 +11,7 @@ public partial class ReportsPage : ContentView, IWindowContent
     {
         var refresh = new RefreshView();
         refresh.SetBinding(RefreshView.CommandProperty, nameof(ReportsViewModel.LoadCommand));
-        refresh.SetBinding(RefreshView.IsRefreshingProperty, nameof(ReportsViewModel.IsBusy));
+        refresh.SetBinding(RefreshView.IsRefreshingProperty, nameof(ReportsViewModel.IsBusy), BindingMode.OneWay);
 
         var fromPicker = new DatePicker();
         fromPicker.SetBinding(DatePicker.DateProperty, nameof(ReportsViewModel.FromDate));
