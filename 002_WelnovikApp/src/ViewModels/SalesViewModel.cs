@@ -110,10 +110,10 @@ public partial class SalesViewModel : ObservableObject
         // Details need a server id and a connection; otherwise the refund modal opens, keyed by
         // local id first so unsynced sales still open.
         if (row.Id > 0 && !IsOffline)
-            Nav.Open<InvoiceDetailPage>(new() { ["id"] = row.Id }, "invoice-" + row.Id, "screen");
+            Nav.Open<InvoiceDetailPage>(new Dictionary<string, object?> { ["id"] = row.Id }, "invoice-" + row.Id, "screen");
         else if (row.LocalId is not null)
-            Nav.Open<RefundModalPage>(new() { ["localId"] = row.LocalId }, "refund-local-" + row.LocalId, "modal");
+            Nav.Open<RefundModalPage>(new Dictionary<string, object?> { ["localId"] = row.LocalId }, "refund-local-" + row.LocalId, "modal");
         else if (row.Id > 0)
-            Nav.Open<RefundModalPage>(new() { ["id"] = row.Id }, "refund-" + row.Id, "modal");
+            Nav.Open<RefundModalPage>(new Dictionary<string, object?> { ["id"] = row.Id }, "refund-" + row.Id, "modal");
     }
 }

@@ -8,11 +8,6 @@ namespace Welnovik.App.Views;
 
 public partial class DashboardPage : ContentView, IWindowContent
 {
-    public DashboardPage()
-    {
-        InitializeComponent();
-    }
-
     private DataTemplate CreateLowStockAlertTemplate()
     {
         // The factory runs once per rendered row, so each row gets its own controls and resource
