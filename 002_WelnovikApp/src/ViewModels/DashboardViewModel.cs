@@ -39,7 +39,7 @@ public partial class DashboardViewModel : ObservableObject
     }
 
     [RelayCommand]
-    public async Task LoadAsync(CancellationToken ct = default)
+    public async Task LoadAsync()
     {
         // A second call while a load is running returns at once; it is not queued, so callers that
         // need fresh data must wait for IsBusy to clear.
@@ -48,7 +48,7 @@ public partial class DashboardViewModel : ObservableObject
         ErrorMessage = null;
         try
         {
-            var env = await _api.SummaryAsync(null, ct);
+            var env = await _api.SummaryAsync(null);
             if (!env.Ok || env.Data is null)
             {
                 // The fallback message is used only when the envelope carries no error message of
@@ -103,8 +103,6 @@ public partial class DashboardViewModel : ObservableObject
         }
         catch (Exception ex)
         {
-            // Cancellation through ct also lands here, so its exception message is shown like any
-            // other load error.
             ErrorMessage = ex.Message;
         }
         finally

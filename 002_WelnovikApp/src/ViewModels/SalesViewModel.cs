@@ -49,7 +49,7 @@ public partial class SalesViewModel : ObservableObject
     }
 
     [RelayCommand]
-    public async Task LoadAsync(CancellationToken ct = default)
+    public async Task LoadAsync()
     {
         // A load already running makes this call return at once, so two loads never interleave
         // Clear and Add.
@@ -61,7 +61,7 @@ public partial class SalesViewModel : ObservableObject
             var res = await _api.ListAsync(null, null, FilterStatus,
                 null, null,
                 string.IsNullOrWhiteSpace(SearchText) ? null : SearchText,
-                1, 50, ct);
+                1, 50);
             // A failed response keeps the previous rows and does not fall back to local data; only
             // exceptions do.
             if (!res.Ok) { ErrorMessage = res.Error?.Message ?? "تعذّر تحميل المبيعات"; return; }

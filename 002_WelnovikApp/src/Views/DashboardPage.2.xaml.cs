@@ -21,7 +21,7 @@ public partial class DashboardPage : global::Microsoft.Maui.Controls.ContentView
 
         var refreshView = new RefreshView();
         refreshView.SetBinding(RefreshView.CommandProperty, nameof(DashboardViewModel.LoadCommand));
-        refreshView.SetBinding(RefreshView.IsRefreshingProperty, nameof(DashboardViewModel.IsBusy));
+        refreshView.SetBinding(RefreshView.IsRefreshingProperty, nameof(DashboardViewModel.IsBusy), BindingMode.OneWay);
         refreshView.SetValue(RefreshView.RefreshColorProperty, LookupResource("Brand400"));
 
         var scrollView = new ScrollView();
