@@ -69,7 +69,7 @@ public sealed class SyncService
             // local record.
             fields["_local_refs"] = localRefs.ToDictionary(
                 kv => kv.Key,
-                kv => new { entity_type = kv.Value.EntityType, entity_local_id = kv.Value.LocalId });
+                kv => new { entity = kv.Value.EntityType, local_id = kv.Value.LocalId });
         }
         return JsonSerializer.Serialize(fields, JsonOpts);
     }
@@ -278,6 +278,7 @@ public sealed class SyncService
             // the paid amount.
             cust.CurrentBalance -= amount;
             cust.LocalUpdatedAt = DateTime.UtcNow;
+            cust.SyncStatus = SyncStatus.Queued;
             await conn.UpdateAsync(cust);
         }
 
@@ -339,6 +340,7 @@ public sealed class SyncService
         {
             supp.CurrentBalance -= amount;
             supp.LocalUpdatedAt = DateTime.UtcNow;
+            supp.SyncStatus = SyncStatus.Queued;
             await conn.UpdateAsync(supp);
         }
 
@@ -472,6 +474,7 @@ public sealed class SyncService
             localPo.DeliveryStatus = items.Sum(i => i.ReceivedQty) >= items.Sum(i => i.Quantity)
                 ? "received" : "partial";
             localPo.LocalUpdatedAt = DateTime.UtcNow;
+            localPo.SyncStatus = SyncStatus.Queued;
             await conn.UpdateAsync(localPo);
         }
 
@@ -489,7 +492,7 @@ public sealed class SyncService
             entity: "purchase_order",
             op: "receive",
             payloadJson: JsonSerializer.Serialize(payload, JsonOpts),
-            localEntityId: localPo?.LocalId);
+            localEntityId: null);
 
         FlushSoon();
     }

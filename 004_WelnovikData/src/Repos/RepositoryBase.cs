@@ -71,7 +71,7 @@ public class RepositoryBase<T> where T : SyncEntity, new()
             return;
         }
         // معدّل محلياً بعد آخر تحديث من الخادم: صراع
-        if (existing.SyncStatus == SyncStatus.Local && incoming.ServerUpdatedAt is not null &&
+        if (existing.SyncStatus == SyncStatus.Queued && incoming.ServerUpdatedAt is not null &&
             existing.LocalUpdatedAt > incoming.ServerUpdatedAt)
         {
             existing.SyncStatus = SyncStatus.Conflict;
