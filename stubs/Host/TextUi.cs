@@ -29,6 +29,10 @@ public sealed class TextUi(HeadlessPlatform host)
             case "open": host.Ui.Run(() => { _ = Nav.OpenScreenAsync(Arg(1)); }); break;
             case "wait": Thread.Sleep(int.Parse(Arg(1))); break;
             case "answer": Answer(line.Length > 7 ? line[7..] : ""); break;
+            case "tap" or "toggle":
+                var whole = Find(line[(parts[0].Length + 1)..].Trim());
+                host.Ui.Run(() => Act(parts[0], whole, ""));
+                break;
             default:
                 var target = Find(Arg(1));
                 host.Ui.Run(() => Act(parts[0], target, Rest()));
@@ -53,7 +57,7 @@ public sealed class TextUi(HeadlessPlatform host)
     private object Find(string key)
     {
         if (int.TryParse(key.TrimStart('#'), out var n) && n >= 1 && n <= _refs.Count) return _refs[n - 1];
-        return _refs.FirstOrDefault(r => r is Element e && (e.AutomationId == key || TextOf(e) == key))
+        return _refs.FirstOrDefault(r => r is Element e && (e.AutomationId == key || TextOf(e) == key || (e as InputView)?.Placeholder == key))
                ?? throw new ArgumentException($"no element '{key}'");
     }
 

@@ -181,6 +181,9 @@ api.MapPost("/_stub/{bucket}/{id:long}", async (string bucket, long id, HttpRequ
     catch (JsonException ex) { return Wire.Fail(422, "validation_error", ex.Message); }
 });
 
+// Screen endpoints, one file per app area under Areas/.
+AreaEndpoints.MapAll(api, store);
+
 api.MapFallback(() => Wire.Fail(404, "not_found", "هذا المسار غير موجود في الخادم البديل"));
 
 app.Run();

@@ -96,7 +96,7 @@ public sealed class StockMove { public long ProductId { get; set; } public long 
 
 public sealed record OpResult(string Status, long? ServerId, string? Error);
 
-public sealed class Store
+public sealed partial class Store
 {
     public readonly object Gate = new();
     /// <summary>Start-up stamp; a cursor from another run of the server means "pull everything".</summary>

@@ -1,0 +1,25 @@
+namespace Welnovik.StubServer;
+
+/// <summary>The screens' endpoints; each app area adds its own Map* part in a file beside this one.</summary>
+public static partial class AreaEndpoints
+{
+    public static void MapAll(RouteGroupBuilder api, Store store)
+    {
+        MapPos(api, store);
+        MapStock(api, store);
+        MapCustomers(api, store);
+        MapExpenses(api, store);
+        MapStaff(api, store);
+        MapGym(api, store);
+    }
+
+    static partial void MapPos(RouteGroupBuilder api, Store store);
+    static partial void MapStock(RouteGroupBuilder api, Store store);
+    static partial void MapCustomers(RouteGroupBuilder api, Store store);
+    static partial void MapExpenses(RouteGroupBuilder api, Store store);
+    static partial void MapStaff(RouteGroupBuilder api, Store store);
+    static partial void MapGym(RouteGroupBuilder api, Store store);
+
+    /// <summary>The signed-in user of the request (set by the token check in Program.cs).</summary>
+    public static UserCfg User(HttpContext ctx) => (UserCfg)ctx.Items["user"]!;
+}
