@@ -150,17 +150,16 @@ public class SqliteLocalDb
                 storeDateTimeAsTicks: true,
                 key: key,
                 dateTimeStringFormat: "yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fff");
-            _conn = new SQLite.SQLiteAsyncConnection(opts);
+            var conn = new SQLite.SQLiteAsyncConnection(opts);
 
             // The key must be applied before any real statement. Check it ...
-            await _conn.ExecuteScalarAsync<string>("SELECT 'ok'");
+            await conn.ExecuteScalarAsync<string>("SELECT 'ok'");
 
-            // ... then create and upgrade the tables before the connection is handed out.
-            await CreateTablesAsync(_conn);
-            // Recorded only after the tables exist. If setup throws, _conn is still set while
-            // _openedForKey stays null, so a later switch will close it.
+            // ... then create and upgrade the tables before the connection is handed out: callers
+            // outside the lock see _conn only once it is ready.
+            await CreateTablesAsync(conn);
             _openedForKey = tenantKey;
-            return _conn;
+            return _conn = conn;
         }
         finally { _initLock.Release(); }
     }

@@ -21,7 +21,7 @@ public class JsonRulesTests
         Assert.Equal("""{"name_ar":"x","drawer_enabled":false}""",
             JsonSerializer.Serialize(new CompanySettings { NameAr = "x", DrawerEnabled = false }, WelnovikJson.Options));
 
-        var op = JsonSerializer.Serialize(new SyncOp { ClientTs = new DateTime(2026, 1, 2, 3, 4, 5, 600) }, WelnovikJson.Options);
+        var op = JsonSerializer.Serialize(new SyncOp { ClientTs = new DateTime(2026, 1, 2, 3, 4, 5, 600), Payload = JsonDocument.Parse("{}").RootElement }, WelnovikJson.Options);
         Assert.Contains("\"client_ts\":\"2026-01-02 03:04:05\"", op);
         Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), Read<SyncOp>("""{"client_ts":"2026-01-02 03:04:05"}""").ClientTs);
     }
@@ -188,7 +188,7 @@ public class LifecycleTests
     }
 
     [Theory]
-    [InlineData("active", true, "1101")] [InlineData("expired", true, "0100")] [InlineData("frozen", true, "0001")]
+    [InlineData("active", true, "1110")] [InlineData("expired", true, "0100")] [InlineData("frozen", true, "0001")]
     [InlineData("active", false, "0000")]
     public void Member_actions_by_status(string status, bool isActive, string checkInRenewFreezeUnfreeze) =>
         Assert.Equal(checkInRenewFreezeUnfreeze, string.Concat(new[]

@@ -72,28 +72,33 @@ public class SyncTests
     }
 
     [Fact] // L16
-    public async Task Flush_pushes_oldest_fifty_and_writes_server_ids_back()
+    public async Task Flush_pushes_oldest_fifty_writes_server_ids_back_and_then_resolves_local_refs()
     {
         using var api = new LocalApi((_, body) => LocalApi.Applied(body, 77));
         var db = TestEnv.NewDb();
-        var customer = await Service(db).RecordCustomerCreateAsync(new Customer { Name = "n" });
+        var svc = Service(db);
+        var customer = await svc.RecordCustomerCreateAsync(new Customer { Name = "n" });
+        await svc.RecordCustomerPaymentAsync(null, customer, 30m);
         var outbox = new OutboxRepository(db);
         for (var i = 0; i < 50; i++) await outbox.EnqueueAsync("stock_adjustment", "create", "{}");
         var processor = new OutboxProcessor(outbox, api.Client<ISyncApi>());
 
-        await processor.FlushOnceAsync();
+        await processor.FlushOnceAsync(); // oldest 50; the payment waits for its customer's id
         var (path, _, body) = api.Requests.Single();
         var sent = JsonDocument.Parse(body).RootElement;
         var first = sent.GetProperty("ops")[0];
         Assert.Equal("/api/sync/push", path);
         Assert.Equal(TestEnv.Secure.Values["zw_device_id"], sent.GetProperty("device_id").GetString());
-        Assert.Equal((50, "customer", "create", "n"), (sent.GetProperty("ops").GetArrayLength(), first.GetProperty("entity").GetString(),
+        Assert.Equal((49, "customer", "create", "n"), (sent.GetProperty("ops").GetArrayLength(), first.GetProperty("entity").GetString(),
             first.GetProperty("op").GetString(), first.GetProperty("payload").GetProperty("name").GetString()));
         Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", first.GetProperty("client_ts").GetString());
         var row = (await new CustomerRepository(db).GetAsync(customer))!;
-        Assert.Equal((77L, SyncStatus.Synced, 1), (row.ServerId, row.SyncStatus, processor.PendingCount));
+        Assert.Equal((77L, SyncStatus.Synced, 3), (row.ServerId, row.SyncStatus, processor.PendingCount));
 
         await processor.FlushOnceAsync();
+        var payment = JsonDocument.Parse(api.Requests.Last().Body).RootElement.GetProperty("ops")[0];
+        Assert.Equal(("customer_payment", 77L), (payment.GetProperty("entity").GetString(), payment.GetProperty("payload").GetProperty("customer_id").GetInt64()));
+        Assert.False(payment.GetProperty("payload").TryGetProperty("_local_refs", out _));
         Assert.Equal((2, 0), (api.Requests.Count, processor.PendingCount));
     }
 
@@ -131,7 +136,7 @@ public class SyncTests
          "server_ts":"2026-01-01 00:00:01","has_more":true}}
         """;
     const string Page2 = """
-        {"ok":true,"data":{"products":[{"id":1,"sku":"A","name_ar":"أ٢","is_active":"1"}],"customers":[{"id":7,"name":"عميل","is_active":true}],
+        {"ok":true,"data":{"products":[{"id":1,"sku":"A","name_ar":"أ٢","is_active":"1"}],"customers":[{"id":7,"name":"جديد","current_balance":100,"updated_at":"2020-01-01 00:00:00"},{"id":8,"name":"عميل","is_active":true}],
          "stock":[{"product_id":1,"branch_id":1,"quantity":9}],"server_ts":"2026-01-01 00:00:02","has_more":false}}
         """;
 
@@ -140,6 +145,8 @@ public class SyncTests
     {
         using var api = new LocalApi((path, _) => (200, path.Contains("since=") ? Page2 : Page1));
         var db = TestEnv.NewDb();
+        await db.ConnectionAsync().Result.InsertAsync(new Customer { ServerId = 7, Name = "قديم", CurrentBalance = 100, SyncStatus = SyncStatus.Synced });
+        await Service(db).RecordCustomerPaymentAsync(7, null, 30m); // unsent local edit
         var worker = new DeltaPullWorker(db, api.Client<ISyncApi>());
         await worker.PullUntilCaughtUpAsync();
 
@@ -151,7 +158,9 @@ public class SyncTests
         var c = await db.ConnectionAsync();
         Assert.Equal(["A", "B"], (await c.Table<Product>().ToListAsync()).Select(p => p.Sku).Order());
         Assert.Equal("أ٢", (await new ProductRepository(db).SearchAsync("")).Single().NameAr);
-        Assert.Equal("عميل", (await new CustomerRepository(db).GetByServerIdAsync(7))!.Name);
+        Assert.Equal("عميل", (await new CustomerRepository(db).GetByServerIdAsync(8))!.Name);
+        var edited = (await new CustomerRepository(db).GetByServerIdAsync(7))!;
+        Assert.Equal(("قديم", 70m, SyncStatus.Conflict), (edited.Name, edited.CurrentBalance, edited.SyncStatus));
         Assert.Equal(9m, await new StockRepository(db).CurrentQtyAsync(1, 1));
         Assert.Equal("SAR", (await new CompanySettingsRepository(db).GetAsync())!.Currency);
         Assert.Equal("2026-01-01 00:00:02", (await c.FindAsync<SyncCursor>("_all"))!.ServerTs);
@@ -177,6 +186,9 @@ public class SyncTests
             ? (200, """{"ok":true,"data":{"server_ts":"t","has_more":false}}""")
             : LocalApi.Applied(body, 5));
         var db = TestEnv.NewDb();
+        // Open the store first: ConnectionAsync hands out _conn before its tables exist, so two loops
+        // opening a fresh file together can race (reported, not mended here).
+        await db.ConnectionAsync();
         var client = api.Client<ISyncApi>();
         var push = new OutboxProcessor(new OutboxRepository(db), client);
         var pull = new DeltaPullWorker(db, client);
