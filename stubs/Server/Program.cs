@@ -32,7 +32,18 @@ var config = JsonSerializer.Deserialize<UsersFile>(File.ReadAllText(usersPath), 
              ?? throw new InvalidOperationException($"cannot read {usersPath}");
 var pageSize = int.TryParse(Environment.GetEnvironmentVariable("WELNOVIK_STUB_PAGE_SIZE"), out var ps) && ps > 0 ? ps : 500;
 var store = new Store(config.Users);
-var tokens = new Dictionary<string, UserCfg>();
+// Tokens are signed with a key taken from the users file, so a session outlives a restart of the
+// stand-in (as with the real backend); a logout revokes its token for the life of this process.
+var tokenKey = SHA256.HashData(File.ReadAllBytes(usersPath));
+var revoked = new HashSet<string>();
+string Sign(string body) => body + "." + Convert.ToHexString(HMACSHA256.HashData(tokenKey, System.Text.Encoding.UTF8.GetBytes(body))).ToLowerInvariant();
+UserCfg? FromToken(string token)
+{
+    var dot = token.LastIndexOf('.');
+    if (dot < 0 || Sign(token[..dot]) != token) return null;
+    lock (revoked) if (revoked.Contains(token)) return null;
+    return long.TryParse(token.Split('.')[0], out var id) ? config.Users.FirstOrDefault(u => u.Id == id) : null;
+}
 
 var app = builder.Build();
 app.Logger.LogInformation("stub server: {Count} users from {Path}", config.Users.Count, usersPath);
@@ -57,7 +68,7 @@ app.Use(async (ctx, next) =>
         var header = ctx.Request.Headers.Authorization.ToString();
         var token = header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? header[7..].Trim() : "";
         UserCfg? user;
-        lock (tokens) tokens.TryGetValue(token, out user);
+        user = FromToken(token);
         if (user is null)
         {
             await Wire.Fail(401, "unauthenticated", "الجلسة غير صالحة، سجّل الدخول مرة أخرى").ExecuteAsync(ctx);
@@ -106,7 +117,7 @@ api.MapPost("/auth/login", async (HttpRequest req) =>
     var user = config.Users.FirstOrDefault(u => string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase) && u.Password == password);
     if (user is null) return Wire.Fail(401, "invalid_credentials", "اسم المستخدم أو كلمة المرور غير صحيحة");
     var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
-    lock (tokens) tokens[token] = user;
+    token = Sign($"{user.Id}.{token}");
     user.LastLoginAt = DateTime.UtcNow;
     return Wire.Ok(new { token, user = UserBlock(user), tenant = TenantBlock(user) });
 });
@@ -115,7 +126,7 @@ api.MapGet("/auth/me", (HttpContext ctx) => Wire.Ok(UserBlock(CurrentUser(ctx)))
 
 api.MapPost("/auth/logout", (HttpContext ctx) =>
 {
-    lock (tokens) tokens.Remove((string)ctx.Items["token"]!);
+    lock (revoked) revoked.Add((string)ctx.Items["token"]!);
     return Wire.Ok(null);
 });
 
