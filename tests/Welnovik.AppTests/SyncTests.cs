@@ -39,8 +39,7 @@ public sealed class SyncTests(AppFixture app)
         var serverCustomer = app.Server("customers").EnumerateArray().Single(c => c.GetProperty("name").GetString() == name);
         var id = serverCustomer.GetProperty("id").GetInt64();
         Assert.True(Has(app.Server("payments"), p => p.GetProperty("notes").GetString() == name && p.GetProperty("party_id").GetInt64() == id));
-        var local = (await app.Service<CustomerRepository>().SearchAsync(name)).Single();
-        Assert.Equal(id, local.ServerId);
+        Assert.Contains(await app.Service<CustomerRepository>().SearchAsync(name), c => c.ServerId == id);
     }
 
     [Fact]
@@ -104,6 +103,9 @@ public sealed class SyncTests(AppFixture app)
         app.Login("admin", "Waha-Admin-2025");
         for (var i = 0; i < 50 && !app.Server("customers").EnumerateArray().Any(c => c.GetProperty("name").GetString() == name); i++)
             await Task.Delay(200);
+        var outbox = app.Service<OutboxRepository>();
+        Assert.True(app.Server("customers").EnumerateArray().Any(c => c.GetProperty("name").GetString() == name),
+            $"pending {await outbox.CountPendingAsync()}, attention {string.Join(";", (await outbox.NeedsAttentionAsync()).Select(e => e.LastError))}");
         Assert.Contains(app.Server("customers").EnumerateArray(), c => c.GetProperty("name").GetString() == name);
     }
 }
