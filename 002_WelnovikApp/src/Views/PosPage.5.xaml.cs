@@ -20,58 +20,6 @@ public partial class PosPage : ContentView, IWindowContent
         ((PosViewModel)BindingContext).CartChanged = RefreshCart;
     }
 
-    private View CreateCartLineView()
-    {
-        var nameEntry = new Entry();
-        nameEntry.SetBinding(Entry.TextProperty, nameof(CartLine.Name), BindingMode.TwoWay);
-
-        var priceEntry = new Entry { Keyboard = Keyboard.Numeric };
-        priceEntry.SetBinding(Entry.TextProperty, nameof(CartLine.UnitPrice), BindingMode.TwoWay);
-
-        var quantityPanel = new HorizontalStackLayout { Spacing = 4 };
-        // Binding to "." passes the row's CartLine down to the buttons so the click handlers can
-        // read it from BindingContext.
-        quantityPanel.SetBinding(BindingContextProperty, ".");
-
-        var reduceButton = new Button { Text = "-" };
-        reduceButton.SetBinding(Button.CommandParameterProperty, ".");
-        reduceButton.Clicked += OnReduceQuantity;
-
-        var quantityEntry = new Entry { Keyboard = Keyboard.Numeric };
-        quantityEntry.SetBinding(Entry.TextProperty, nameof(CartLine.Quantity), BindingMode.TwoWay);
-
-        var increaseButton = new Button { Text = "+" };
-        increaseButton.SetBinding(Button.CommandParameterProperty, ".");
-        increaseButton.Clicked += OnIncreaseQuantity;
-
-        quantityPanel.Add(reduceButton);
-        quantityPanel.Add(quantityEntry);
-        quantityPanel.Add(increaseButton);
-
-        var totalLabel = new Label { VerticalOptions = LayoutOptions.Center };
-        totalLabel.SetBinding(Label.TextProperty, nameof(CartLine.LineTotalGross), stringFormat: "{0:N2}");
-
-        var grid = new Grid { ColumnSpacing = 8 };
-        grid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
-        grid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
-        grid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
-        grid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
-
-        grid.Add(nameEntry, 0, 0);
-        grid.Add(priceEntry, 1, 0);
-        grid.Add(quantityPanel, 2, 0);
-        grid.Add(totalLabel, 3, 0);
-
-        return grid;
-    }
-
-    private void OnProductSelected(object? sender, SelectionChangedEventArgs e)
-    {
-        if (e.CurrentSelection.FirstOrDefault() is Product p)
-            ((PosViewModel)BindingContext).AddProduct(p);
-        ((CollectionView)sender!).SelectedItem = null;
-    }
-
     private void RefreshCart()
     {
         // Setting ItemsSource to null first forces the list to rebuild all rows even when Cart is
@@ -90,24 +38,4 @@ public partial class PosPage : ContentView, IWindowContent
     /// </summary>
     private void FocusBox() =>
         Dispatcher.GetForCurrentThread()?.DispatchDelayed(TimeSpan.FromMilliseconds(50), () => BoxTentative.TryFocus());
-
-    private void OnReduceQuantity(object? sender, EventArgs e)
-    {
-        // The buttons inherit the CartLine from quantityPanel, whose BindingContext is bound to
-        // the row item; without that binding this check fails and the click does nothing.
-        if (sender is VisualElement element && element.BindingContext is CartLine line)
-        {
-            ((PosViewModel)BindingContext).AdjustQuantity(line, -1);
-        }
-        FocusBox();
-    }
-
-    private void OnIncreaseQuantity(object? sender, EventArgs e)
-    {
-        if (sender is VisualElement element && element.BindingContext is CartLine line)
-        {
-            ((PosViewModel)BindingContext).AdjustQuantity(line, 1);
-        }
-        FocusBox();
-    }
 }
