@@ -23,7 +23,7 @@ public sealed class SyncTests(AppFixture app)
     {
         app.Login("admin", "Waha-Admin-2025");
         var name = "عميل " + Guid.NewGuid().ToString("N")[..6];
-        app.GoOffline();
+        app.StopServer();
         try
         {
             var customer = new Customer { Name = name, Phone = "0100" };
@@ -31,7 +31,7 @@ public sealed class SyncTests(AppFixture app)
             await Sync.RecordCustomerPaymentAsync(null, customer.LocalId, 25m, "cash", notes: name);
             Assert.Equal(2, await app.Service<OutboxRepository>().CountPendingAsync());
         }
-        finally { app.GoOnline(); }
+        finally { app.StartServer(); }
 
         await Loop.FlushNowAsync();
         await Loop.FlushNowAsync();
@@ -65,11 +65,10 @@ public sealed class SyncTests(AppFixture app)
         var before = await conn.Table<Customer>().Where(c => c.ServerId == 1).FirstAsync();
         app.ServerPatch("customers", 1, new { notes = "server edit" });
         await Task.Delay(50);
-        app.GoOffline();
-        try { await Sync.RecordCustomerPaymentAsync(1, null, 10m); }
-        finally { app.GoOnline(); }
-
+        await Loop.StopAsync();
+        await Sync.RecordCustomerPaymentAsync(1, null, 10m);
         await app.Service<IDeltaPullWorker>().PullUntilCaughtUpAsync();
+        await Loop.StartAsync();
         var kept = await Local<Customer>(before.LocalId);
         Assert.Equal(SyncStatus.Conflict, kept!.SyncStatus);
         Assert.Equal(before.CurrentBalance - 10m, kept.CurrentBalance);
@@ -89,7 +88,7 @@ public sealed class SyncTests(AppFixture app)
         Assert.False(Loop.IsRunning);
 
         var name = "عميل تجريبي " + Guid.NewGuid().ToString("N")[..6];
-        app.GoOffline();
+        app.StopServer();
         try
         {
             app.Login("admin", "DEMO_PASSWORD_PLACEHOLDER");
@@ -97,7 +96,7 @@ public sealed class SyncTests(AppFixture app)
             await Sync.RecordCustomerCreateAsync(new Customer { Name = name });
             app.Logout();
         }
-        finally { app.GoOnline(); }
+        finally { app.StartServer(); }
         Assert.DoesNotContain(app.Server("customers").EnumerateArray(), c => c.GetProperty("name").GetString() == name);
 
         app.Login("admin", "Waha-Admin-2025");
@@ -105,7 +104,7 @@ public sealed class SyncTests(AppFixture app)
             await Task.Delay(200);
         var outbox = app.Service<OutboxRepository>();
         Assert.True(app.Server("customers").EnumerateArray().Any(c => c.GetProperty("name").GetString() == name),
-            $"pending {await outbox.CountPendingAsync()}, attention {string.Join(";", (await outbox.NeedsAttentionAsync()).Select(e => e.LastError))}");
+            $"pending {await outbox.CountPendingAsync()}, attention {string.Join(";", (await outbox.NeedsAttentionAsync()).Select(e => e.LastError))}, local {string.Join(";", (await app.Service<CustomerRepository>().SearchAsync(name)).Select(c => $"{c.SyncStatus}/{c.ServerId}"))}, outbox {string.Join(";", (await (await app.Service<SqliteLocalDb>().ConnectionAsync()).Table<OutboxEntry>().Where(e => e.Entity == "customer").ToListAsync()).Select(e => $"{e.SyncedAt}/{e.ServerId}/{e.AttemptCount}"))}");
         Assert.Contains(app.Server("customers").EnumerateArray(), c => c.GetProperty("name").GetString() == name);
     }
 }
