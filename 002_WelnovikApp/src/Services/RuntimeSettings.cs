@@ -16,7 +16,7 @@ public sealed class RuntimeSettings
     public string ApiBase
     {
         // The default is returned only while nothing has been stored under this key.
-        get => Preferences.Default.Get("zw_api_base", "https://backend.example/api");
+        get => Preferences.Default.Get("zw_api_base", "https://welnovik.com/api");
         set => Preferences.Default.Set("zw_api_base", value);
     }
 

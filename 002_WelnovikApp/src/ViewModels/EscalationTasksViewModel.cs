@@ -111,8 +111,8 @@ public partial class EscalationTasksViewModel(IEscalationApi api) : ObservableOb
             var r = await _api.CreateAsync(new
             {
                 channel = NewChannel,
-                customerName = NewCustomerName?.Trim() ?? "",
-                customerRef = NewCustomerRef?.Trim() ?? "",
+                customer_name = NewCustomerName?.Trim() ?? "",
+                customer_ref = NewCustomerRef?.Trim() ?? "",
                 note = NewNote?.Trim() ?? "",
                 source = "manual",
                 notify = NewNotify,

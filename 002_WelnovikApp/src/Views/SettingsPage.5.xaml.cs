@@ -30,28 +30,4 @@ public partial class SettingsPage : ContentView, IWindowContent
         // has fired yet.
         UpdateGreetingPreview(null, EventArgs.Empty);
     }
-
-    /// <summary>
-    /// Each row binds an entry to Code, an entry to NameAr and a check box to IsWarehouse of one
-    /// BranchDto.
-    /// </summary>
-    private static DataTemplate CreateBranchItemTemplate()
-    {
-        return new DataTemplate(() =>
-        {
-            var codeEntry = new Entry();
-            codeEntry.SetBinding(Entry.TextProperty, static (BranchDto branch) => branch.Code);
-
-            var nameEntry = new Entry();
-            nameEntry.SetBinding(Entry.TextProperty, static (BranchDto branch) => branch.NameAr);
-
-            var warehouseCheck = new CheckBox();
-            warehouseCheck.SetBinding(CheckBox.IsCheckedProperty, static (BranchDto branch) => branch.IsWarehouse);
-
-            return new HorizontalStackLayout
-            {
-                Children = { codeEntry, nameEntry, warehouseCheck }
-            };
-        });
-    }
 }
