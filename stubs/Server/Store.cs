@@ -119,6 +119,8 @@ public sealed partial class Store
     public readonly List<AttendanceRow> Attendance = new();
     public readonly List<Payment> Payments = new();
     public readonly List<StockMove> Moves = new();
+    /// <summary>The signed-in users of users.json (the same list the login reads).</summary>
+    public readonly IReadOnlyCollection<UserCfg> Users;
     /// <summary>client_op_id -> server_id of every applied op (rejections are not kept, a resend is tried again).</summary>
     private readonly Dictionary<string, long?> _appliedOps = new();
 
@@ -134,6 +136,7 @@ public sealed partial class Store
             ["invoices"] = Invoices, ["purchase_orders"] = PurchaseOrders, ["attendance"] = Attendance,
             ["invoice_refunds"] = InvoiceRefunds, ["stock"] = Stock,
         };
+        Users = users;
         Seed(users);
     }
 

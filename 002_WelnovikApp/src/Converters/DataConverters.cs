@@ -7,7 +7,7 @@ namespace Welnovik.App.Converters;
 public sealed class StringToBoolConverter : IValueConverter
 {
     public object? Convert(object? value, Type targetType, object? parameter, System.Globalization.CultureInfo culture)
-        => !string.IsNullOrWhiteSpace(value as string);
+        => value is string s ? !string.IsNullOrWhiteSpace(s) : value is not null;
     public object? ConvertBack(object? value, Type targetType, object? parameter, System.Globalization.CultureInfo culture)
         => throw new NotSupportedException();
 }

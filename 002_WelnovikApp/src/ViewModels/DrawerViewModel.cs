@@ -78,12 +78,11 @@ public partial class DrawerViewModel : ObservableObject
         try
         {
             // The movement notes field also serves as the closing note.
-            await _drawer.CloseAsync(CurrentSession.LocalId, ClosingAmount, MovementNotes);
+            var closed = await _drawer.CloseAsync(CurrentSession.LocalId, ClosingAmount, MovementNotes);
             await LoadAsync();
-            // ExpectedCash is only refreshed while a session is found, so after the reload it
-            // still holds the last expected total, and the difference is counted minus that. For
-            // example, 145 counted against 150 expected shows -5.00.
-            StatusMessage = $"تم إقفال الدرج — الفارق: {(ClosingAmount - ExpectedCash):N2}";
+            // The variance is the one the repository stored at close (counted minus expected at
+            // that moment); for example, 145 counted against 150 expected shows -5.00.
+            StatusMessage = $"تم إقفال الدرج — الفارق: {closed?.Variance:N2}";
         }
         catch (Exception ex) { StatusMessage = ex.Message; }
         finally { IsBusy = false; }

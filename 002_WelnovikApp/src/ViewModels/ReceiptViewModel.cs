@@ -18,6 +18,8 @@ public partial class ReceiptViewModel : ObservableObject, IQueryAttributable
     private readonly IReceiptPrinter _printer;
     private readonly IAuthService _auth;
     private readonly LocalizationManager _l10n;
+    private readonly CompanySettingsRepository _settings;
+    private readonly CustomerRepository _customers;
 
     /// <summary>Currency used for formatting receipt amounts.</summary>
     public string Currency => _l10n.Currency;
@@ -48,12 +50,15 @@ public partial class ReceiptViewModel : ObservableObject, IQueryAttributable
     public ObservableCollection<InvoiceItem> Items { get; } = new();
     public ObservableCollection<InvoicePayment> Payments { get; } = new();
 
-    public ReceiptViewModel(InvoiceRepository invoices, IReceiptPrinter printer, IAuthService auth, LocalizationManager l10n)
+    public ReceiptViewModel(InvoiceRepository invoices, IReceiptPrinter printer, IAuthService auth, LocalizationManager l10n,
+        CompanySettingsRepository settings, CustomerRepository customers)
     {
         _invoices = invoices;
         _printer = printer;
         _auth = auth;
         _l10n = l10n;
+        _settings = settings;
+        _customers = customers;
     }
 
     public async void ApplyQueryAttributes(IDictionary<string, object> query)
@@ -92,14 +97,21 @@ public partial class ReceiptViewModel : ObservableObject, IQueryAttributable
         try
         {
             // The receipt is built from the loaded Items collection, and the e-invoice UUID is
-            // used as the QR payload.
+            // used as the QR payload. The shop's name and contact lines come from the company
+            // settings; the customer from the invoice's customer (server id).
+            var company = await _settings.GetAsync();
+            var customer = Invoice.CustomerId is long cid ? await _customers.GetByServerIdAsync(cid) : null;
             var doc = new ReceiptDocument
             {
-                Header = "Welnovik",
+                Header = company?.NameAr ?? "",
+                CompanyAddress = company?.Address,
+                CompanyPhone = company?.Phone,
+                CompanyTaxNo = company?.TaxNo,
+                Currency = company?.Currency ?? Currency,
                 InvoiceNo = Invoice.InvoiceNo,
                 IssuedAt = Invoice.IssuedAt,
                 CashierName = _auth.CurrentUser?.FullName,
-                CustomerName = null,
+                CustomerName = customer?.Name,
                 Subtotal = Invoice.Subtotal,
                 TaxTotal = Invoice.TaxTotal,
                 GrandTotal = Invoice.GrandTotal,
@@ -107,7 +119,7 @@ public partial class ReceiptViewModel : ObservableObject, IQueryAttributable
                 Change = Invoice.ChangeAmount,
                 PaymentMethod = Invoice.PaymentMethod,
                 QrPayload = Invoice.EInvoiceUuid,
-                Footer = "Welnovik.example",
+                Footer = company?.Email,
                 Lines = Items.Select(i => new ReceiptLine
                 {
                     Name = i.NameSnapshot,

@@ -102,7 +102,7 @@ public partial class RefundModalViewModel : ObservableObject, IQueryAttributable
         InvoiceNo = detail.InvoiceNo;
         Lines.Clear();
         foreach (var it in detail.Items)
-            AddLine(new RefundLine { ProductId = it.ProductId, Sku = it.Sku, Name = it.Name, UnitPrice = it.UnitPrice, OriginalQty = it.Quantity, Quantity = it.Quantity });
+            AddLine(new RefundLine { ProductId = it.ProductId, Sku = it.Sku, Name = it.Name, UnitPrice = it.UnitPrice, OriginalQty = it.Quantity, Quantity = it.Quantity, TaxRate = it.TaxRate });
         OnPropertyChanged(nameof(RefundTotal));
     }
 

@@ -58,7 +58,7 @@ public partial class SalesViewModel : ObservableObject
         try
         {
             // Only the first page of 50 rows is requested, so the tiles count at most 50 invoices.
-            var res = await _api.ListAsync(null, null, FilterStatus,
+            var res = await _api.ListAsync(null, null, string.IsNullOrEmpty(FilterStatus) ? null : FilterStatus,
                 null, null,
                 string.IsNullOrWhiteSpace(SearchText) ? null : SearchText,
                 1, 50);

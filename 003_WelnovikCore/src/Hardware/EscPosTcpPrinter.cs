@@ -109,14 +109,14 @@ public sealed class EscPosTcpPrinter : IReceiptPrinter
             WriteLine(ms, PadColumns(l.Name, l.Quantity.ToString("0.##"), l.UnitPrice.ToString("0.00"), l.LineTotal.ToString("0.00"), _columns - 20, 6, 7, 7));
         }
         WriteLine(ms, new string('-', _columns));
-        WriteLine(ms, RightPad($"الإجمالي قبل الضريبة:", Helpers.MoneyFormatter.Format(d.Subtotal, "EGP", 2)));
-        WriteLine(ms, RightPad($"الضريبة:", Helpers.MoneyFormatter.Format(d.TaxTotal, "EGP", 2)));
+        WriteLine(ms, RightPad($"الإجمالي قبل الضريبة:", Helpers.MoneyFormatter.Format(d.Subtotal, d.Currency, 2)));
+        WriteLine(ms, RightPad($"الضريبة:", Helpers.MoneyFormatter.Format(d.TaxTotal, d.Currency, 2)));
         ms.Write(EscPos.SizeLarge);
-        WriteLine(ms, RightPad("الإجمالي:", Helpers.MoneyFormatter.Format(d.GrandTotal, "EGP", 2)));
+        WriteLine(ms, RightPad("الإجمالي:", Helpers.MoneyFormatter.Format(d.GrandTotal, d.Currency, 2)));
         ms.Write(EscPos.SizeNormal);
-        WriteLine(ms, RightPad("المدفوع:", Helpers.MoneyFormatter.Format(d.Paid, "EGP", 2)));
+        WriteLine(ms, RightPad("المدفوع:", Helpers.MoneyFormatter.Format(d.Paid, d.Currency, 2)));
         // Change is printed only when positive.
-        if (d.Change > 0) WriteLine(ms, RightPad("الباقي:", Helpers.MoneyFormatter.Format(d.Change, "EGP", 2)));
+        if (d.Change > 0) WriteLine(ms, RightPad("الباقي:", Helpers.MoneyFormatter.Format(d.Change, d.Currency, 2)));
         WriteLine(ms, "طريقة الدفع: " + ArPaymentMethod(d.PaymentMethod));
         // A blank line before the QR block keeps it apart from the totals.
         WriteLine(ms, "");

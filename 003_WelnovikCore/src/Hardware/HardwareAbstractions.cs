@@ -87,6 +87,8 @@ public sealed class ReceiptDocument
     /// </summary>
     public decimal GrandTotal { get; init; }
     public string PaymentMethod { get; init; } = "cash";
+    /// <summary>Currency code every amount is printed in (the company's currency).</summary>
+    public string Currency { get; init; } = "EGP";
     public decimal Paid { get; init; }
     public decimal Change { get; init; }
     public string Footer { get; init; }
