@@ -81,7 +81,8 @@ public partial class InvoiceDetailViewModel : ObservableObject, IQueryAttributab
             }
             ErrorMessage = env.Error?.Message ?? "تعذّر تحميل الفاتورة";
         }
-        catch (Exception ex) { ErrorMessage = ex.Message; }
+        // A 4xx/5xx answer arrives as an exception; its envelope carries the server's message.
+        catch (Exception ex) { ErrorMessage = ApiErrorReader.Message(ex, ex.Message); }
         finally { IsBusy = false; }
     }
 
