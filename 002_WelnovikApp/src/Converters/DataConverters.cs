@@ -168,3 +168,26 @@ public sealed class TierLabelConverter : IValueConverter
     public object? ConvertBack(object? value, Type targetType, object? parameter, System.Globalization.CultureInfo culture)
         => throw new NotSupportedException();
 }
+
+/// <summary>Joins the non-empty bound values into one line: "2026-03-01 · نقدي".</summary>
+public sealed class CompactConcatConverter : IMultiValueConverter
+{
+    public object? Convert(object?[] values, Type targetType, object? parameter, System.Globalization.CultureInfo culture)
+        => string.Join(" · ", values.Select(v => v?.ToString()).Where(s => !string.IsNullOrWhiteSpace(s)));
+    public object?[] ConvertBack(object? value, Type[] targetTypes, object? parameter, System.Globalization.CultureInfo culture)
+        => throw new NotSupportedException();
+}
+
+/// <summary>Expense status label → a light pill background (green posted / red void / gray other).</summary>
+public sealed class CategoryTintConverter : IValueConverter
+{
+    public object? Convert(object? value, Type targetType, object? parameter, System.Globalization.CultureInfo culture)
+        => (value as string) switch
+        {
+            "مرحّل" => Color.FromArgb("#D1FAE5"),
+            "ملغى" => Color.FromArgb("#FEE2E2"),
+            _ => Color.FromArgb("#E5E7EB"),
+        };
+    public object? ConvertBack(object? value, Type targetType, object? parameter, System.Globalization.CultureInfo culture)
+        => throw new NotSupportedException();
+}

@@ -115,15 +115,15 @@ public partial class AccountsViewModel : ObservableObject
                     {
                         var json = JsonSerializer.SerializeToElement(item, WelnovikJson.Options);
                         // Missing fields fall back to defaults, and a missing type counts the row
-                        // as an asset. A non-numeric id or balance throws to the outer catch and
-                        // can leave Balances half filled.
+                        // as an asset. Numbers may arrive as JSON strings; the shared options read
+                        // both forms.
                         Balances.Add(new Account
                         {
-                            ServerId = json.TryGetProperty("id", out var id) ? id.GetInt64() : 0,
+                            ServerId = json.TryGetProperty("id", out var id) ? id.Deserialize<long>(WelnovikJson.Options) : 0,
                             Code = json.TryGetProperty("code", out var c) ? c.GetString() ?? "" : "",
                             NameAr = json.TryGetProperty("name_ar", out var n) ? n.GetString() ?? "" : "",
                             Type = json.TryGetProperty("type", out var t) ? t.GetString() ?? "asset" : "asset",
-                            Balance = json.TryGetProperty("balance", out var b) ? b.GetDecimal() : 0,
+                            Balance = json.TryGetProperty("balance", out var b) ? b.Deserialize<decimal>(WelnovikJson.Options) : 0,
                             IsActive = true
                         });
                     }

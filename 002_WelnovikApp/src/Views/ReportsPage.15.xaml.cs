@@ -31,43 +31,6 @@ public partial class ReportsPage : ContentView, IWindowContent
         ReportsViewModel.ReportAuditLog
     };
 
-    /// <summary>
-    /// Built in code and shared by every use; each row gets its own label and grid instances when
-    /// the template is applied.
-    /// </summary>
-    internal static readonly DataTemplate CustomerDebtRowTemplate = new(() =>
-    {
-        var nameLabel = new Label();
-        nameLabel.SetBinding(Label.TextProperty, static (CustomerDebtRow row) => row.Name);
-
-        var phoneLabel = new Label();
-        phoneLabel.SetBinding(Label.TextProperty, static (CustomerDebtRow row) => row.Phone);
-
-        var lastInvoiceLabel = new Label();
-        lastInvoiceLabel.SetBinding(Label.TextProperty, static (CustomerDebtRow row) => row.LastInvoiceText);
-
-        var balanceLabel = new Label();
-        balanceLabel.SetBinding(Label.TextProperty, static (CustomerDebtRow row) => row.CurrentBalance);
-
-        // The name column takes the remaining width, and the phone, last invoice and balance
-        // columns size to their content.
-        var grid = new Grid
-        {
-            ColumnDefinitions =
-            {
-                new ColumnDefinition(GridLength.Star),
-                new ColumnDefinition(GridLength.Auto),
-                new ColumnDefinition(GridLength.Auto),
-                new ColumnDefinition(GridLength.Auto)
-            }
-        };
-        grid.Add(nameLabel, 0);
-        grid.Add(phoneLabel, 1);
-        grid.Add(lastInvoiceLabel, 2);
-        grid.Add(balanceLabel, 3);
-        return grid;
-    });
-
     private ReportsViewModel _viewModel = null!;
     private IWindowActivationHook? _windowHook;
 

@@ -126,18 +126,69 @@ public partial class ReportsPage : ContentView, IWindowContent
         };
         membershipSection.SetBinding(IsVisibleProperty, nameof(ReportsViewModel.HasMembership));
 
-        // Detailed reports
+        // Detailed reports: one button per key OpenReportAsync loads, titled as the section it opens.
         var reports = new HorizontalStackLayout
         {
             Spacing = 8,
             Children =
             {
-                ReportButton("Sales", "sales"),
-                ReportButton("Expenses", "expenses"),
-                ReportButton("Inventory", "inventory"),
-                ReportButton("Members", "members")
+                ReportButton("المبيعات اليومية", "daily"),
+                ReportButton("الأكثر مبيعًا", "top"),
+                ReportButton("ضريبة القيمة المضافة", "vat"),
+                ReportButton("قيمة المخزون", "stock"),
+                ReportButton("مديونيات العملاء", "debts"),
+                ReportButton("نقاط الولاء", "loyalty"),
+                ReportButton("عمولات المدربين", "commissions")
             }
         };
+
+        // The open report: its title, a close button and the part of the active key.
+        var reportTitle = new Label { FontSize = 16, FontAttributes = FontAttributes.Bold, VerticalOptions = LayoutOptions.Center };
+        reportTitle.SetBinding(Label.TextProperty, nameof(ReportsViewModel.ActiveReportTitle));
+        var closeButton = new Button { Text = "إغلاق", AutomationId = "ReportsCloseReportButton" };
+        closeButton.SetBinding(Button.CommandProperty, nameof(ReportsViewModel.CloseReportCommand));
+        var reportHeader = new Grid { ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto) } };
+        reportHeader.Add(reportTitle, 0);
+        reportHeader.Add(closeButton, 1);
+
+        var vatValues = new HorizontalStackLayout
+        {
+            Spacing = 24,
+            Children =
+            {
+                Metric("صافي المبيعات", nameof(VatReport.SalesNet), "{0:N2}"),
+                Metric("ضريبة المخرجات", nameof(VatReport.OutputVat), "{0:N2}"),
+                Metric("صافي المشتريات", nameof(VatReport.PurchasesNet), "{0:N2}"),
+                Metric("ضريبة المدخلات", nameof(VatReport.InputVat), "{0:N2}"),
+                Metric("الضريبة المستحقة", nameof(VatReport.NetVat), "{0:N2}")
+            }
+        };
+        vatValues.SetBinding(BindingContextProperty, nameof(ReportsViewModel.Vat));
+
+        var stockTotal = Metric("إجمالي قيمة المخزون", nameof(InventoryValueReport.TotalValue), "{0:N2}");
+        stockTotal.SetBinding(BindingContextProperty, nameof(ReportsViewModel.StockValue));
+
+        var reportSection = new VerticalStackLayout
+        {
+            Spacing = 8,
+            Children =
+            {
+                reportHeader,
+                ReportPart(nameof(ReportsViewModel.ShowDaily), ReportList(nameof(ReportsViewModel.DailySales), CreateHistoryRowTemplate())),
+                ReportPart(nameof(ReportsViewModel.ShowTop), ReportList(nameof(ReportsViewModel.TopProducts), CreateTopProductRowTemplate())),
+                // wrapped: vatValues' own context is Vat, the flag lives on the view model
+                ReportPart(nameof(ReportsViewModel.ShowVat), new ContentView { Content = vatValues }),
+                ReportPart(nameof(ReportsViewModel.ShowStock), new VerticalStackLayout
+                {
+                    Spacing = 8,
+                    Children = { stockTotal, ReportList(nameof(ReportsViewModel.StockByBranch), CreateStockRowTemplate()) }
+                }),
+                ReportPart(nameof(ReportsViewModel.ShowDebts), ReportList(nameof(ReportsViewModel.Debts), CustomerDebtRowTemplate)),
+                ReportPart(nameof(ReportsViewModel.ShowLoyalty), ReportList(nameof(ReportsViewModel.Loyalty), LoyaltyRowTemplate)),
+                ReportPart(nameof(ReportsViewModel.ShowCommissions), ReportList(nameof(ReportsViewModel.Commissions), CreateCommissionRowTemplate()))
+            }
+        };
+        reportSection.SetBinding(IsVisibleProperty, nameof(ReportsViewModel.HasExtraReport));
 
         refresh.Content = new ScrollView
         {
@@ -145,7 +196,7 @@ public partial class ReportsPage : ContentView, IWindowContent
             {
                 Padding = 16,
                 Spacing = 16,
-                Children = { filters, pnlCard, membershipSection, reports }
+                Children = { filters, pnlCard, membershipSection, reports, reportSection }
             }
         };
         Content = refresh;
@@ -161,6 +212,19 @@ public partial class ReportsPage : ContentView, IWindowContent
         {
             Children = { new Label { Text = caption, FontSize = 12 }, value }
         };
+    }
+
+    private static View ReportPart(string flag, View part)
+    {
+        part.SetBinding(IsVisibleProperty, flag);
+        return part;
+    }
+
+    private static CollectionView ReportList(string path, DataTemplate template)
+    {
+        var list = new CollectionView { ItemTemplate = template, EmptyView = "لا توجد بيانات", AutomationId = "Report" + path + "List" };
+        list.SetBinding(ItemsView.ItemsSourceProperty, path);
+        return list;
     }
 
     private static Button ReportButton(string text, string key)
@@ -288,6 +352,70 @@ public partial class ReportsPage : ContentView, IWindowContent
         grid.Add(phoneLabel, 1);
         grid.Add(lastInvoiceLabel, 2);
         grid.Add(balanceLabel, 3);
+        return grid;
+    });
+    /// <summary>Top-products row: name, SKU, units sold, sales value.</summary>
+    private static DataTemplate CreateTopProductRowTemplate() => new(() =>
+    {
+        var grid = new Grid
+        {
+            ColumnSpacing = 12,
+            Padding = new Thickness(8, 4),
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto),
+            },
+        };
+
+        var nameLabel = new Label();
+        nameLabel.SetBinding(Label.TextProperty, static (TopProductRow r) => r.NameAr);
+        grid.Add(nameLabel, 0);
+
+        var skuLabel = new Label();
+        skuLabel.SetBinding(Label.TextProperty, static (TopProductRow r) => r.Sku);
+        grid.Add(skuLabel, 1);
+
+        var qtyLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
+        qtyLabel.SetBinding(Label.TextProperty, static (TopProductRow r) => r.Quantity, stringFormat: "× {0:N0}");
+        grid.Add(qtyLabel, 2);
+
+        var totalLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
+        totalLabel.SetBinding(Label.TextProperty, static (TopProductRow r) => r.Total, stringFormat: "{0:N2}");
+        grid.Add(totalLabel, 3);
+
+        return grid;
+    });
+
+    /// <summary>Stock value row per branch: branch name, units on hand, value at cost.</summary>
+    private static DataTemplate CreateStockRowTemplate() => new(() =>
+    {
+        var grid = new Grid
+        {
+            ColumnSpacing = 12,
+            Padding = new Thickness(8, 4),
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto),
+            },
+        };
+
+        var branchLabel = new Label();
+        branchLabel.SetBinding(Label.TextProperty, static (InventoryBranchRow r) => r.BranchName);
+        grid.Add(branchLabel, 0);
+
+        var unitsLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
+        unitsLabel.SetBinding(Label.TextProperty, static (InventoryBranchRow r) => r.TotalUnits, stringFormat: "{0:N0}");
+        grid.Add(unitsLabel, 1);
+
+        var valueLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
+        valueLabel.SetBinding(Label.TextProperty, static (InventoryBranchRow r) => r.CostValue, stringFormat: "{0:N2}");
+        grid.Add(valueLabel, 2);
+
         return grid;
     });
 }

@@ -44,48 +44,4 @@ public partial class ReportsPage : ContentView, IWindowContent
         Plans.Clear();
         foreach (var r in rows) Plans.Add(r);
     }
-
-    /// <summary>
-    /// Builds one five-column row per plan: the plan label takes the remaining width, and the four
-    /// figures size to their content.
-    /// </summary>
-    private static DataTemplate CreatePlanRowTemplate()
-    {
-        return new DataTemplate(() =>
-        {
-            var grid = new Grid
-            {
-                ColumnDefinitions =
-                {
-                    new ColumnDefinition(GridLength.Star),
-                    new ColumnDefinition(GridLength.Auto),
-                    new ColumnDefinition(GridLength.Auto),
-                    new ColumnDefinition(GridLength.Auto),
-                    new ColumnDefinition(GridLength.Auto)
-                }
-            };
-
-            var plan = new Label();
-            plan.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.PlanLabel);
-            grid.Add(plan, 0);
-
-            var invoices = new Label();
-            invoices.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.Invoices);
-            grid.Add(invoices, 1);
-
-            var renewals = new Label();
-            renewals.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.Renewals);
-            grid.Add(renewals, 2);
-
-            var revenue = new Label();
-            revenue.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.Revenue);
-            grid.Add(revenue, 3);
-
-            var collected = new Label();
-            collected.SetBinding(Label.TextProperty, static (MembershipPlanRow r) => r.Collected);
-            grid.Add(collected, 4);
-
-            return grid;
-        });
-    }
 }

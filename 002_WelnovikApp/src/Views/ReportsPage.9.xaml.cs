@@ -33,41 +33,6 @@ public partial class ReportsPage : ContentView, IWindowContent
 		await LoadHistoryAsync();
 	}
 
-	/// <summary>Template baris riwayat: tanggal, jumlah faktur, total, pajak.</summary>
-	private static DataTemplate CreateHistoryRowTemplate() => new(() =>
-	{
-		var grid = new Grid
-		{
-			ColumnSpacing = 12,
-			Padding = new Thickness(8, 4),
-			ColumnDefinitions =
-			{
-				new ColumnDefinition(GridLength.Star),
-				new ColumnDefinition(GridLength.Auto),
-				new ColumnDefinition(GridLength.Auto),
-				new ColumnDefinition(GridLength.Auto),
-			},
-		};
-
-		var dateLabel = new Label();
-		dateLabel.SetBinding(Label.TextProperty, static (DailySalesRow r) => r.SaleDate, stringFormat: "{0:dd MMM yyyy}");
-		grid.Add(dateLabel, 0);
-
-		var invoiceLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
-		invoiceLabel.SetBinding(Label.TextProperty, static (DailySalesRow r) => r.InvoiceCount, stringFormat: "{0:N0}");
-		grid.Add(invoiceLabel, 1);
-
-		var totalLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
-		totalLabel.SetBinding(Label.TextProperty, static (DailySalesRow r) => r.GrandTotal, stringFormat: "{0:N0}");
-		grid.Add(totalLabel, 2);
-
-		var taxLabel = new Label { HorizontalTextAlignment = TextAlignment.End };
-		taxLabel.SetBinding(Label.TextProperty, static (DailySalesRow r) => r.TaxTotal, stringFormat: "{0:N0}");
-		grid.Add(taxLabel, 3);
-
-		return grid;
-	});
-
 	#region Filter
 
 	/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Serialization;
 
 namespace Welnovik.Core.Models;
@@ -83,6 +84,8 @@ public sealed class DailySalesRow
 public sealed class InventoryValueReport
 {
     [JsonPropertyName("by_branch")] public List<InventoryBranchRow> ByBranch { get; set; } = new();
+
+    [JsonIgnore] public decimal TotalValue => ByBranch.Sum(b => b.CostValue);
 }
 
 public sealed class InventoryBranchRow
@@ -131,12 +134,22 @@ public sealed class TrainerCommissionRow
     [JsonIgnore] public string PctText => $"{CommissionPct:0.##}٪";
 }
 
-/// <summary>VAT report; no screen reads its fields yet.</summary>
+/// <summary>VAT of one month: tax on sales (output) less tax on purchases (input).</summary>
 public sealed class VatReport
 {
+    [JsonPropertyName("month")] public string Month { get; set; } = "";
+    [JsonPropertyName("sales_net")] public decimal SalesNet { get; set; }
+    [JsonPropertyName("output_vat")] public decimal OutputVat { get; set; }
+    [JsonPropertyName("purchases_net")] public decimal PurchasesNet { get; set; }
+    [JsonPropertyName("input_vat")] public decimal InputVat { get; set; }
+    [JsonPropertyName("net_vat")] public decimal NetVat { get; set; }
 }
 
-/// <summary>Top-products report row; no screen reads its fields yet.</summary>
+/// <summary>Top-products report row: units sold in the period and their sales value.</summary>
 public sealed class TopProductRow
 {
+    [JsonPropertyName("name_ar")] public string NameAr { get; set; } = "";
+    [JsonPropertyName("sku")] public string Sku { get; set; } = "";
+    [JsonPropertyName("quantity")] public decimal Quantity { get; set; }
+    [JsonPropertyName("total")] public decimal Total { get; set; }
 }
