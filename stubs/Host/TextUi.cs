@@ -161,7 +161,7 @@ public sealed class TextUi(HeadlessPlatform host)
         var probe = new Label { BindingContext = o };
         probe.SetBinding(Label.TextProperty, p.ItemDisplayBinding);
         var text = probe.Text ?? "";
-        probe.RemoveBinding(Label.TextProperty); // a binding applies to one target at a time
+        probe.RemoveBinding(Label.TextProperty); // frees the picker's binding for the next item
         return text;
     }
 

@@ -115,10 +115,11 @@ public static partial class AreaEndpoints
             lock (store.Gate)
             {
                 var lines = store.Ledger().SelectMany(x => x.Lines).ToList();
+                // id and balance as strings, the way the real backend (MySQL via PDO) sends them
                 return Wire.Ok(store.Accounts.Where(a => a.IsActive).OrderBy(a => a.Code).Select(a => new
                 {
-                    a.Id, a.Code, a.NameAr, a.Type, a.ParentId,
-                    balance = Natural(a.Type, lines.Where(l => l.AccountId == a.Id).Sum(l => l.Debit - l.Credit)),
+                    id = a.Id.ToString(CultureInfo.InvariantCulture), a.Code, a.NameAr, a.Type, a.ParentId,
+                    balance = Natural(a.Type, lines.Where(l => l.AccountId == a.Id).Sum(l => l.Debit - l.Credit)).ToString("F2", CultureInfo.InvariantCulture),
                 }).ToList());
             }
         });
@@ -247,36 +248,51 @@ public static partial class AreaEndpoints
                     .Select(c => new { c.Id, c.Name, c.Tier, c.LoyaltyPoints }).ToList());
         });
 
-        // Members, groups and trainers belong to the gym area; read from its pull buckets when they exist.
+        // Members, groups, trainers, subscription invoices and commission payouts are the gym
+        // area's records; without them the report has only the attendance rows.
         api.MapGet("/reports/membership", (string? from, string? to) =>
         {
             if (!TryRange(from, to, out var f, out var t)) return BadDate();
             lock (store.Gate)
             {
-                var members = store.BucketRows("members");
-                var groups = store.BucketRows("training_groups");
-                var trainers = store.BucketRows("trainers");
+                var members = store.Records("members");
+                var groups = store.Records("training_groups");
+                var trainers = store.Records("trainers");
+                var invoices = store.Records("GymInvoices");
                 var visits = store.Attendance.Where(a => a.EnteredAt >= f && a.EnteredAt < t).ToList();
                 var now = DateTime.UtcNow;
-                bool Active(JsonElement m) => J.S(m, "status") == "active";
+                bool In(JsonElement r, string key) => J.Date(r, key) is { } d && d >= f && d < t;
+                string? Status(JsonElement m) => J.S(m, "status");
+                // a subscription invoice after the member's first one is a renewal
+                bool Renewal(JsonElement i) => invoices.Any(x => J.L(x, "member_id") == J.L(i, "member_id") && J.L(x, "id") < J.L(i, "id"));
+                var period = invoices.Where(i => In(i, "issued_at")).ToList();
+                var current = members.Where(m => J.B(m, "is_active")).ToList();
+                long? GroupOf(long memberId) => J.L(members.FirstOrDefault(m => J.L(m, "id") == memberId), "group_id");
                 return Wire.Ok(new
                 {
-                    new_members = members.Count(m => J.Date(m, "created_at") is { } c && c >= f && c < t),
-                    renewals = members.Sum(m => (int)J.D(m, "renewals", "renewals_count")),
+                    new_members = members.Count(m => In(m, "created_at")),
+                    renewals = period.Count(Renewal),
+                    revenue = period.Sum(i => J.D(i, "grand_total")),
+                    collected = period.Sum(i => J.D(i, "paid_amount")),
+                    outstanding = period.Sum(i => J.D(i, "grand_total") - J.D(i, "paid_amount")),
                     snapshot = new
                     {
-                        total = members.Count, active = members.Count(Active),
-                        expired = members.Count(m => J.S(m, "status") == "expired"), frozen = members.Count(m => J.S(m, "status") == "frozen"),
-                        expiring_7d = members.Count(m => Active(m) && J.Date(m, "expires_at") is { } e && e >= now && e < now.AddDays(7)),
+                        total = current.Count, active = current.Count(m => Status(m) == "active"),
+                        expired = current.Count(m => Status(m) == "expired"), frozen = current.Count(m => Status(m) == "frozen"),
+                        expiring_7d = current.Count(m => Status(m) == "active" && J.Date(m, "expires_at") is { } e && e < now.AddDays(7)),
                     },
-                    by_plan = members.GroupBy(m => J.S(m, "plan") ?? "").Select(g => new { plan = g.Key, invoices = g.Count() }).ToList(),
+                    by_plan = period.GroupBy(i => J.S(i, "plan") ?? "").Select(g => new
+                    {
+                        plan = g.Key, invoices = g.Count(), renewals = g.Count(Renewal),
+                        revenue = g.Sum(i => J.D(i, "grand_total")), collected = g.Sum(i => J.D(i, "paid_amount")),
+                    }).ToList(),
                     attendance = new { visits = visits.Count, visitors = visits.Select(a => a.MemberId).Distinct().Count() },
                     by_group = groups.Select(g => new
                     {
                         name = J.S(g, "name") ?? "",
-                        trainer_name = trainers.FirstOrDefault(tr => J.L(tr, "id") == J.L(g, "trainer_id")) is { ValueKind: JsonValueKind.Object } tr ? J.S(tr, "name") : null,
-                        enrolled = members.Count(m => Active(m) && J.L(m, "group_id") == J.L(g, "id")),
-                        visits = visits.Count(a => members.Any(m => J.L(m, "id") == a.MemberId && J.L(m, "group_id") == J.L(g, "id"))),
+                        trainer_name = J.S(trainers.FirstOrDefault(tr => J.L(tr, "id") == J.L(g, "trainer_id")), "name"),
+                        enrolled = current.Count(m => J.L(m, "group_id") == J.L(g, "id") && Status(m) != "expired"),
+                        visits = visits.Count(a => GroupOf(a.MemberId) == J.L(g, "id")),
                     }).ToList(),
                 });
             }
@@ -284,17 +300,22 @@ public static partial class AreaEndpoints
 
         api.MapGet("/reports/trainer-commissions", (string? from, string? to) =>
         {
-            if (!TryRange(from, to, out _, out _)) return BadDate();
+            if (!TryRange(from, to, out var f, out var t)) return BadDate();
             lock (store.Gate)
+            {
+                var invoices = store.Records("GymInvoices").Where(i => J.Date(i, "issued_at") is { } d && d >= f && d < t).ToList();
+                var payouts = store.Records("TrainerPayouts").Where(p => J.Date(p, "paid_at") is { } d && d >= f && d < t).ToList();
                 return Wire.Ok(new
                 {
-                    trainers = store.BucketRows("trainers").Select(tr =>
+                    trainers = store.Records("trainers").Where(tr => J.B(tr, "is_active")).Select(tr =>
                     {
-                        var accrued = J.D(tr, "commission_accrued", "accrued");
-                        var paid = J.D(tr, "commission_paid", "paid");
-                        return new { name = J.S(tr, "name") ?? "", commission_pct = J.D(tr, "commission_pct"), accrued, paid, outstanding = J.Dn(tr, "commission_outstanding") ?? accrued - paid };
+                        var pct = J.D(tr, "commission_pct");
+                        var accrued = Money.Round(invoices.Where(i => J.L(i, "trainer_id") == J.L(tr, "id")).Sum(i => J.D(i, "paid_amount")) * pct / 100m);
+                        var paid = payouts.Where(p => J.L(p, "trainer_id") == J.L(tr, "id")).Sum(p => J.D(p, "amount"));
+                        return new { name = J.S(tr, "name") ?? "", commission_pct = pct, accrued, paid, outstanding = accrued - paid };
                     }).ToList(),
                 });
+            }
         });
     }
 
@@ -303,7 +324,7 @@ public static partial class AreaEndpoints
 
     /// <summary>The open drawer session of the branch, when the POS area keeps drawer sessions.</summary>
     private static long? OpenDrawerSession(Store store, long branchId) =>
-        store.BucketRows("drawer_sessions").Where(d => J.S(d, "status") == "open" && J.L(d, "branch_id") == branchId)
+        store.Records("drawer_sessions").Where(d => J.S(d, "status") == "open" && J.L(d, "branch_id") == branchId)
             .Select(d => J.L(d, "id")).FirstOrDefault();
 
     private static Dictionary<string, object?> ExpenseRow(Store store, Expense e)

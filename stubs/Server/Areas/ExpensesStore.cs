@@ -2,6 +2,7 @@
 // post to, and the ledger: journal entries derived on demand from the store's records (stock,
 // invoices, payments, purchase orders, expenses), which balances, the trial balance, the journal
 // and the P&L read.
+using System.Collections;
 using System.Text.Json;
 
 namespace Welnovik.StubServer;
@@ -62,11 +63,13 @@ public sealed partial class Store
 
     public ExpenseCheque AddExpenseCheque(ExpenseCheque c) => Add(ExpenseCheques, c);
 
-    /// <summary>Rows of a pull bucket another area may register (e.g. members), as the pull sends them.</summary>
-    public List<JsonElement> BucketRows(string name) =>
-        Buckets.TryGetValue(name, out var list)
-            ? list.Cast<object>().Select(r => JsonSerializer.SerializeToElement(r, r.GetType(), Wire.Json)).ToList()
-            : new();
+    /// <summary>
+    /// Records another area keeps (a pull bucket such as "members", or a public list field of the
+    /// store such as "GymInvoices"), as JSON rows; none when that area's part is absent.
+    /// </summary>
+    public List<JsonElement> Records(string name) =>
+        (Buckets.TryGetValue(name, out var list) ? list : typeof(Store).GetField(name)?.GetValue(this) as IEnumerable ?? Array.Empty<object>())
+            .Cast<object>().Select(r => JsonSerializer.SerializeToElement(r, r.GetType(), Wire.Json)).ToList();
 
     private long AccountId(string code) => Accounts.FirstOrDefault(a => a.Code == code)?.Id ?? 0;
 
