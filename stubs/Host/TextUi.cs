@@ -160,7 +160,9 @@ public sealed class TextUi(HeadlessPlatform host)
     {
         var probe = new Label { BindingContext = o };
         probe.SetBinding(Label.TextProperty, p.ItemDisplayBinding);
-        return probe.Text ?? "";
+        var text = probe.Text ?? "";
+        probe.RemoveBinding(Label.TextProperty); // frees the binding for the next item and the Picker itself
+        return text;
     }
 
     private static string? TextOf(Element e) => e switch

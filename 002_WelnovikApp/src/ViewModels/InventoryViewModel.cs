@@ -24,6 +24,13 @@ public partial class InventoryViewModel : ObservableObject
     [ObservableProperty] private bool isBusy;
     [ObservableProperty] private string searchText = "";
     [ObservableProperty] private long? filterCategoryId;
+    /// <summary>The category picked on the page; it sets FilterCategoryId and reloads.</summary>
+    [ObservableProperty] private Category? filterCategory;
+    partial void OnFilterCategoryChanged(Category? value)
+    {
+        FilterCategoryId = value?.ServerId;
+        _ = LoadAsync();
+    }
     /// <summary><c>all</c> | <c>low</c> | <c>out</c>.</summary>
     [ObservableProperty] private string? stockFilter;
     [ObservableProperty] private string totalItemsText = "0";

@@ -162,7 +162,8 @@ public partial class PurchaseReturnModalViewModel : ObservableObject, IQueryAttr
         }
         catch (Exception ex)
         {
-            ErrorMessage = ex.Message;
+            // A refusal (4xx) arrives as an exception; its envelope carries the server's message.
+            ErrorMessage = ApiErrorReader.Message(ex, ex.Message);
         }
         finally
         {

@@ -7,21 +7,24 @@ using Welnovik.App.Services;
 using Welnovik.App.Views;
 using Welnovik.Core.Models;
 using Welnovik.Core.Serialization;
+using Welnovik.Data.Repos;
 
 namespace Welnovik.App.ViewModels;
 
 public partial class PurchasesViewModel : ObservableObject
 {
     private readonly IPurchasesApi _api;
+    private readonly SupplierRepository _suppliers;
 
     [ObservableProperty] private bool isBusy;
     [ObservableProperty] private string? errorMessage;
 
     public ObservableCollection<PurchaseOrderRow> Orders { get; } = new();
 
-    public PurchasesViewModel(IPurchasesApi api)
+    public PurchasesViewModel(IPurchasesApi api, SupplierRepository suppliers)
     {
         _api = api;
+        _suppliers = suppliers;
         // Every Clear and Add recomputes the tiles, so they always match the current list.
         Orders.CollectionChanged += (_, _) => RecomputeTiles();
     }
@@ -70,6 +73,22 @@ public partial class PurchasesViewModel : ObservableObject
         if (row.DeliveryStatus is "pending" or "cancelled") return;
         Nav.Open<PurchaseReturnModalPage>(new Dictionary<string, object> { ["id"] = row.Id },
             key: "purchase-return-" + row.Id, variant: "modal");
+    }
+
+    /// <summary>Opens the shared payment screen for the row's supplier; the balance is the local
+    /// supplier record's (RecordSupplierPaymentAsync lowers it).</summary>
+    [RelayCommand]
+    public async Task PaySupplierAsync(PurchaseOrderRow row)
+    {
+        if (row.SupplierId <= 0) return;
+        var supplier = await _suppliers.GetByServerIdAsync(row.SupplierId);
+        Nav.Open<PaymentModalPage>(new Dictionary<string, object?>
+        {
+            ["kind"] = "supplier",
+            ["id"] = row.SupplierId,
+            ["name"] = supplier?.Name ?? row.SupplierName,
+            ["balance"] = supplier?.CurrentBalance ?? 0m,
+        }, "payment-supplier-" + row.SupplierId, "modal");
     }
 
     [RelayCommand]
