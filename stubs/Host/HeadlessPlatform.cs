@@ -36,6 +36,9 @@ public sealed class HeadlessPlatform : IPlatformApplication
         DataDir = Path.GetFullPath(dataDir);
         Directory.CreateDirectory(DataDir);
         Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(DataDir, "Documents"));
+        // .NET reads no XDG_DOCUMENTS_DIR variable; with no Documents folder the local database goes
+        // under LocalApplicationData, which is XDG_DATA_HOME: keep it in this data folder too.
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(DataDir, "data"));
         SetStatic(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(DataDir, "preferences.json")));
         SetStatic(typeof(SecureStorage), "SetDefault", new FileSecureStorage(Path.Combine(DataDir, "secure.json")));
         SetStatic(typeof(FileSystem), "SetCurrent", new HostFileSystem(DataDir));
