@@ -28,6 +28,8 @@ public sealed class HeadlessPlatform : IPlatformApplication
     public IApplication Application { get; private set; } = null!;
     public Window Window { get; private set; } = null!;
     public ConcurrentQueue<PendingDialog> Dialogs { get; } = new();
+    /// <summary>Links and files the app asked the system to open, not yet printed.</summary>
+    public ConcurrentQueue<string> Opened { get; } = new();
     public string DataDir { get; }
     private IMauiContext _context = null!;
 
@@ -40,6 +42,8 @@ public sealed class HeadlessPlatform : IPlatformApplication
         SetStatic(typeof(SecureStorage), "SetDefault", new FileSecureStorage(Path.Combine(DataDir, "secure.json")));
         SetStatic(typeof(FileSystem), "SetCurrent", new HostFileSystem(DataDir));
         SetStatic(typeof(Connectivity), "SetCurrent", new HostConnectivity());
+        SetStatic(typeof(FilePicker), "SetDefault", new HostFilePicker(this));
+        SetStatic(typeof(Microsoft.Maui.ApplicationModel.Launcher), "SetDefault", new HostLauncher(Opened));
         DispatcherProvider.SetCurrent(new UiDispatcherProvider(Ui.Dispatcher));
     }
 

@@ -48,7 +48,7 @@ public sealed class TextUi(HeadlessPlatform host)
         var value = d.Kind switch
         {
             "alert" => text is "yes" or "ok" ? d.Choices[0] : null,
-            "prompt" => text == "cancel" ? null : text,
+            "prompt" or "file" => text == "cancel" ? null : text,
             _ => d.Choices.FirstOrDefault(c => c == text),
         };
         d.Answer(value);
@@ -114,6 +114,7 @@ public sealed class TextUi(HeadlessPlatform host)
         else if (page is NavigationPage nav && nav.CurrentPage is { } top) Walk(top, sb, 1);
         else if (page is not null) Walk(page, sb, 1);
         foreach (var d in host.Dialogs) sb.AppendLine($"?? {d.Kind}: {d.Text} [{string.Join(" | ", d.Choices)}]");
+        while (host.Opened.TryDequeue(out var opened)) sb.AppendLine($">> open {opened}");
         return sb.ToString().TrimEnd();
     });
 
@@ -159,7 +160,9 @@ public sealed class TextUi(HeadlessPlatform host)
     private static string DisplayOf(Picker p, object o)
     {
         var probe = new Label { BindingContext = o };
-        probe.SetBinding(Label.TextProperty, p.ItemDisplayBinding);
+        // A copy: a compiled (typed) binding cannot be applied to a second target.
+        var copy = (BindingBase)typeof(BindingBase).GetMethod("Clone", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(p.ItemDisplayBinding, null)!;
+        probe.SetBinding(Label.TextProperty, copy);
         return probe.Text ?? "";
     }
 

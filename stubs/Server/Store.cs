@@ -500,7 +500,9 @@ public sealed partial class Store
     {
         var memberId = J.L(p, "member_id") ?? 0;
         if (memberId <= 0) return Reject(MissingRef(p, "member_id"));
+        if (!Members.Any(m => m.Id == memberId)) return Reject($"member {memberId} not found");
         var row = Add(Attendance, new AttendanceRow { MemberId = memberId, EnteredAt = at, RecordedBy = user.Id, Notes = J.S(p, "notes"), Forced = J.B(p, "force") });
+        CountVisit(row);
         return new OpResult("applied", row.Id, null);
     }
 

@@ -167,12 +167,9 @@ public partial class MemberDetailViewModel : ObservableObject, IQueryAttributabl
         if (Plans.Count == 0)
         {
             List<MembershipPlan> plans;
-            try { plans = (await _plansApi.ListAsync()).Data ?? new List<MembershipPlan>(); }
-            catch (Exception ex)
-            {
-                _dialogs.Toast(ApiErrorReader.Message(ex, "تعذّر تحميل الخطط"), ToastKind.Error);
-                return;
-            }
+            // As on the registration form, the built-in plans stand in when the server's cannot be read.
+            try { plans = (await _plansApi.ListAsync()).Data ?? MembershipPlan.Legacy(); }
+            catch { plans = MembershipPlan.Legacy(); }
             foreach (var p in plans.Where(p => p.IsActive)) Plans.Add(p);
             if (Plans.Count == 0) { _dialogs.Toast("لا توجد خطط اشتراك مفعّلة", ToastKind.Warning); return; }
         }
@@ -235,6 +232,16 @@ public partial class MemberDetailViewModel : ObservableObject, IQueryAttributabl
 
     // ── photo ──
 
+    /// <summary>
+    /// Image files by extension. FilePickerFileType.Images has no table on a target without a
+    /// platform (its type fails to initialise there), so the list is given here.
+    /// </summary>
+    private static readonly FilePickerFileType ImageFiles = new(new Dictionary<DevicePlatform, IEnumerable<string>>
+    {
+        [DevicePlatform.WinUI] = new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp" },
+        [DevicePlatform.MacCatalyst] = new[] { "public.image" },
+    });
+
     [RelayCommand]
     public async Task ChangePhotoAsync()
     {
@@ -245,7 +252,7 @@ public partial class MemberDetailViewModel : ObservableObject, IQueryAttributabl
             file = await FilePicker.Default.PickAsync(new PickOptions
             {
                 PickerTitle = "اختر صورة العضو",
-                FileTypes = FilePickerFileType.Images,
+                FileTypes = ImageFiles,
             });
         }
         catch (Exception ex) { _dialogs.Toast(ApiErrorReader.Message(ex, "تعذّر اختيار الصورة"), ToastKind.Error); return; }
@@ -256,7 +263,8 @@ public partial class MemberDetailViewModel : ObservableObject, IQueryAttributabl
         var uploaded = false;
         try
         {
-            await using var stream = await file.OpenReadAsync();
+            // Read from the picked path: FileResult.OpenReadAsync exists only on the platform targets.
+            await using var stream = File.OpenRead(file.FullPath);
             var env = await _api.UploadPhotoAsync(ServerId,
                 new StreamPart(stream, file.FileName, string.IsNullOrEmpty(file.ContentType) ? "image/jpeg" : file.ContentType));
             if (!env.Ok) ErrorMessage = env.Error?.Message ?? "تعذّر رفع الصورة";

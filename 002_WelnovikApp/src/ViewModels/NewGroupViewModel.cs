@@ -59,15 +59,12 @@ public partial class NewGroupViewModel : ObservableObject, IQueryAttributable
 	{ _api = api; _trainersApi = trainersApi; _trainers = trainers; _dialogs = dialogs; }
 
 	// Receives ?id=<groupId> when the page is opened for editing.
-	public async void ApplyQueryAttributes(IDictionary<string, object> query)
+	public void ApplyQueryAttributes(IDictionary<string, object> query)
 	{
 		// Only a positive integer id switches to edit mode. Anything else, or no id at all, leaves
-		// the form creating a new group.
+		// the form creating a new group. The window's activation loads right after.
 		if (query.TryGetValue("id", out var raw) && long.TryParse(raw?.ToString(), out var id) && id > 0)
-		{
 			EditId = id;
-			await LoadAsync();
-		}
 	}
 
 	[RelayCommand]
@@ -135,8 +132,8 @@ public partial class NewGroupViewModel : ObservableObject, IQueryAttributable
 		try
 		{
 			// A blank schedule is sent as null rather than an empty string. No selected trainer
-			// sends trainerId as null.
-			var body = new { name = Name.Trim(), trainerId = SelectedTrainer?.ServerId, schedule = string.IsNullOrWhiteSpace(Schedule) ? null : Schedule.Trim(), capacity = Capacity };
+			// sends trainer_id as null.
+			var body = new { name = Name.Trim(), trainer_id = SelectedTrainer?.ServerId, schedule = string.IsNullOrWhiteSpace(Schedule) ? null : Schedule.Trim(), capacity = Capacity };
 			var response = EditId is long id
 				? await _api.UpdateAsync(id, body)
 				: await _api.CreateAsync(body);

@@ -77,15 +77,12 @@ public partial class NewMemberViewModel : ObservableObject, IQueryAttributable
         _dialogs = dialogs;
     }
 
-    public async void ApplyQueryAttributes(IDictionary<string, object> query)
+    public void ApplyQueryAttributes(IDictionary<string, object> query)
     {
         // Only a positive numeric id switches to edit mode. A missing or invalid id leaves the
-        // form in register mode and does not load here.
+        // form in register mode. No load here: the window's activation loads right after.
         if (query.TryGetValue("id", out var raw) && long.TryParse(raw?.ToString(), out var id) && id > 0)
-        {
             EditId = id;
-            await LoadAsync();
-        }
     }
 
     [RelayCommand]

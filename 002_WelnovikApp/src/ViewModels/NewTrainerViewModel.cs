@@ -53,18 +53,15 @@ public partial class NewTrainerViewModel : ObservableObject, IQueryAttributable
     }
 
     /// <summary>
-    /// A missing, non-numeric or non-positive id leaves the form in create mode. The interface
-    /// method returns void, and LoadAsync catches its own errors.
+    /// A missing, non-numeric or non-positive id leaves the form in create mode. The window's
+    /// activation loads right after.
     /// </summary>
-    public async void ApplyQueryAttributes(IDictionary<string, object> query)
+    public void ApplyQueryAttributes(IDictionary<string, object> query)
     {
         if (query.TryGetValue("id", out var id))
         {
             if (long.TryParse(id?.ToString(), out var tid) && tid > 0)
-            {
                 EditId = tid;
-                await LoadAsync();
-            }
         }
     }
 
@@ -111,11 +108,11 @@ public partial class NewTrainerViewModel : ObservableObject, IQueryAttributable
             // gives 0.
             object payload = new
             {
-                Name = Name.Trim(),
-                Specialty = string.IsNullOrWhiteSpace(Specialty) ? null : Specialty.Trim(),
-                Phone = string.IsNullOrWhiteSpace(Phone) ? null : Phone.Trim(),
-                Email = string.IsNullOrWhiteSpace(Email) ? null : Email.Trim(),
-                CommissionPct = NumberInput.TryParseDecimal(CommissionPct, out d) ? System.Math.Clamp(d, 0m, 100m) : 0m
+                name = Name.Trim(),
+                specialty = string.IsNullOrWhiteSpace(Specialty) ? null : Specialty.Trim(),
+                phone = string.IsNullOrWhiteSpace(Phone) ? null : Phone.Trim(),
+                email = string.IsNullOrWhiteSpace(Email) ? null : Email.Trim(),
+                commission_pct = NumberInput.TryParseDecimal(CommissionPct, out d) ? System.Math.Clamp(d, 0m, 100m) : 0m
             };
 
             ApiEnvelope<TrainerRow> resp;

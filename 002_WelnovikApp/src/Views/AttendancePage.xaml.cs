@@ -11,6 +11,12 @@ public partial class AttendancePage : ContentView, IWindowContent
     {
         InitializeComponent();
         BindingContext = _vm = vm;
+        // Subscribed once: in kiosk mode focus returns to the scan field when IsBusy turns false.
+        _vm.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(AttendanceViewModel.IsBusy) && !_vm.IsBusy && _vm.IsKiosk)
+                ScanEntry.Focus();
+        };
     }
 
     public string Title => "الحضور";
@@ -19,14 +25,6 @@ public partial class AttendancePage : ContentView, IWindowContent
     public async Task OnActivatedAsync()
     {
         await _vm.LoadAsync();
-        // Each activation adds another handler that is never removed, so after repeated
-        // activations one busy change triggers several Focus calls.
-        _vm.PropertyChanged += (_, e) =>
-        {
-            // In kiosk mode focus returns to the scan field only when IsBusy turns false.
-            if (e.PropertyName == nameof(AttendanceViewModel.IsBusy) && !_vm.IsBusy && _vm.IsKiosk)
-                ScanEntry.Focus();
-        };
         ScanEntry.Focus();
     }
     public Task OnClosingAsync() => Task.CompletedTask;

@@ -94,7 +94,7 @@ public partial class MemberDetailPage : ContentView, IWindowContent
         };
 
         // Photo, or the initial when there is none.
-        var photo = new Image { Aspect = Aspect.AspectFill, WidthRequest = 64, HeightRequest = 64 };
+        var photo = new Image { AutomationId = "MemberPhoto", Aspect = Aspect.AspectFill, WidthRequest = 64, HeightRequest = 64 };
         photo.SetBinding(Image.SourceProperty, new Binding("Member.PhotoUrl"));
         photo.SetBinding(VisualElement.IsVisibleProperty, new Binding("Member.HasPhoto"));
         var initial = new Label

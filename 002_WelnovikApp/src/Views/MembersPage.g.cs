@@ -145,6 +145,7 @@ namespace Welnovik.App.Views {
             statusPicker.WidthRequest = 120;
             statusPicker.SetValue(VisualElement.BackgroundColorProperty, resources["Bg1"]);
             statusPicker.ItemsSource = new string[] { "", "active", "expired", "frozen" };
+            statusPicker.SelectedIndexChanged += (_, _) => _vm.SetStatusCommand.Execute(statusPicker.SelectedItem as string);
             toolbar.Children.Add(statusPicker);
 
             var inactiveStack = new HorizontalStackLayout {
@@ -156,6 +157,7 @@ namespace Welnovik.App.Views {
             var showInactiveCheck = new CheckBox { AutomationId = "MembersShowInactiveCheck" };
             showInactiveCheck.SetBinding(CheckBox.IsCheckedProperty, new Binding(nameof(MembersViewModel.ShowInactive), BindingMode.TwoWay));
             showInactiveCheck.SetValue(CheckBox.ColorProperty, resources["Brand400"]);
+            showInactiveCheck.CheckedChanged += (_, _) => _vm.ToggleInactiveCommand.Execute(null);
             inactiveStack.Children.Add(showInactiveCheck);
 
             var showInactiveLabel = new Label {
