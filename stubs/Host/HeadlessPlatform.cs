@@ -37,7 +37,9 @@ public sealed class HeadlessPlatform : IPlatformApplication
     {
         DataDir = Path.GetFullPath(dataDir);
         Directory.CreateDirectory(DataDir);
-        Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(DataDir, "Documents"));
+        // The folder must exist: otherwise .NET answers "" for Documents and the app's database
+        // falls back to the user's shared ~/.local/share instead of this data folder.
+        Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(DataDir, "Documents")).FullName);
         SetStatic(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(DataDir, "preferences.json")));
         SetStatic(typeof(SecureStorage), "SetDefault", new FileSecureStorage(Path.Combine(DataDir, "secure.json")));
         SetStatic(typeof(FileSystem), "SetCurrent", new HostFileSystem(DataDir));

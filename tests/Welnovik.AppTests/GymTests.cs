@@ -68,6 +68,17 @@ public sealed class GymTests
         return (before ? hits.Last() : hits.First()).Groups[1].Value;
     }
 
+    /// <summary>Runs the steps with the server unreachable (after a pull has filled the local store), then syncs.</summary>
+    private void Offline(Action steps)
+    {
+        var sync = app.Service<SyncOrchestrator>();
+        sync.FlushNowAsync().Wait();
+        Environment.SetEnvironmentVariable("WELNOVIK_API_BASE", "http://127.0.0.1:9/api");
+        try { steps(); }
+        finally { Environment.SetEnvironmentVariable("WELNOVIK_API_BASE", app.ApiBase); }
+        sync.FlushNowAsync().Wait();
+    }
+
     private string Scan(string code)
     {
         app.Do($"type AttendanceScanCodeEntry {code}");
@@ -89,6 +100,12 @@ public sealed class GymTests
         app.Do($"type MembersSearchEntry 0111{_tag}");
         app.Do("tap تحديث");
         app.WaitFor(t => t.Contains($"سارة {_tag}") && !t.Contains($"عمر {_tag}"));
+        Offline(() =>
+        {
+            app.Do($"type MembersSearchEntry {_tag}");
+            app.Do("tap تحديث");
+            app.WaitFor(t => t.Contains("بدون اتصال — تعرض النسخة المحلية الأخيرة") && t.Contains($"عمر {_tag}"));
+        });
     }
 
     [Fact]
@@ -355,11 +372,8 @@ public sealed class GymTests
     public void GA3_OfflineCheckInIsKeptLocallyAndSentLater()
     {
         var m = Member("بدون شبكة");
-        var sync = app.Service<SyncOrchestrator>();
         Open("attendance");
-        sync.FlushNowAsync().Wait();                       // the member reaches the local store
-        Environment.SetEnvironmentVariable("WELNOVIK_API_BASE", "http://127.0.0.1:9/api");
-        try
+        Offline(() =>
         {
             app.Do("tap AttendanceRefreshButton");
             app.WaitFor(t => t.Contains("\"بدون اتصال\""));
@@ -369,9 +383,7 @@ public sealed class GymTests
             Assert.True(app.Service<OutboxRepository>().CountPendingAsync().Result > 0);
             app.Do("tap " + Ref(panel, "@AttendanceTodayList", "Button \"تراجع\""));
             Assert.Contains("لا يمكن التراجع عن تسجيل لم يُرسل للخادم بعد", app.Do("tree"));
-        }
-        finally { Environment.SetEnvironmentVariable("WELNOVIK_API_BASE", app.ApiBase); }
-        sync.FlushNowAsync().Wait();
+        });
         Assert.Single(Attendance.ListAsync(member_id: m.Id, date: Today).Result.Data!.Entries);
     }
 
