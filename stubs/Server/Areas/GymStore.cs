@@ -39,10 +39,10 @@ public sealed class GymGroup : Row
     public int Enrolled { get; set; }
 }
 
-/// <summary>A subscription payment (registration or renewal); the trainer of the member's group earns commission on it.</summary>
+/// <summary>A subscription payment (registration or renewal); the trainer of the member's group earns their commission rate of it, as it stood then.</summary>
 public sealed class GymInvoice : Row
 {
-    public string InvoiceNo { get; set; } = ""; public long MemberId { get; set; } public long? TrainerId { get; set; }
+    public string InvoiceNo { get; set; } = ""; public long MemberId { get; set; } public long? TrainerId { get; set; } public decimal Commission { get; set; }
     public string Plan { get; set; } = ""; public string Method { get; set; } = "cash"; public DateTime IssuedAt { get; set; }
     public decimal GrandTotal { get; set; } public decimal PaidAmount { get; set; } public string Status { get; set; } = "paid";
 }
@@ -108,8 +108,9 @@ public sealed partial class Store
     public GymInvoice Charge(GymMember m, PlanTerms plan, string method, decimal? amount)
     {
         var total = amount ?? plan.Price;
-        var trainer = Groups.FirstOrDefault(g => g.Id == m.GroupId)?.TrainerId;
-        var inv = Add(GymInvoices, new GymInvoice { MemberId = m.Id, TrainerId = trainer, Plan = plan.Code, Method = method, IssuedAt = DateTime.UtcNow, GrandTotal = total, PaidAmount = method == "credit" ? 0 : total, Status = method == "credit" ? "pending" : "paid" });
+        var trainer = Trainers.FirstOrDefault(t => t.Id == Groups.FirstOrDefault(g => g.Id == m.GroupId)?.TrainerId);
+        var paid = method == "credit" ? 0 : total;
+        var inv = Add(GymInvoices, new GymInvoice { MemberId = m.Id, TrainerId = trainer?.Id, Commission = Money.Round(paid * (trainer?.CommissionPct ?? 0) / 100m), Plan = plan.Code, Method = method, IssuedAt = DateTime.UtcNow, GrandTotal = total, PaidAmount = paid, Status = method == "credit" ? "pending" : "paid" });
         inv.InvoiceNo = $"GYM-{inv.Id:D6}";
         return inv;
     }
@@ -139,8 +140,7 @@ public sealed partial class Store
             var own = Groups.Where(g => g.TrainerId == t.Id).Select(g => g.Id).ToHashSet();
             t.GroupsCount = own.Count;
             t.MembersCount = Members.Count(m => m.IsActive != 0 && m.GroupId is long gid && own.Contains(gid));
-            var earned = GymInvoices.Where(i => i.TrainerId == t.Id).Sum(i => i.PaidAmount) * t.CommissionPct / 100m;
-            t.CommissionOutstanding = Money.Round(earned - TrainerPayouts.Where(p => p.TrainerId == t.Id).Sum(p => p.Amount));
+            t.CommissionOutstanding = GymInvoices.Where(i => i.TrainerId == t.Id).Sum(i => i.Commission) - TrainerPayouts.Where(p => p.TrainerId == t.Id).Sum(p => p.Amount);
         }
     }
 
