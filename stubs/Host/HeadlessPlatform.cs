@@ -28,6 +28,8 @@ public sealed class HeadlessPlatform : IPlatformApplication
     public IApplication Application { get; private set; } = null!;
     public Window Window { get; private set; } = null!;
     public ConcurrentQueue<PendingDialog> Dialogs { get; } = new();
+    /// <summary>Links and files the app asked the system to open, not yet printed.</summary>
+    public ConcurrentQueue<string> Opened { get; } = new();
     public string DataDir { get; }
     private IMauiContext _context = null!;
 
@@ -35,12 +37,15 @@ public sealed class HeadlessPlatform : IPlatformApplication
     {
         DataDir = Path.GetFullPath(dataDir);
         Directory.CreateDirectory(DataDir);
-        // The local database goes under Documents: keep it in the data folder.
+        // The folder must exist: otherwise .NET answers "" for Documents and the app's database
+        // falls back to the user's shared ~/.local/share instead of this data folder.
         Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(DataDir, "Documents")).FullName);
         SetStatic(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(DataDir, "preferences.json")));
         SetStatic(typeof(SecureStorage), "SetDefault", new FileSecureStorage(Path.Combine(DataDir, "secure.json")));
         SetStatic(typeof(FileSystem), "SetCurrent", new HostFileSystem(DataDir));
         SetStatic(typeof(Connectivity), "SetCurrent", new HostConnectivity());
+        SetStatic(typeof(FilePicker), "SetDefault", new HostFilePicker(this));
+        SetStatic(typeof(Microsoft.Maui.ApplicationModel.Launcher), "SetDefault", new HostLauncher(Opened));
         DispatcherProvider.SetCurrent(new UiDispatcherProvider(Ui.Dispatcher));
     }
 
