@@ -22,6 +22,13 @@ public sealed partial class Store
 {
     public readonly List<EscalationTaskRow> EscalationTasks = new();
     public readonly List<MembershipPlan> Plans = new();
+    /// <summary>Membership terms for the gym endpoints, from the plan records.</summary>
+    partial void FindPlan(string code, ref PlanTerms? terms)
+    {
+        if (Plans.FirstOrDefault(p => p.Code == code) is { } p)
+            terms = new PlanTerms(p.Code, p.Kind, p.DurationMonths, p.SessionCount, p.ValidityDays, p.Price, p.Id);
+    }
+
     /// <summary>Ids of users deactivated from the employees screen.</summary>
     public readonly HashSet<long> InactiveUsers = new();
 
