@@ -75,7 +75,7 @@ public sealed class TextUi(HeadlessPlatform host)
             case ("tap", View v): Tap(v); break;
             case ("pick", Picker p):
                 var items = PickerItems(p);
-                p.SelectedIndex = int.TryParse(arg, out var i) ? i : items.IndexOf(arg);
+                p.SelectedIndex = int.TryParse(arg, out var i) ? i : items.IndexOf(arg) is >= 0 and var at ? at : items.FindIndex(t => t.StartsWith(arg));
                 break;
             case ("date", DatePicker d): d.Date = DateTime.ParseExact(arg, "yyyy-MM-dd", CultureInfo.InvariantCulture); break;
             case ("toggle", CheckBox c): c.IsChecked = !c.IsChecked; break;
