@@ -131,8 +131,9 @@ public class RoutingAndMathTests
 
 public class LifecycleTests
 {
-    [Theory] // L7 (in/deposited left out: its table is being settled with the server)
+    [Theory] // L7 (in/deposited as the server stand-in's cheque endpoints allow it)
     [InlineData("in", "pending", "bounce,cancel,deposit,endorse")]
+    [InlineData("in", "deposited", "bounce,cancel,clear")]
     [InlineData("out", "pending", "bounce,cancel,clear")]
     [InlineData("in", "cleared", "")]
     [InlineData("out", "deposited", "")]

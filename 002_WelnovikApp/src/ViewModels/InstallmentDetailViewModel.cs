@@ -104,7 +104,7 @@ public partial class InstallmentDetailViewModel : ObservableObject, IQueryAttrib
     /// <summary>
     /// The instalment is collected as a customer payment against the plan's invoice
     /// (POST /customers/{customer_id}/payments with invoice_id), so the reloaded schedule shows it at
-    /// once. A cash collection passes the same shift gate as any other customer collection and puts
+    /// once; the server settles a plan's instalments in due order from the payments on its invoice. A cash collection passes the same shift gate as any other customer collection and puts
     /// the cash into the open drawer.
     /// </summary>
     [RelayCommand]
@@ -136,7 +136,6 @@ public partial class InstallmentDetailViewModel : ObservableObject, IQueryAttrib
             amount,
             method,
             invoice_id = Plan.InvoiceId,
-            period_index = row.PeriodIndex,
             notes = $"تحصيل قسط رقم {row.PeriodIndex + 1} — فاتورة {Plan.InvoiceNo}",
         }), "تم تحصيل القسط");
         if (!paid || session is null) return;

@@ -8,10 +8,12 @@ public partial class CustomerDetailPage : ContentView, IWindowContent
 	/// <summary>
 	/// View model comes from the caller; this view only binds it and never disposes it.
 	/// </summary>
+	private readonly CustomerDetailViewModel _vm;
+
 	public CustomerDetailPage(CustomerDetailViewModel vm)
 	{
 		InitializeComponent();
-		BindingContext = vm;
+		BindingContext = _vm = vm;
 	}
 
 	public string Title => "بيانات العميل";
@@ -19,6 +21,9 @@ public partial class CustomerDetailPage : ContentView, IWindowContent
 	/// Never raised within this class.
 	/// </summary>
 	public event Action? RequestClose;
-	public Task OnActivatedAsync() => Task.CompletedTask;
+	/// <summary>
+	/// Reloads on every activation, so the balance is current again when the payment modal closes.
+	/// </summary>
+	public Task OnActivatedAsync() => _vm.LoadAsync();
 	public Task OnClosingAsync() => Task.CompletedTask;
 }

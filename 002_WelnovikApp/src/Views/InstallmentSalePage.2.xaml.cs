@@ -1,5 +1,6 @@
 using Welnovik.App.Services;
 using Welnovik.App.ViewModels;
+using Welnovik.Data.Entities;
 
 namespace Welnovik.App.Views;
 
@@ -46,7 +47,28 @@ public partial class InstallmentSalePage : ContentView, IWindowContent
         var productSearchButton = new Button { Text = "Search" };
         productSearchButton.SetBinding(Button.CommandProperty, nameof(InstallmentSaleViewModel.SearchProductsCommand));
 
-        var products = new CollectionView { HeightRequest = 160 };
+        var products = new CollectionView
+        {
+            HeightRequest = 160,
+            // One product (name, sale price); tapping it adds it to the cart.
+            ItemTemplate = new DataTemplate(() =>
+            {
+                var row = new Grid { ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto) }, Padding = new Thickness(0d, 6d) };
+                var name = new Label();
+                name.SetBinding(Label.TextProperty, nameof(Product.NameAr));
+                row.Add(name, 0);
+                var price = new Label { FontFamily = "JetBrainsMono" };
+                price.SetBinding(Label.TextProperty, new Binding(nameof(Product.SalePrice), stringFormat: "{0:N2}"));
+                row.Add(price, 1);
+                var tap = new TapGestureRecognizer();
+                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(
+                    nameof(InstallmentSaleViewModel.AddToCartCommand),
+                    source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(InstallmentSaleViewModel))));
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                row.GestureRecognizers.Add(tap);
+                return row;
+            })
+        };
         products.SetBinding(ItemsView.ItemsSourceProperty, nameof(InstallmentSaleViewModel.VisibleProducts));
 
         var cart = new CollectionView { HeightRequest = 160, ItemTemplate = new DataTemplate(new bw().LoadDataTemplate) };

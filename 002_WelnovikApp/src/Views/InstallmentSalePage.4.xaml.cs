@@ -29,7 +29,10 @@ public partial class InstallmentSalePage : ContentView, IWindowContent
 
         var period = new Label { FontSize = 11 };
         Grid.SetColumn(period, 0);
-        period.SetBinding(Label.TextProperty, new Binding(nameof(InstallmentScheduleRow.PeriodIndex), stringFormat: "#{0}"));
+        // PeriodIndex counts from 0, so the first instalment shows as "#1"; the row is an immutable
+        // record, so its number is set once per binding context.
+        period.BindingContextChanged += (_, _) =>
+            period.Text = period.BindingContext is InstallmentScheduleRow r ? $"#{r.PeriodIndex + 1}" : "";
         // The colour is looked up once when the row is built, so later resource changes don't
         // reach rows already created.
         period.SetValue(Label.TextColorProperty, FindResource("TextTertiary"));

@@ -6,7 +6,7 @@ namespace Welnovik.Core.Helpers;
 /// دورة حالة الشيك — هذا الملف يمثّل فقط خطوات الانتقال المسموحة لإظهار/إخفاء
 /// الأزرار في الواجهة.
 /// اتجاه الشيك (<c>direction</c> = in/out) يحدد أي زر قابل للظهور عند كل حالة:
-/// شيكات واردة (عملاء) تُودَع/تُظهَّر/ترتد/تُلغى،
+/// شيكات واردة (عملاء) تُودَع/تُظهَّر/ترتد/تُلغى، والمودَع منها يُصرف أو يرتد أو يُلغى،
 /// شيكات صادرة (موردون) تُصرف أو ترتد/تُلغى بدون إيداع/تظهير.
 /// </summary>
 public static class ChecksLifecycle
@@ -28,7 +28,7 @@ public static class ChecksLifecycle
         return (direction, status) switch
         {
             ("in", "pending") => new HashSet<string> { ActionDeposit, ActionEndorse, ActionBounce, ActionCancel },
-            ("in", "deposited") => new HashSet<string> { ActionBounce },
+            ("in", "deposited") => new HashSet<string> { ActionClear, ActionBounce, ActionCancel },
             ("out", "pending") => new HashSet<string> { ActionClear, ActionBounce, ActionCancel },
             _ => new HashSet<string>() /* endorsed/cleared/bounced/cancelled: نهائية */,
         };
