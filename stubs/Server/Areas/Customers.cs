@@ -8,6 +8,8 @@
 //   GET  /installments                   ?filter&search&page&per_page;  GET /installments/{id}
 //   GET  /checks                         ?direction&status&customer_id&supplier_id&q&page&per_page
 //   GET  /checks/{id};  POST /checks/{id}/deposit|clear|bounce|cancel|endorse
+// A refusal answers 200 with {ok:false, error}: these screens read the envelope's ok and
+// error.message (Refit would throw on a 4xx status before they could show the message).
 using System.Globalization;
 using System.Text.Json;
 
@@ -19,6 +21,7 @@ public static partial class AreaEndpoints
     {
         static DateTime? Day(string? s) =>
             DateTime.TryParseExact(s, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var d) ? d : null;
+        static IResult Refuse(string code, string message) => Wire.Fail(200, code, message);
         static IResult Page(List<Dictionary<string, object?>> rows, int page, int perPage)
         {
             page = Math.Max(1, page);
@@ -29,27 +32,27 @@ public static partial class AreaEndpoints
         api.MapGet("/customers/{id:long}", (long id) =>
         {
             lock (store.Gate)
-                return store.CustomerProfile(id) is { } data ? Wire.Ok(data) : Wire.Fail(404, "not_found", "العميل غير موجود");
+                return store.CustomerProfile(id) is { } data ? Wire.Ok(data) : Refuse("not_found", "العميل غير موجود");
         });
 
         api.MapGet("/customers/{id:long}/statement", (long id, string? from, string? to) =>
         {
             if ((from is { Length: > 0 } && Day(from) is null) || (to is { Length: > 0 } && Day(to) is null))
-                return Wire.Fail(422, "validation_error", "التاريخ يجب أن يكون بصيغة yyyy-MM-dd");
+                return Refuse("validation_error", "التاريخ يجب أن يكون بصيغة yyyy-MM-dd");
             lock (store.Gate)
-                return store.CustomerStatement(id, Day(from), Day(to)) is { } data ? Wire.Ok(data) : Wire.Fail(404, "not_found", "العميل غير موجود");
+                return store.CustomerStatement(id, Day(from), Day(to)) is { } data ? Wire.Ok(data) : Refuse("not_found", "العميل غير موجود");
         });
 
         async Task<IResult> Pay(string party, long id, HttpContext ctx)
         {
             if (await Wire.Body(ctx.Request) is not JsonElement b || b.ValueKind != JsonValueKind.Object)
-                return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
+                return Refuse("bad_request", "الطلب ليس JSON صالحًا");
             lock (store.Gate)
             {
                 var known = party == "customer" ? store.Customers.Any(c => c.Id == id) : store.Suppliers.Any(s => s.Id == id);
-                if (!known) return Wire.Fail(404, "not_found", party == "customer" ? "العميل غير موجود" : "المورد غير موجود");
+                if (!known) return Refuse("not_found", party == "customer" ? "العميل غير موجود" : "المورد غير موجود");
                 var (data, error) = store.PartyPayment(party, id, b, User(ctx));
-                return error is null ? Wire.Ok(data) : Wire.Fail(422, "validation_error", error);
+                return error is null ? Wire.Ok(data) : Refuse("validation_error", error);
             }
         }
         api.MapPost("/customers/{id:long}/payments", (long id, HttpContext ctx) => Pay("customer", id, ctx));
@@ -58,13 +61,13 @@ public static partial class AreaEndpoints
         api.MapPost("/invoices", async (HttpContext ctx) =>
         {
             if (await Wire.Body(ctx.Request) is not JsonElement b || b.ValueKind != JsonValueKind.Object)
-                return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
+                return Refuse("bad_request", "الطلب ليس JSON صالحًا");
             if (!b.TryGetProperty("installment", out var terms) || terms.ValueKind != JsonValueKind.Object)
-                return Wire.Fail(422, "validation_error", "هذا المسار يُنشئ فواتير التقسيط فقط (installment مطلوب)");
+                return Refuse("validation_error", "هذا المسار يُنشئ فواتير التقسيط فقط (installment مطلوب)");
             lock (store.Gate)
             {
                 var (data, error) = store.InstallmentSale(b, User(ctx));
-                return error is null ? Wire.Ok(data) : Wire.Fail(422, "validation_error", error);
+                return error is null ? Wire.Ok(data) : Refuse("validation_error", error);
             }
         });
 
@@ -79,7 +82,7 @@ public static partial class AreaEndpoints
         {
             lock (store.Gate)
                 return store.InstallmentPlans.FirstOrDefault(p => p.Id == id) is { } plan
-                    ? Wire.Ok(store.PlanView(plan, true)) : Wire.Fail(404, "not_found", "خطة التقسيط غير موجودة");
+                    ? Wire.Ok(store.PlanView(plan, true)) : Refuse("not_found", "خطة التقسيط غير موجودة");
         });
 
         api.MapGet("/checks", (string? direction, string? status, long? customer_id, long? supplier_id, string? q, int? page, int? per_page) =>
@@ -104,7 +107,7 @@ public static partial class AreaEndpoints
         {
             lock (store.Gate)
                 return store.Cheques.FirstOrDefault(c => c.Id == id) is { } c
-                    ? Wire.Ok(store.ChequeView(c, true)) : Wire.Fail(404, "not_found", "الشيك غير موجود");
+                    ? Wire.Ok(store.ChequeView(c, true)) : Refuse("not_found", "الشيك غير موجود");
         });
 
         api.MapPost("/checks/{id:long}/{action}", async (long id, string action, HttpContext ctx) =>
@@ -112,9 +115,9 @@ public static partial class AreaEndpoints
             var b = await Wire.Body(ctx.Request) ?? default;
             lock (store.Gate)
             {
-                if (store.Cheques.FirstOrDefault(c => c.Id == id) is not { } c) return Wire.Fail(404, "not_found", "الشيك غير موجود");
+                if (store.Cheques.FirstOrDefault(c => c.Id == id) is not { } c) return Refuse("not_found", "الشيك غير موجود");
                 var error = store.ChequeAction(c, action, b, User(ctx));
-                return error is null ? Wire.Ok(store.ChequeView(c, true)) : Wire.Fail(422, "invalid_transition", error);
+                return error is null ? Wire.Ok(store.ChequeView(c, true)) : Refuse("invalid_transition", error);
             }
         });
     }

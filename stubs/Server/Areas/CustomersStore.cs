@@ -40,6 +40,10 @@ public sealed partial class Store
         [("in", "deposited")] = new[] { "clear", "bounce", "cancel" },
         [("out", "pending")] = new[] { "clear", "bounce", "cancel" },
     };
+    private static readonly Dictionary<string, string> ChequeStatusLabels = new()
+    {
+        ["pending"] = "معلّق", ["deposited"] = "مودَع", ["endorsed"] = "مظهَّر", ["cleared"] = "مصروف", ["bounced"] = "مرتد", ["cancelled"] = "ملغى",
+    };
     private static readonly Dictionary<string, (string Status, string Label)> ChequeTargets = new()
     {
         ["deposit"] = ("deposited", "إيداع"), ["endorse"] = ("endorsed", "تظهير"), ["clear"] = ("cleared", "صرف"),
@@ -316,7 +320,7 @@ public sealed partial class Store
     {
         if (!ChequeTargets.TryGetValue(action, out var target)) return $"إجراء غير معروف: {action}";
         if (!ChequeMoves.TryGetValue((c.Direction, c.Status), out var allowed) || !allowed.Contains(action))
-            return $"لا يمكن {target.Label} شيك حالته {c.Status}";
+            return $"لا يمكن {target.Label} شيك {ChequeStatusLabels.GetValueOrDefault(c.Status, c.Status)}";
         var party = c.Direction == "in" ? "customer" : "supplier";
         var partyId = c.CustomerId ?? c.SupplierId ?? 0;
         var reason = J.S(b, "notes", "reason");
