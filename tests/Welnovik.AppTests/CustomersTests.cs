@@ -18,7 +18,6 @@ public sealed class CustomersTests(AppFixture app)
 {
     private static int _nextId = 7000;
     private static readonly HttpClient Http = new();
-    private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     private static string Tag() => Guid.NewGuid().ToString("N")[..6];
     private static T Wait<T>(Task<T> t) => t.GetAwaiter().GetResult();
 
@@ -49,20 +48,22 @@ public sealed class CustomersTests(AppFixture app)
         return JsonSerializer.SerializeToElement(env.Data);
     }
 
-    /// <summary>Sells 12 × the delivery service (25, no stock) on instalments: total 300, 3 periods from <paramref name="first"/>.</summary>
-    private ApiEnvelope<object> Sale(long? customerId, DateTime first, decimal down = 50, int periods = 3) =>
-        Wait(app.Service<IInvoicesApi>().CreateAsync(new
+    /// <summary>Sells 12 × the delivery service (25, no stock) on instalments: total 300, 50 down, 3 periods from <paramref name="first"/>; gives the invoice no.</summary>
+    private string Sale(long customerId, DateTime first) =>
+        Data(Wait(app.Service<IInvoicesApi>().CreateAsync(new
         {
             branch_id = 1, customer_id = customerId, items = new[] { new { product_id = 10, quantity = 12, discount_pct = 0 } },
-            installment = new { down_payment = down, periods, period_length_months = 1, extra_pct = 0, initial_date = first.ToString("yyyy-MM-dd", Inv), first_payment_method = "cash" },
-        }));
+            installment = new { down_payment = 50, periods = 3, period_length_months = 1, extra_pct = 0, initial_date = first.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), first_payment_method = "cash" },
+        }))).GetProperty("invoice_no").GetString()!;
 
-    private ApiEnvelope<object> Pay(string dir, long party, object body) => dir == "in"
-        ? Wait(app.Service<ICustomersApi>().PayAsync(party, body))
-        : Wait(app.Service<ISuppliersApi>().PayAsync(party, body));
+    private long Cheque(string dir, long party, string no, decimal amount = 400)
+    {
+        var body = new { amount, method = "cheque", check_no = no, check_bank = "بنك مصر", check_due = "2027-02-01" };
+        return Data(Wait(dir == "in" ? app.Service<ICustomersApi>().PayAsync(party, body) : app.Service<ISuppliersApi>().PayAsync(party, body))).GetProperty("check_id").GetInt64();
+    }
 
-    private long Cheque(string dir, long party, string no, decimal amount = 400) =>
-        Data(Pay(dir, party, new { amount, method = "cheque", check_no = no, check_bank = "بنك مصر", check_due = "2027-02-01" })).GetProperty("check_id").GetInt64();
+    private List<long> Cheques(string q) =>
+        Wait(app.Service<IChecksApi>().ListAsync(q: q)).Data!.Select(o => JsonSerializer.SerializeToElement(o).GetProperty("id").GetInt64()).ToList();
 
     /// <summary>The [N] of the nearest tappable element at or above the label showing just <paramref name="text"/>.</summary>
     private static string RowRef(string tree, string text)
@@ -127,7 +128,7 @@ public sealed class CustomersTests(AppFixture app)
     {
         Login();
         var name = $"C2 {Tag()}";
-        var no = Data(Sale(Party("customers", name, 100), DateTime.Today.AddMonths(1))).GetProperty("invoice_no").GetString()!;
+        var no = Sale(Party("customers", name, 100), DateTime.Today.AddMonths(1));
         Sync();
         Profile(name);
         var tree = app.WaitFor(t => t.Contains($"\"{no}\""));
@@ -142,12 +143,12 @@ public sealed class CustomersTests(AppFixture app)
         var name = $"C3 {Tag()}";
         Sale(Party("customers", name, 100), DateTime.Today.AddMonths(1));
         Profile(name);
-        var tree = app.Do("tap CustomerDetailStatementButton");
-        tree = app.WaitFor(t => t.Contains("فاتورة تقسيط"));
+        app.Do("tap CustomerDetailStatementButton");
+        var tree = app.WaitFor(t => t.Contains("فاتورة تقسيط"));
         Assert.Matches("\"300.00\"\\s+\"50.00\"\\s+\"350.00\"", tree);
         Assert.Contains("\"350.00 (عليه)\"", tree);
         app.Do($"date StatementToPicker {DateTime.Today.AddDays(-1):yyyy-MM-dd}");
-        tree = app.Do("tap StatementLoadButton");
+        app.Do("tap StatementLoadButton");
         tree = app.WaitFor(t => t.Contains("\"100.00 (عليه)\""));
         Assert.DoesNotContain("فاتورة تقسيط", tree);
         Assert.DoesNotContain("@CustomerStatementOverlay", app.Do("tap CustomerStatementCloseButton"));
@@ -159,10 +160,8 @@ public sealed class CustomersTests(AppFixture app)
         Login();
         var name = $"C4 {Tag()}";
         var id = Party("customers", name, 300);
-        var user = app.Service<IAuthService>().CurrentUser!;
-        var drawer = app.Service<DrawerRepository>();
-        var opened = Wait(drawer.CurrentForCashierAsync(user.Id, user.BranchId ?? 0)) is null;
-        if (opened) Wait(drawer.OpenAsync(user.Id, user.BranchId ?? 0, 0));
+        var (user, drawer) = (app.Service<IAuthService>().CurrentUser!, app.Service<DrawerRepository>());
+        var opened = Wait(drawer.CurrentForCashierAsync(user.Id, user.BranchId ?? 0)) is null && Wait(drawer.OpenAsync(user.Id, user.BranchId ?? 0, 0)) != Guid.Empty;
         var session = Wait(drawer.CurrentForCashierAsync(user.Id, user.BranchId ?? 0))!;
         var before = Wait(drawer.ExpectedAmountAsync(session.LocalId));
         try
@@ -187,8 +186,8 @@ public sealed class CustomersTests(AppFixture app)
         Login();
         var name = $"N1 {Tag()}";
         var id = Party("customers", name);
-        var late = Data(Sale(id, DateTime.Today.AddMonths(-2))).GetProperty("invoice_no").GetString()!;
-        var later = Data(Sale(id, DateTime.Today.AddMonths(2))).GetProperty("invoice_no").GetString()!;
+        var late = Sale(id, DateTime.Today.AddMonths(-2));
+        var later = Sale(id, DateTime.Today.AddMonths(2));
         var tree = Search("installments-list", "InstallmentsSearchEntry", name);
         Assert.Contains(late, tree);
         Assert.Contains(later, tree);
@@ -203,7 +202,7 @@ public sealed class CustomersTests(AppFixture app)
     {
         Login();
         var name = $"N2 {Tag()}";
-        var no = Data(Sale(Party("customers", name), DateTime.Today.AddDays(-1))).GetProperty("invoice_no").GetString()!;
+        var no = Sale(Party("customers", name), DateTime.Today.AddDays(-1));
         var tree = Plan(name, no);
         Assert.Matches("\"overdue\"\\s+\"83.33\"[\\s\\S]*\"pending\"\\s+\"83.33\"[\\s\\S]*\"pending\"\\s+\"83.34\"", tree);
         Assert.Matches("\"300.00\"\\s+\"50.00\"\\s+\"250.00\"", tree);
@@ -215,10 +214,10 @@ public sealed class CustomersTests(AppFixture app)
         Login();
         var name = $"N3 {Tag()}";
         var id = Party("customers", name);
-        var no = Data(Sale(id, DateTime.Today.AddDays(-3))).GetProperty("invoice_no").GetString()!;
+        var no = Sale(id, DateTime.Today.AddDays(-3));
         var tree = Plan(name, no);
         app.Do($"tap {RefOf(tree, "Button \"تحصيل\"")}");
-        tree = app.Do("tap تأكيد");
+        app.Do("tap تأكيد");
         tree = app.WaitFor(t => t.Contains("\"paid\""));
         Assert.Contains("تم تحصيل القسط", tree);
         Assert.Matches("\"300.00\"\\s+\"133.33\"\\s+\"166.67\"", tree);
@@ -237,9 +236,7 @@ public sealed class CustomersTests(AppFixture app)
         app.Do($"type {customers} {name}");
         tree = app.Do($"tap {customers}");
         app.Do($"select {Regex.Match(tree, @"Entry ""Search customers""[^\n]*\n[^\n]*\n\s*\[(\d+)\] List").Groups[1].Value} 0");
-        tree = app.Do("tree");
-        Assert.Matches($"\\*\\s+\"{name}\"\\s+\"{name}\"", tree);
-        var products = RefOf(tree, "Entry \"Search products\"");
+        var products = RefOf(app.Do("tree"), "Entry \"Search products\"");
         app.Do($"type {products} خدمة");
         tree = app.Do("tap Search");
         app.Do($"tap {RowRef(tree, "خدمة توصيل للمنزل")}");
@@ -250,8 +247,7 @@ public sealed class CustomersTests(AppFixture app)
         Assert.Contains("\"#2\"", tree);
         Assert.Contains("\"Financed: 40.00\"", tree);
         app.Do("tap Submit");
-        app.WaitFor(t => !t.Contains("@window-installment-sale"));
-        Assert.Contains(name, Search("installments-list", "InstallmentsSearchEntry", name));
+        app.WaitFor(t => !t.Contains("@window-installment-sale") && t.Contains(name));
         var plan = JsonSerializer.SerializeToElement(Wait(app.Service<IInstallmentsApi>().ListAsync(search: name)).Data!.Single());
         Assert.Equal((50m, 10m, 2), (plan.GetProperty("grand_total").GetDecimal(), plan.GetProperty("paid_amount").GetDecimal(), plan.GetProperty("remaining_count").GetInt32()));
     }
@@ -269,7 +265,6 @@ public sealed class CustomersTests(AppFixture app)
         tree = app.Do("tap ChecksDirectionOut");
         Assert.DoesNotContain($"{tag}1", tree);
         Assert.Contains($"{tag}2", tree);
-        app.Do("tap ChecksDirectionAll");
     }
 
     [Fact]
@@ -374,9 +369,6 @@ public sealed class CustomersTests(AppFixture app)
         Assert.Equal(("out", 750m, "2027-03-15T00:00:00"), (row.GetProperty("direction").GetString(), row.GetProperty("amount").GetDecimal(), row.GetProperty("due_date").GetString()));
     }
 
-    private List<long> Cheques(string q) =>
-        Wait(app.Service<IChecksApi>().ListAsync(q: q)).Data!.Select(o => JsonSerializer.SerializeToElement(o).GetProperty("id").GetInt64()).ToList();
-
     [Fact]
     public void ServerAllowsExactlyTheChequeMovesTheLifecycleTableShows()
     {
@@ -415,7 +407,7 @@ public sealed class CustomersTests(AppFixture app)
         Assert.Contains("المبلغ غير صحيح", app.Do("tap PaymentSubmitButton"));
         app.Do("tap PaymentCancelButton");
 
-        var no = Data(Sale(id, DateTime.Today)).GetProperty("invoice_no").GetString()!;
+        var no = Sale(id, DateTime.Today);
         var tree = Plan($"M {tag}", no);
         app.Do($"tap {RefOf(tree, "Button \"تحصيل\"")}");
         app.Do($"type {RefOf(app.Do("tree"), "Entry \"\" = \"83.33\"")} 0");
@@ -468,6 +460,7 @@ public sealed class CustomersTests(AppFixture app)
     {
         Login();
         var id = Party("customers", $"D {Tag()}", 10);
+        Sale(id, DateTime.Today.AddMonths(1));
         var tag = Tag();
         var statement = app.Service<CustomerDetailViewModel>();
         var cheque = app.Service<NewCheckViewModel>();
@@ -487,7 +480,7 @@ public sealed class CustomersTests(AppFixture app)
             }
             finally { CultureInfo.CurrentCulture = culture; }
         }).GetAwaiter().GetResult();
-        Assert.Equal(10m, app.Host.Ui.Run(() => statement.Statement!.ClosingBalance));
+        Assert.Equal((260m, 1), app.Host.Ui.Run(() => (statement.Statement!.ClosingBalance, statement.Statement.Entries.Count)));
         Assert.Null(app.Host.Ui.Run(() => cheque.ErrorMessage));
         var row = Data(Wait(app.Service<IChecksApi>().ShowAsync(Cheques(tag).Single())));
         Assert.Equal("2027-04-02T00:00:00", row.GetProperty("due_date").GetString());

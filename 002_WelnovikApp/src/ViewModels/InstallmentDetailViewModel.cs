@@ -104,8 +104,9 @@ public partial class InstallmentDetailViewModel : ObservableObject, IQueryAttrib
     /// <summary>
     /// The instalment is collected as a customer payment against the plan's invoice
     /// (POST /customers/{customer_id}/payments with invoice_id), so the reloaded schedule shows it at
-    /// once; the server settles a plan's instalments in due order from the payments on its invoice. A cash collection passes the same shift gate as any other customer collection and puts
-    /// the cash into the open drawer.
+    /// once; the server settles a plan's instalments in due order from the payments on its invoice.
+    /// A cash collection passes the same shift gate as any other customer collection and puts the
+    /// cash into the open drawer.
     /// </summary>
     [RelayCommand]
     public async Task ConfirmCollectAsync()

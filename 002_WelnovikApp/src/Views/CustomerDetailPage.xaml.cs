@@ -5,11 +5,11 @@ namespace Welnovik.App.Views;
 
 public partial class CustomerDetailPage : ContentView, IWindowContent
 {
+	private readonly CustomerDetailViewModel _vm;
+
 	/// <summary>
 	/// View model comes from the caller; this view only binds it and never disposes it.
 	/// </summary>
-	private readonly CustomerDetailViewModel _vm;
-
 	public CustomerDetailPage(CustomerDetailViewModel vm)
 	{
 		InitializeComponent();
