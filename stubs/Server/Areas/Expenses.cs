@@ -73,10 +73,10 @@ public static partial class AreaEndpoints
                     CreatedBy = user.Id, CreatedByName = user.FullName, CreatedAt = DateTime.UtcNow,
                 });
                 if (method == "cheque")
-                    e.CheckId = store.AddExpenseCheque(new ExpenseCheque
+                    e.CheckId = store.AddExpenseCheque(new Cheque
                     {
-                        CheckNumber = checkNo!, BankName = J.S(b, "bank_name"), Amount = amount, DueDate = J.Date(b, "due_date"),
-                        Beneficiary = e.Beneficiary, ExpenseId = e.Id,
+                        Direction = "out", CheckNumber = checkNo!, BankName = J.S(b, "bank_name"), Amount = amount, DueDate = J.Date(b, "due_date"),
+                        Notes = e.Beneficiary, CreatedAt = DateTime.UtcNow,
                     }).Id;
                 return Wire.Ok(ExpenseDetail(store, e));
             }
@@ -91,7 +91,7 @@ public static partial class AreaEndpoints
                 var e = store.Expenses.FirstOrDefault(x => x.Id == id);
                 if (e is null) return Wire.Fail(404, "not_found", "المصروف غير موجود");
                 if (e.Status == "void") return Wire.Fail(422, "already_void", "المصروف ملغى بالفعل");
-                var cheque = store.ExpenseCheques.FirstOrDefault(c => c.Id == e.CheckId);
+                var cheque = store.Cheques.FirstOrDefault(c => c.Id == e.CheckId);
                 if (cheque is not null && cheque.Status != "pending")
                     return Wire.Fail(422, "check_not_pending", "لا يمكن إلغاء مصروف شيكه لم يعد معلّقًا");
                 e.Status = "void";
@@ -346,7 +346,7 @@ public static partial class AreaEndpoints
         row["drawer_session_id"] = e.DrawerSessionId;
         row["voided_by_name"] = e.VoidedByName;
         row["void_reason"] = e.VoidReason;
-        row["check"] = store.ExpenseCheques.FirstOrDefault(c => c.Id == e.CheckId) is { } c
+        row["check"] = store.Cheques.FirstOrDefault(c => c.Id == e.CheckId) is { } c
             ? new { c.Id, c.CheckNumber, c.BankName, c.Amount, c.DueDate, c.Direction, c.Status }
             : null;
         row["journal_entries"] = store.Ledger().Where(x => x.RefTable == "expenses" && x.RefId == e.Id).Select(JournalRow).ToList();

@@ -17,14 +17,6 @@ public sealed class Expense : Row
     public string? VoidedByName { get; set; } public string? VoidReason { get; set; } public DateTime? VoidedAt { get; set; }
 }
 
-/// <summary>An outgoing cheque written to pay an expense.</summary>
-public sealed class ExpenseCheque : Row
-{
-    public string CheckNumber { get; set; } = ""; public string? BankName { get; set; } public decimal Amount { get; set; }
-    public DateTime? DueDate { get; set; } public string Direction { get; set; } = "out"; public string Status { get; set; } = "pending";
-    public string? Beneficiary { get; set; } public long ExpenseId { get; set; }
-}
-
 public sealed record LedgerLine(long AccountId, decimal Debit, decimal Credit);
 
 public sealed record LedgerEntry(long Id, string EntryNo, DateTime Date, string Description, string RefTable, long RefId, List<LedgerLine> Lines)
@@ -36,7 +28,6 @@ public sealed record LedgerEntry(long Id, string EntryNo, DateTime Date, string 
 public sealed partial class Store
 {
     public readonly List<Expense> Expenses = new();
-    public readonly List<ExpenseCheque> ExpenseCheques = new();
 
     public const string CashAccount = "1100", BankAccount = "1110", ReceivablesAccount = "1200", InventoryAccount = "1300",
         PayablesAccount = "2100", VatAccount = "2200", ChequesPayableAccount = "2300", CapitalAccount = "3100",
@@ -61,7 +52,8 @@ public sealed partial class Store
         return e;
     }
 
-    public ExpenseCheque AddExpenseCheque(ExpenseCheque c) => Add(ExpenseCheques, c);
+    /// <summary>An outgoing cheque written to pay an expense, kept with the other cheques.</summary>
+    public Cheque AddExpenseCheque(Cheque c) => Add(Cheques, c);
 
     /// <summary>
     /// Records another area keeps (a pull bucket such as "members", or a public list field of the
