@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging.Messages;
+using Welnovik.Data.Entities;
 
 namespace Welnovik.App.ViewModels;
 
@@ -30,4 +31,30 @@ public partial class CartLine : ObservableObject
     /// </summary>
     partial void OnQuantityChanged(decimal value) => OnPropertyChanged(nameof(LineTotalGross));
     partial void OnDiscountPctChanged(decimal value) => OnPropertyChanged(nameof(LineTotalGross));
+
+    /// <summary>
+    /// One more unit of the product: its line's quantity goes up, or a new line takes the product's
+    /// own price and tax rate. Returns true when an existing line changed, which the cart raises no
+    /// event for. A product without a ServerId never matches an existing line, so each add appends
+    /// a separate line with ProductId 0.
+    /// </summary>
+    public static bool AddOne(ICollection<CartLine> cart, Product product)
+    {
+        var existing = cart.FirstOrDefault(l => l.ProductId == product.ServerId);
+        if (existing is not null)
+        {
+            existing.Quantity += 1m;
+            return true;
+        }
+        cart.Add(new CartLine
+        {
+            ProductId = product.ServerId ?? 0,
+            Sku = product.Sku,
+            Name = product.NameAr,
+            UnitPrice = product.SalePrice,
+            CostPrice = product.CostPrice,
+            TaxRate = product.TaxRate,
+        });
+        return false;
+    }
 }

@@ -209,24 +209,7 @@ public partial class InstallmentSaleViewModel : ObservableObject
     [RelayCommand]
     public void AddToCart(Product product)
     {
-        // A product without a ServerId never matches an existing line, so each add appends a
-        // separate line with ProductId 0.
-        var existing = Cart.FirstOrDefault(l => l.ProductId == product.ServerId);
-        if (existing is not null)
-        {
-            existing.Quantity += 1m;
-            RefreshTotals();
-            return;
-        }
-        Cart.Add(new CartLine
-        {
-            ProductId = product.ServerId ?? 0,
-            Sku = product.Sku,
-            Name = product.NameAr,
-            UnitPrice = product.SalePrice,
-            CostPrice = product.CostPrice,
-            TaxRate = product.TaxRate,
-        });
+        if (CartLine.AddOne(Cart, product)) RefreshTotals();
     }
 
     [RelayCommand]
