@@ -283,7 +283,7 @@ public sealed partial class Store
 
     private static OpResult Reject(string error) => new("rejected", null, error);
 
-    /// <summary>An id of 0 plus a _local_refs hint is the client fault S1 (04-sync.md): the reference was never resolved.</summary>
+    /// <summary>An id of 0 plus a _local_refs hint means the client never resolved the reference.</summary>
     private static string MissingRef(JsonElement p, string field) =>
         p.TryGetProperty("_local_refs", out _)
             ? $"{field} is 0 and _local_refs was not resolved by the client"

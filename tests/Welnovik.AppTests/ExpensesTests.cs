@@ -4,6 +4,7 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
+using Welnovik.Api;
 using Welnovik.App.Services;
 using Welnovik.App.ViewModels;
 using Welnovik.App.Views;
@@ -256,12 +257,13 @@ public sealed class ExpensesTests(AppFixture app)
     [Fact]
     public void R9_TrainerCommissionsListTheActiveTrainers()
     {
-        Fresh("gymadmin", "Qimma-Gym-2025");
-        var bucket = Api(HttpMethod.Get, "_stub/trainers");
-        var trainers = bucket.GetProperty("ok").GetBoolean() ? bucket.GetProperty("data").EnumerateArray().Count(t => t.GetProperty("is_active").ToString() != "0") : 0;
+        var tag = Fresh("gymadmin", "Qimma-Gym-2025");
+        var trainer = app.Service<ITrainersApi>().CreateAsync(new { name = "R9 " + tag, commission_pct = 10 }).Result.Data!;
+        var group = app.Service<IGroupsApi>().CreateAsync(new { name = "R9 " + tag, trainer_id = trainer.Id, capacity = 5 }).Result.Data!;
+        app.Service<IMembersApi>().CreateAsync(new { name = "R9 " + tag, gender = "m", plan = "monthly", group_id = group.Id, initial_payment = new { method = "cash", amount = 500 } }).Wait();
         var vm = OpenReport("عمولات المدربين");
-        Assert.Equal(trainers, vm.Commissions.Count);
-        Assert.Equal("commissions", vm.ActiveReport);
+        var row = vm.Commissions.Single(c => c.Name == "R9 " + tag);
+        Assert.Equal((10m, 50m, 0m, 50m), (row.CommissionPct, row.Accrued, row.Paid, row.Outstanding));
     }
 
     // ------------------------------------------------------------ rules and error paths

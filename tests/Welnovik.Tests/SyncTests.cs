@@ -186,9 +186,6 @@ public class SyncTests
             ? (200, """{"ok":true,"data":{"server_ts":"t","has_more":false}}""")
             : LocalApi.Applied(body, 5));
         var db = TestEnv.NewDb();
-        // Open the store first: ConnectionAsync hands out _conn before its tables exist, so two loops
-        // opening a fresh file together can race (reported, not mended here).
-        await db.ConnectionAsync();
         var client = api.Client<ISyncApi>();
         var push = new OutboxProcessor(new OutboxRepository(db), client);
         var pull = new DeltaPullWorker(db, client);

@@ -1,4 +1,3 @@
-using Welnovik.App.Resources.Strings;
 using Welnovik.App.Services;
 using Welnovik.App.ViewModels;
 

@@ -3,7 +3,6 @@ using Microsoft.Maui.Dispatching;
 using Refit;
 using Welnovik.Api;
 using Welnovik.App.Services;
-using Welnovik.Core.Contracts;
 
 namespace Welnovik.App.Views;
 

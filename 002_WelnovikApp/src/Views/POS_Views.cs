@@ -1,6 +1,4 @@
 using Welnovik.App.Services;
-using Welnovik.Core.Abstractions;
-using Welnovik.Core.Enums;
 using Welnovik.Data.Entities;
 
 namespace Welnovik.App.Views;
