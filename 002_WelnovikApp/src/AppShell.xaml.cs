@@ -115,6 +115,7 @@ public partial class AppShell : Shell
         {
             // إنهاء الجلسة.
             await _auth.LogoutAsync();
+            ServiceLocator.Get<WindowManager>().CloseAll();
             // ارجع إلى شاشة الدخول.
             await RootPageSwap.ToAsync(() => new NavigationPage(ServiceLocator.Get<LoginPage>()));
         }

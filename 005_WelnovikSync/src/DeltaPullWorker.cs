@@ -579,7 +579,8 @@ public sealed class DeltaPullWorker : IDeltaPullWorker
     /// <summary>
     /// Purchase-order lines ride nested inside each PO's own pull entry, not as a bucket of their
     /// own, so they go into a separate pass over the same page rather than through UpsertBucketAsync.
-    /// Each line is matched by its own server id and attached to the local header row.
+    /// Each line is matched by its own server id (or, before it has one, by order and product) and
+    /// attached to the local header row.
     /// </summary>
     private static async Task UpsertPurchaseOrderItemsAsync(
         SQLiteAsyncConnection conn, JsonElement? bucket)
@@ -605,15 +606,21 @@ public sealed class DeltaPullWorker : IDeltaPullWorker
                 var itemServerId = Lng(raw, "id");
                 if (itemServerId is null) continue;
 
+                var productId = Lng(raw, "product_id") ?? 0;
                 var existing = await conn.Table<PurchaseOrderItem>()
                     .Where(i => i.ServerId == itemServerId.Value)
+                    .FirstOrDefaultAsync()
+                    ?? await conn.Table<PurchaseOrderItem>()
+                    .Where(i => i.ServerId == null && i.PoLocalId == localPo.LocalId && i.ProductId == productId)
                     .FirstOrDefaultAsync();
 
                 // Lines match on their own server id across all headers, so a line moved to
-                // another PO is re-parented, not duplicated.
-                var item = existing ?? new PurchaseOrderItem { ServerId = itemServerId.Value };
+                // another PO is re-parented, not duplicated; a line written on the device before
+                // the push has no server id yet and is matched by its order and product.
+                var item = existing ?? new PurchaseOrderItem();
+                item.ServerId = itemServerId.Value;
                 item.PoLocalId = localPo.LocalId;
-                item.ProductId = Lng(raw, "product_id") ?? 0;
+                item.ProductId = productId;
                 item.Quantity = Dec(raw, "quantity");
                 item.ReceivedQty = Dec(raw, "received_qty");
                 item.UnitCost = Dec(raw, "unit_cost");

@@ -66,7 +66,8 @@ public sealed class SyncOrchestrator
 
         // Push comes before pull, so pulled data already reflects the changes just sent.
         await _outbox.FlushOnceAsync(ct);
-        await _delta.PullUntilCaughtUpAsync(ct);
+        try { await _delta.PullUntilCaughtUpAsync(ct); }
+        catch (Exception) { /* server unreachable: as in the pull loop, the next round picks it up */ }
     }
 
     public int PendingOutboxCount => _outbox.PendingCount;

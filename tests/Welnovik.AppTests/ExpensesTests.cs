@@ -266,6 +266,23 @@ public sealed class ExpensesTests(AppFixture app)
         Assert.Equal((10m, 50m, 0m, 50m), (row.CommissionPct, row.Accrued, row.Paid, row.Outstanding));
     }
 
+    [Fact]
+    public void E1_A2_R1_ALoadThatFailsShowsItsError()
+    {
+        Fresh();
+        Environment.SetEnvironmentVariable("WELNOVIK_API_BASE", "http://127.0.0.1:9/api");
+        try
+        {
+            foreach (var open in new[] { "open expenses-list", "open reports", "open accounts|tap AccountsTabJournal" })
+            {
+                app.Host.Ui.Run(() => app.Service<WindowManager>().CloseAll());
+                foreach (var verb in open.Split('|')) app.Do(verb);
+                app.WaitFor(t => t.Contains("\"Connection refused (127.0.0.1:9)\""));
+            }
+        }
+        finally { Environment.SetEnvironmentVariable("WELNOVIK_API_BASE", app.ApiBase); }
+    }
+
     // ------------------------------------------------------------ rules and error paths
 
     [Fact]

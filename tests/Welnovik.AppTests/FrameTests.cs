@@ -87,13 +87,15 @@ public sealed class FrameTests(AppFixture app)
         System.Text.Json.JsonDocument.Parse(File.ReadAllText(secureFile)).RootElement.GetProperty("zw_token").GetString()!;
 
     [Fact]
-    public void F5_SignOutStopsSyncAndForgetsTheToken()
+    public void F5_SignOutStopsSyncForgetsTheTokenAndClosesTheWindows()
     {
         app.Login("admin", "Waha-Admin-2025");
+        app.Do("open accounts");
         app.Do("tap TopbarLogoutButton");
         app.WaitFor(t => t.StartsWith("== NavigationPage"));
         Assert.True(string.IsNullOrEmpty(Token()));
         Assert.False(app.Service<SyncOrchestrator>().IsRunning);
+        Assert.DoesNotContain("@window-accounts", app.Login("cashier", "Waha-Cash-2025"));
     }
 
     [Fact]
@@ -116,6 +118,10 @@ public sealed class FrameTests(AppFixture app)
         Assert.Contains("@close-sales", app.Do("tree"));
         app.Do("tap close-sales");
         Assert.DoesNotContain(app.Host.Ui.Run(() => manager.Snapshot.ToList()), w => w.Key == "sales");
+        app.Do("open customers");
+        app.Do("open inventory");
+        var tree = app.Do("open customers");
+        Assert.True(tree.IndexOf("@window-customers") > tree.IndexOf("@window-inventory"), "a focused window is drawn above the others");
     }
 
     [Fact]

@@ -369,6 +369,17 @@ public sealed class GymTests
     }
 
     [Fact]
+    public void GA2_ASessionsMemberSeesTheSessionTheVisitUsedAndThePlanName()
+    {
+        var m = Members.CreateAsync(new { name = $"حصص {_tag}", gender = "m", plan = "sessions-8" }).Result.Data!;
+        GymLabels.SetCatalog(MembershipPlan.Legacy()); // as before the members screen is first opened
+        Open("attendance");
+        var tree = Scan(m.Code);
+        Assert.Contains($"{m.Name} — {m.Code} — متبقي 7 من 8 حصة", tree);
+        Assert.Contains("\"٨ حصص\"", After(tree, "@AttendanceTodayList"));
+    }
+
+    [Fact]
     public void GA3_OfflineCheckInIsKeptLocallyAndSentLater()
     {
         var m = Member("بدون شبكة");

@@ -171,6 +171,12 @@ public sealed class PosTests(AppFixture app)
         Assert.Equal("credit", inv.GetProperty("payment_method").GetString());
         var after = Get("/_stub/customers").EnumerateArray().First(c => c.GetProperty("name").GetString() == Fajr);
         Assert.Equal(balance.GetProperty("current_balance").GetDecimal() + 110m, after.GetProperty("current_balance").GetDecimal());
+
+        Sale("Balance", "50", "الفجر", "WA-201"); // the part handed over is cash, the rest goes on account
+        Flush();
+        Assert.Equal(50m, LastInvoice().GetProperty("paid_amount").GetDecimal());
+        var partial = Get("/_stub/customers").EnumerateArray().First(c => c.GetProperty("name").GetString() == Fajr);
+        Assert.Equal(after.GetProperty("current_balance").GetDecimal() + 60m, partial.GetProperty("current_balance").GetDecimal());
     }
 
     [Fact]

@@ -367,13 +367,16 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST6_SyncNowPushesTheOutboxAndPulls()
+    public void ST6_SyncNowPushesTheOutboxAndPullsAndTakesAnUnreachableServerInItsStride()
     {
         var vm = Settings();
         var name = "عميل مزامنة " + Tag();
         app.Host.Ui.Run(() => app.Service<OutboxRepository>().EnqueueAsync("customer", "create", JsonSerializer.Serialize(new { name }))).Wait();
         var sync = app.Service<SyncOrchestrator>();
         Assert.True(sync.IsRunning);
+        Environment.SetEnvironmentVariable("WELNOVIK_API_BASE", "http://127.0.0.1:9/api");
+        try { app.Host.Ui.Run(vm.SyncNowAsync).Wait(); } // unreachable: nothing thrown
+        finally { Environment.SetEnvironmentVariable("WELNOVIK_API_BASE", app.ApiBase); }
         app.Do("tap SettingsSyncNow");
         app.WaitFor(_ => Stub("customers").EnumerateArray().Any(c => c.GetProperty("name").GetString() == name));
         var tree = app.WaitFor(t => t.Contains("عمليات بانتظار الرفع: 0") && vm.LastPulledAt is not null);
@@ -388,6 +391,7 @@ public sealed class StaffTests(AppFixture app)
         app.Do("tap SettingsLogout");
         Assert.Contains("Entry \"Username\"", app.WaitFor(t => t.StartsWith("== NavigationPage")));
         Assert.True(string.IsNullOrEmpty(SecureStorage.Default.GetAsync("zw_token").Result));
+        Assert.Empty(app.Host.Ui.Run(() => app.Service<WindowManager>().Snapshot.ToList()));
     }
 
     [Fact]

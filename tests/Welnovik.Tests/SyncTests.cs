@@ -167,6 +167,26 @@ public class SyncTests
         Assert.NotNull(worker.LastPulledAt);
     }
 
+    [Fact] // L17, U3
+    public async Task Pulled_order_lines_take_the_place_of_the_devices_own_lines()
+    {
+        using var api = new LocalApi((path, body) => path.Contains("/sync/pull")
+            ? (200, """{"ok":true,"data":{"purchase_orders":[{"id":40,"po_no":"PO-1","items":[{"id":401,"product_id":5,"quantity":10},{"id":402,"product_id":6,"quantity":4}]}],"server_ts":"t","has_more":false}}""")
+            : LocalApi.Applied(body, 40));
+        var db = TestEnv.NewDb();
+        var client = api.Client<ISyncApi>();
+        var svc = Service(db, client);
+        var po = await svc.RecordPurchaseOrderAsync(new PurchaseOrder { SupplierId = 1, BranchId = 1 },
+            [new PurchaseOrderItem { ProductId = 5, Quantity = 10 }, new PurchaseOrderItem { ProductId = 6, Quantity = 4 }]);
+        await new OutboxProcessor(new OutboxRepository(db), client).FlushOnceAsync();
+        await new DeltaPullWorker(db, client).PullUntilCaughtUpAsync();
+
+        var purchases = new PurchaseRepository(db);
+        Assert.Equal([401L, 402L], (await purchases.ItemsAsync(po)).Select(i => i.ServerId!.Value).Order());
+        await svc.RecordPurchaseReceiveAsync(40, [new PoReceiveLine(401, 5, 10), new PoReceiveLine(402, 6, 4)], 1, null);
+        Assert.Equal("received", (await db.ConnectionAsync().Result.FindAsync<PurchaseOrder>(po))!.DeliveryStatus);
+    }
+
     [Theory]
     [InlineData("""{"ok":false,"error":{"message":"down"}}""", 1, false)]
     [InlineData("""{"ok":true,"data":{"server_ts":"t","has_more":true}}""", 25, true)]

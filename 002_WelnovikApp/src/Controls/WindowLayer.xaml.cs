@@ -48,8 +48,8 @@ public partial class WindowLayer : ContentView
         foreach (var orphan in _frames.Keys.Where(id => !liveIds.Contains(id)).ToList())
             _frames.Remove(orphan);
 
-        // Every child is detached before re-adding, so the order in the grid always matches the
-        // snapshot order and later windows are drawn above earlier ones.
+        // Every child is detached before re-adding, so the order in the grid always follows the
+        // windows' depth and a window with a higher depth (opened or focused later) is drawn above.
         while (StackHost.Children.Count > 0)
             StackHost.Children.RemoveAt(StackHost.Children.Count - 1);
 
@@ -58,7 +58,7 @@ public partial class WindowLayer : ContentView
         IsVisible = stack.Count > 0;
         InputTransparent = stack.Count == 0;
 
-        foreach (var entry in stack)
+        foreach (var entry in stack.OrderBy(w => w.Depth))
         {
             var isTop = _windows.IsTop(entry.Id);
             if (!_frames.TryGetValue(entry.Id, out var frame))

@@ -20,6 +20,7 @@ public partial class AttendanceViewModel : ObservableObject
 {
     private readonly IAttendanceApi _api;
     private readonly IMembersApi _membersApi;
+    private readonly IMembershipPlansApi _plansApi;
     private readonly MemberRepository _members;
     private readonly AttendanceRepository _attendance;
     private readonly SyncService _sync;
@@ -52,10 +53,11 @@ public partial class AttendanceViewModel : ObservableObject
     private int _total, _male, _female;
 
     public AttendanceViewModel(IAttendanceApi api, IMembersApi membersApi, MemberRepository members,
-        AttendanceRepository attendance, SyncService sync, IDialogService dialogs)
+        AttendanceRepository attendance, SyncService sync, IDialogService dialogs, IMembershipPlansApi plansApi)
     {
         _api = api;
         _membersApi = membersApi;
+        _plansApi = plansApi;
         _members = members;
         _attendance = attendance;
         _sync = sync;
@@ -70,6 +72,8 @@ public partial class AttendanceViewModel : ObservableObject
         DateText = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         try
         {
+            // the plan names the rows show, as the members screen loads them
+            try { GymLabels.SetCatalog((await _plansApi.ListAsync(1)).Data); } catch { /* non-fatal */ }
             var env = await _api.ListAsync(date: DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             if (!env.Ok)
             {
@@ -141,6 +145,7 @@ public partial class AttendanceViewModel : ObservableObject
                     MemberName = member.Name, Gender = member.Gender, Plan = member.Plan,
                     GroupName = member.GroupName, Status = member.Status, PhotoUrl = member.PhotoUrl,
                 });
+                if (member.HasSessions) member.SessionsRemaining--; // the visit used one session
                 ShowResult(true, $"تم تسجيل دخول {member.Name}", member);
             }
             catch (Exception ex) when (ApiErrorReader.IsUnreachable(ex))
@@ -182,6 +187,7 @@ public partial class AttendanceViewModel : ObservableObject
         };
         await _sync.RecordAttendanceCheckInAsync(entry, notes: null, force: false);
         AddRow(ToRow(entry));
+        if (member.HasSessions) member.SessionsRemaining--;
         ShowResult(true, $"تم تسجيل دخول {member.Name} — بدون اتصال، يُرسل عند عودة الاتصال", member);
     }
 

@@ -109,6 +109,7 @@ public partial class SettingsViewModel : ObservableObject
         try
         {
             await _auth.LogoutAsync();
+            ServiceLocator.Get<WindowManager>().CloseAll();
             // The login page is resolved from the app's service container and becomes the new root
             // inside a fresh NavigationPage.
             await RootPageSwap.ToAsync(() => new NavigationPage(

@@ -20,6 +20,10 @@ public partial class AccountsPage : ContentView, IWindowContent
         var headingStack = new VerticalStackLayout { Spacing = 4 };
         headingStack.Children.Add(new Label { Text = "الحسابات", Style = Resource<Style>("HeadingXl") });
         headingStack.Children.Add(new Label { Text = "دليل الحسابات وأرصدتها الحالية", Style = Resource<Style>("SecondaryLabel") });
+        var errorLabel = new Label { TextColor = Resource<Color>("Danger") };
+        errorLabel.SetBinding(Label.TextProperty, nameof(AccountsViewModel.ErrorMessage));
+        errorLabel.SetBinding(IsVisibleProperty, new Binding(nameof(AccountsViewModel.ErrorMessage), converter: Resource<IValueConverter>("StringToBoolConverter")));
+        headingStack.Children.Add(errorLabel);
         contentStack.Children.Add(headingStack);
 
         var kpiGrid = new Grid

@@ -33,6 +33,11 @@ public partial class ReportsPage : ContentView, IWindowContent
             }
         };
 
+        var res = Application.Current!.Resources;
+        var errorLabel = new Label { TextColor = (Color)res["Danger"] };
+        errorLabel.SetBinding(Label.TextProperty, nameof(ReportsViewModel.ErrorMessage));
+        errorLabel.SetBinding(IsVisibleProperty, new Binding(nameof(ReportsViewModel.ErrorMessage), converter: (IValueConverter)res["StringToBoolConverter"]));
+
         // Profit and loss
         var pnlCard = new Border { Padding = 12 };
         var pnlHidden = new DataTrigger(typeof(Border))
@@ -196,7 +201,7 @@ public partial class ReportsPage : ContentView, IWindowContent
             {
                 Padding = 16,
                 Spacing = 16,
-                Children = { filters, pnlCard, membershipSection, reports, reportSection }
+                Children = { filters, errorLabel, pnlCard, membershipSection, reports, reportSection }
             }
         };
         Content = refresh;
