@@ -1,7 +1,8 @@
 // Stand-in for the Welnovik app's REST backend (the real one is not in this repo), for running the
 // app here. Plain ASP.NET Core minimal API, all data in memory (lost on exit), listening on
 // 127.0.0.1 only; the port comes from --urls (default http://127.0.0.1:5080). Routes live under
-// /api and answer with the app's envelope {ok,data,meta} or {ok:false,error:{code,message}} + 4xx.
+// /api and answer with the app's envelope {ok,data,meta} or {ok:false,error:{code,message}} + 4xx
+// (+ 200 where a screen reads the refusal from the envelope: Refuse in Areas/AreaEndpoints.cs).
 //
 //   dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080
 //
@@ -59,11 +60,13 @@ app.Use(async (ctx, next) =>
     }
 });
 
-// Bearer token check for everything under /api except login and the test hook.
+// Bearer token check for everything under /api except login, the test hook, and a member's photo
+// and card, which are read by their address (an image, the browser) without the app's token.
 app.Use(async (ctx, next) =>
 {
     var path = ctx.Request.Path;
-    if (path.StartsWithSegments("/api") && !path.StartsWithSegments("/api/auth/login") && !path.StartsWithSegments("/api/_stub"))
+    var byAddress = HttpMethods.IsGet(ctx.Request.Method) && path.Value?.Split('/') is ["", "api", "members", _, "photo" or "card"];
+    if (path.StartsWithSegments("/api") && !path.StartsWithSegments("/api/auth/login") && !path.StartsWithSegments("/api/_stub") && !byAddress)
     {
         var header = ctx.Request.Headers.Authorization.ToString();
         var token = header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? header[7..].Trim() : "";
@@ -116,6 +119,7 @@ api.MapPost("/auth/login", async (HttpRequest req) =>
     if (username == "" || password == "") return Wire.Fail(422, "validation_error", "اسم المستخدم وكلمة المرور مطلوبان");
     var user = config.Users.FirstOrDefault(u => string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase) && u.Password == password);
     if (user is null) return Wire.Fail(401, "invalid_credentials", "اسم المستخدم أو كلمة المرور غير صحيحة");
+    lock (store.Gate) if (store.InactiveUsers.Contains(user.Id)) return Wire.Fail(403, "inactive_user", "هذا الحساب معطّل، راجع مدير النظام");
     var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
     token = Sign($"{user.Id}.{token}");
     user.LastLoginAt = DateTime.UtcNow;

@@ -533,6 +533,7 @@ public sealed partial class Store
         var parts = (since ?? "").Split('.');
         if (parts.Length == 2 && parts[0] == _epoch && long.TryParse(parts[1], out var v) && v <= _version) from = v;
         var wanted = string.IsNullOrWhiteSpace(entities) ? null : entities.Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries).ToHashSet();
+        DeriveBalances(); // accounts carry their balance, which follows the ledger
 
         var changed = new List<(string Bucket, Row Row)>();
         if (Settings.Version > from && (wanted is null || wanted.Contains("company_settings"))) changed.Add(("company_settings", Settings));

@@ -148,6 +148,31 @@ public sealed class ExpensesTests(AppFixture app)
         app.WaitFor(_ => vm.TrialBalance is { Accounts.Count: 0, TotalDebit: 0 });
     }
 
+    [Fact]
+    public void A4_OneJournalTakesClearedChequesReceivedStockGymMoneyAndOpeningDebts()
+    {
+        var tag = Fresh();
+        var check = Expense(500, "5900", "cheque", tag, "CH-" + tag).GetProperty("check_id").GetInt64();
+        var po = Push(("purchase_order", "create", new { supplier_id = 1, branch_id = 1, items = new[] { new { product_id = 9, quantity = 10 } } }));
+        app.Do("open accounts");
+        var vm = Vm<AccountsViewModel>();
+        app.WaitFor(_ => !vm.IsBusy && vm.Balances.Count > 0);
+        var codes = new[] { "1100", "1200", "1300", "2300" };
+        decimal[] Balances() => codes.Select(c => vm.Balances.First(a => a.Code == c).Balance).ToArray();
+        var before = Balances();
+        var item = Api(HttpMethod.Get, $"purchases/{po}").GetProperty("data").GetProperty("items")[0].GetProperty("id").GetInt64();
+        Push(("purchase_order", "receive", new { po_id = po, lines = new[] { new { po_item_id = item, qty_received = 10 } } }));
+        var entry = Api(HttpMethod.Post, $"checks/{check}/clear", new { }).GetProperty("data").GetProperty("journal_entries").EnumerateArray().Last();
+        Api(HttpMethod.Post, "members", new { name = tag, plan = "monthly", initial_payment = new { method = "cash", amount = 350 } });
+        Api(HttpMethod.Post, $"_stub/customers/{Random.Shared.Next(10000, 99999)}", new { name = tag, current_balance = 200 });
+        app.Host.Ui.Run(() => vm.LoadCommand.Execute(null));
+        app.WaitFor(_ => !vm.IsBusy && Balances()[2] != before[2]);
+        // cash from the subscription, the customer's opening debt, the received stock at cost, the cleared cheque
+        Assert.Equal(new[] { before[0] + 350, before[1] + 200, before[2] + 30, before[3] - 500 }, Balances());
+        app.Do("tap AccountsTabJournal");
+        app.WaitFor(t => t.Contains(Str(entry, "entry_no")) && t.Contains(Str(entry, "description")));
+    }
+
     // ------------------------------------------------------------ reports
 
     [Fact]
@@ -285,8 +310,8 @@ public sealed class ExpensesTests(AppFixture app)
         app.Do("tap NewExpenseMethodCash");
         Api(HttpMethod.Post, $"_stub/accounts/{account}", new { is_active = false });
         app.Do("tap NewExpenseSubmitButton");
-        // the rejection (422) reaches ErrorMessage as Refit's exception text; the form stays open
-        Assert.Contains("@NewExpensePage", app.WaitFor(t => t.Contains("422 (Unprocessable Entity)")));
+        // the server's refusal reaches ErrorMessage; the form stays open
+        Assert.Contains("@NewExpensePage", app.WaitFor(t => t.Contains("اختر تصنيف مصروف صحيحًا")));
         Assert.Equal(0, Api(HttpMethod.Get, $"expenses?category_account_id={account}").GetProperty("meta").GetProperty("total").GetInt32());
     }
 
@@ -305,14 +330,15 @@ public sealed class ExpensesTests(AppFixture app)
         app.Do("tap ExpenseDetailVoidButton");
         app.WaitFor(t => t.Contains("?? alert"));
         app.Do("answer yes");
-        app.WaitFor(t => t.Contains("422 (Unprocessable Entity)"));
+        app.WaitFor(t => t.Contains("المصروف ملغى بالفعل"));
     }
 
     [Fact]
     public void Accounts_FallBackToThePulledChartWhenTheServerIsDown()
     {
         Fresh();
-        app.WaitFor(_ => app.Service<Welnovik.Data.Repos.AccountRepository>().BalancesAsync().Result.Any(a => a.Code == "5900"));
+        var stock = decimal.Parse(Str(Api(HttpMethod.Get, "accounts/balances").GetProperty("data").EnumerateArray().First(a => Str(a, "code") == "1300"), "balance"), CultureInfo.InvariantCulture);
+        app.WaitFor(_ => app.Service<Welnovik.Data.Repos.AccountRepository>().BalancesAsync().Result.Any(a => a.Code == "1300" && a.Balance == stock));
         app.StopServer();
         try
         {
@@ -320,6 +346,7 @@ public sealed class ExpensesTests(AppFixture app)
             var vm = Vm<AccountsViewModel>();
             app.WaitFor(_ => !vm.IsBusy && vm.Balances.Count > 0);
             Assert.Contains(vm.Balances, a => a.Code == "5900");
+            Assert.Contains(stock.ToString("N2"), app.Do("tree"));
             Assert.Null(vm.ErrorMessage);
         }
         finally

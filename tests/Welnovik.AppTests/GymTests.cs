@@ -236,11 +236,14 @@ public sealed class GymTests
     {
         var png = Path.Combine(Path.GetTempPath(), $"member-{_tag}.png");
         File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-        OpenFile(Member("صورة"));
+        var m = Member("صورة");
+        OpenFile(m);
         app.Do("tap MemberChangePhoto");
         app.WaitFor(t => t.Contains("?? file: اختر صورة العضو"));
         app.Do($"answer {png}");
         app.WaitFor(t => t.Contains("Image @MemberPhoto") && t.Contains("@MemberRemovePhoto"));
+        using (var http = new HttpClient()) // an image is fetched by its address, without the app's token
+            Assert.Equal(File.ReadAllBytes(png), http.GetByteArrayAsync(Members.ShowAsync(m.Id).Result.Data!.PhotoUrl).Result);
         app.Do("tap MemberRemovePhoto");
         app.Do("answer yes");
         app.WaitFor(t => !t.Contains("Image @MemberPhoto") && !t.Contains("@MemberRemovePhoto"));
@@ -252,6 +255,8 @@ public sealed class GymTests
         var m = Member("بطاقة");
         OpenFile(m);
         Assert.Contains($">> open {app.ApiBase}/members/{m.Id}/card", app.Do("tap MemberSendCard"));
+        using var browser = new HttpClient();
+        Assert.Contains(m.Code, browser.GetStringAsync($"{app.ApiBase}/members/{m.Id}/card").Result);
     }
 
     // ---------------------------------------------------------------- trainers and groups

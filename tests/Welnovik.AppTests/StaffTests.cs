@@ -218,10 +218,12 @@ public sealed class StaffTests(AppFixture app)
         app.Do("answer yes");
         var row = Row(app.WaitFor(t => Row(t, name).Contains("معطّل")), name);
         Assert.Contains("Button \"تفعيل\"", row);
+        Assert.False(CanSignIn(user, "Emp-2025"));
         TapInRow(name, "@EmployeeToggleActiveButton");
         app.WaitFor(t => t.Contains("?? alert"));
         app.Do("answer yes");
         app.WaitFor(t => vm.Employees.First(e => e.Username == user).IsActive);
+        Assert.True(CanSignIn(user, "Emp-2025"));
     }
 
     [Fact]

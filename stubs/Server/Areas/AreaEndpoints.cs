@@ -22,4 +22,10 @@ public static partial class AreaEndpoints
 
     /// <summary>The signed-in user of the request (set by the token check in Program.cs).</summary>
     public static UserCfg User(HttpContext ctx) => (UserCfg)ctx.Items["user"]!;
+
+    /// <summary>
+    /// A refusal as 200 with {ok:false, error}, for screens that read the envelope's ok and
+    /// error.message (Refit would throw on a 4xx status before they could show the message).
+    /// </summary>
+    private static IResult Refuse(string code, string message) => Wire.Fail(200, code, message);
 }

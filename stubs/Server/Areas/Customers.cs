@@ -8,8 +8,8 @@
 //   GET  /installments                   ?filter&search&page&per_page;  GET /installments/{id}
 //   GET  /checks                         ?direction&status&customer_id&supplier_id&q&page&per_page
 //   GET  /checks/{id};  POST /checks/{id}/deposit|clear|bounce|cancel|endorse
-// A refusal answers 200 with {ok:false, error}: these screens read the envelope's ok and
-// error.message (Refit would throw on a 4xx status before they could show the message).
+// A refusal answers 200 with {ok:false, error} (Refuse in AreaEndpoints.cs): these screens read
+// the envelope's ok and error.message.
 using System.Globalization;
 using System.Text.Json;
 
@@ -21,7 +21,6 @@ public static partial class AreaEndpoints
     {
         static DateTime? Day(string? s) =>
             DateTime.TryParseExact(s, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var d) ? d : null;
-        static IResult Refuse(string code, string message) => Wire.Fail(200, code, message);
         static IResult Page(List<Dictionary<string, object?>> rows, int page, int perPage)
         {
             page = Math.Max(1, page);

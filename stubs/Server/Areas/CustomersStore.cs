@@ -137,13 +137,10 @@ public sealed partial class Store
     /// <summary>
     /// Every move on the customer's account, oldest first: a sale debits its total and credits what
     /// was paid at the till, a refund credits the goods back (and debits cash handed back), a
-    /// payment credits its amount (a reversal debits it). The balance before the first move is what
-    /// makes the moves end at the customer's current balance.
+    /// payment credits its amount (a reversal debits it).
     /// </summary>
-    public object? CustomerStatement(long id, DateTime? from, DateTime? to)
+    private List<(DateTime At, string Kind, string Ref, string Description, decimal Debit, decimal Credit)> CustomerMoves(long id)
     {
-        var cust = Customers.FirstOrDefault(c => c.Id == id);
-        if (cust is null) return null;
         var moves = new List<(DateTime At, string Kind, string Ref, string Description, decimal Debit, decimal Credit)>();
         foreach (var i in Invoices.Where(i => i.CustomerId == id))
         {
@@ -157,10 +154,21 @@ public sealed partial class Store
             moves.Add((p.CreatedAt, "payment", p.Reference ?? $"PAY-{p.Id:D6}", p.Notes ?? (p.Amount > 0 ? "دفعة " : "رد دفعة ") + p.Method,
                 Math.Max(-p.Amount, 0), Math.Max(p.Amount, 0)));
         moves.Sort((a, b) => a.At.CompareTo(b.At));
+        return moves;
+    }
 
+    /// <summary>The balance before the first move: what makes the moves end at the customer's current balance.</summary>
+    public decimal OpeningBalance(Customer c) => c.CurrentBalance - CustomerMoves(c.Id).Sum(m => m.Debit - m.Credit);
+
+    /// <summary>The moves of the period, each with the balance after it.</summary>
+    public object? CustomerStatement(long id, DateTime? from, DateTime? to)
+    {
+        var cust = Customers.FirstOrDefault(c => c.Id == id);
+        if (cust is null) return null;
+        var moves = CustomerMoves(id);
         var start = from?.Date ?? DateTime.MinValue;
         var end = to?.Date.AddDays(1) ?? DateTime.MaxValue;
-        var balance = cust.CurrentBalance - moves.Sum(m => m.Debit - m.Credit);
+        var balance = OpeningBalance(cust);
         balance += moves.Where(m => m.At < start).Sum(m => m.Debit - m.Credit);
         var opening = balance;
         var entries = new List<object>();

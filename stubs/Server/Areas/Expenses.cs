@@ -1,6 +1,7 @@
 // Endpoints of the expenses, accounts and reports screens. Expenses (and the cheques paying them)
 // are stored as sent; balances, the journal, the trial balance and every report are derived from
-// the store's records at request time (Store.Ledger() in ExpensesStore.cs).
+// the store's records at request time (Store.Ledger() in ExpensesStore.cs). A refusal answers 200
+// with {ok:false, error} (Refuse): these screens read the envelope's ok and error.message.
 using System.Globalization;
 using System.Text.Json;
 
@@ -46,24 +47,24 @@ public static partial class AreaEndpoints
             lock (store.Gate)
                 return store.Expenses.FirstOrDefault(e => e.Id == id) is { } e
                     ? Wire.Ok(ExpenseDetail(store, e))
-                    : Wire.Fail(404, "not_found", "المصروف غير موجود");
+                    : Refuse("not_found", "المصروف غير موجود");
         });
 
         api.MapPost("/expenses", async (HttpContext ctx) =>
         {
             if (await Wire.Body(ctx.Request) is not JsonElement b || b.ValueKind != JsonValueKind.Object)
-                return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
+                return Refuse("bad_request", "الطلب ليس JSON صالحًا");
             var user = User(ctx);
             var amount = J.D(b, "amount");
             var method = J.S(b, "method") ?? "cash";
             var checkNo = J.S(b, "check_number")?.Trim();
             lock (store.Gate)
             {
-                if (amount <= 0) return Wire.Fail(422, "validation_error", "المبلغ يجب أن يكون أكبر من صفر");
+                if (amount <= 0) return Refuse("validation_error", "المبلغ يجب أن يكون أكبر من صفر");
                 var category = ExpenseCategories(store).FirstOrDefault(a => a.Id == J.L(b, "category_id"));
-                if (category is null) return Wire.Fail(422, "validation_error", "اختر تصنيف مصروف صحيحًا");
-                if (!ExpenseMethods.Contains(method)) return Wire.Fail(422, "validation_error", $"طريقة الدفع '{method}' غير معروفة");
-                if (method == "cheque" && string.IsNullOrEmpty(checkNo)) return Wire.Fail(422, "validation_error", "رقم الشيك مطلوب عند الدفع بشيك");
+                if (category is null) return Refuse("validation_error", "اختر تصنيف مصروف صحيحًا");
+                if (!ExpenseMethods.Contains(method)) return Refuse("validation_error", $"طريقة الدفع '{method}' غير معروفة");
+                if (method == "cheque" && string.IsNullOrEmpty(checkNo)) return Refuse("validation_error", "رقم الشيك مطلوب عند الدفع بشيك");
                 var branchId = user.BranchId ?? 1;
                 var e = store.AddExpense(new Expense
                 {
@@ -89,11 +90,11 @@ public static partial class AreaEndpoints
             lock (store.Gate)
             {
                 var e = store.Expenses.FirstOrDefault(x => x.Id == id);
-                if (e is null) return Wire.Fail(404, "not_found", "المصروف غير موجود");
-                if (e.Status == "void") return Wire.Fail(422, "already_void", "المصروف ملغى بالفعل");
+                if (e is null) return Refuse("not_found", "المصروف غير موجود");
+                if (e.Status == "void") return Refuse("already_void", "المصروف ملغى بالفعل");
                 var cheque = store.Cheques.FirstOrDefault(c => c.Id == e.CheckId);
                 if (cheque is not null && cheque.Status != "pending")
-                    return Wire.Fail(422, "check_not_pending", "لا يمكن إلغاء مصروف شيكه لم يعد معلّقًا");
+                    return Refuse("check_not_pending", "لا يمكن إلغاء مصروف شيكه لم يعد معلّقًا");
                 e.Status = "void";
                 e.VoidReason = body is JsonElement b ? J.S(b, "reason") : null;
                 e.VoidedByName = user.FullName;
@@ -114,12 +115,12 @@ public static partial class AreaEndpoints
         {
             lock (store.Gate)
             {
-                var lines = store.Ledger().SelectMany(x => x.Lines).ToList();
+                store.DeriveBalances();
                 // id and balance as strings, the way the real backend (MySQL via PDO) sends them
                 return Wire.Ok(store.Accounts.Where(a => a.IsActive).OrderBy(a => a.Code).Select(a => new
                 {
                     id = a.Id.ToString(CultureInfo.InvariantCulture), a.Code, a.NameAr, a.Type, a.ParentId,
-                    balance = Natural(a.Type, lines.Where(l => l.AccountId == a.Id).Sum(l => l.Debit - l.Credit)).ToString("F2", CultureInfo.InvariantCulture),
+                    balance = a.Balance.ToString("F2", CultureInfo.InvariantCulture),
                 }).ToList());
             }
         });
@@ -201,7 +202,7 @@ public static partial class AreaEndpoints
         api.MapGet("/reports/vat", (string? month) =>
         {
             if (!DateTime.TryParseExact(month, "yyyy-MM", CultureInfo.InvariantCulture, DateTimeStyles.None, out var m))
-                return Wire.Fail(422, "validation_error", "الشهر مطلوب بصيغة yyyy-MM");
+                return Refuse("validation_error", "الشهر مطلوب بصيغة yyyy-MM");
             lock (store.Gate)
             {
                 var sales = store.Invoices.Where(i => i.IssuedAt >= m && i.IssuedAt < m.AddMonths(1)).ToList();
@@ -359,7 +360,7 @@ public static partial class AreaEndpoints
     };
 
     /// <summary>Debit-minus-credit as the account's own side: positive for a normal balance.</summary>
-    private static decimal Natural(string type, decimal debitMinusCredit) =>
+    internal static decimal Natural(string type, decimal debitMinusCredit) =>
         type is "asset" or "expense" ? debitMinusCredit : -debitMinusCredit;
 
     /// <summary>Optional yyyy-MM-dd bounds; "to" counts its whole day.</summary>
@@ -379,5 +380,5 @@ public static partial class AreaEndpoints
         return true;
     }
 
-    private static IResult BadDate() => Wire.Fail(422, "validation_error", "التاريخ يجب أن يكون بصيغة yyyy-MM-dd");
+    private static IResult BadDate() => Refuse("validation_error", "التاريخ يجب أن يكون بصيغة yyyy-MM-dd");
 }

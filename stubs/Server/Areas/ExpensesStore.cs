@@ -1,7 +1,7 @@
 // Records of the expenses area (expenses and the cheques that fund them), the extra accounts they
 // post to, and the ledger: journal entries derived on demand from the store's records (stock,
-// invoices, payments, purchase orders, expenses), which balances, the trial balance, the journal
-// and the P&L read.
+// customers, invoices, payments, purchase orders and returns, cheques, expenses, gym subscriptions
+// and trainer payouts), which balances, the trial balance, the journal and the P&L read.
 using System.Collections;
 using System.Text.Json;
 
@@ -30,17 +30,17 @@ public sealed partial class Store
     public readonly List<Expense> Expenses = new();
 
     public const string CashAccount = "1100", BankAccount = "1110", ReceivablesAccount = "1200", InventoryAccount = "1300",
-        PayablesAccount = "2100", VatAccount = "2200", ChequesPayableAccount = "2300", CapitalAccount = "3100",
+        InTransitAccount = "1310", PayablesAccount = "2100", VatAccount = "2200", ChequesPayableAccount = "2300", CapitalAccount = "3100",
         SalesAccount = "4100", CostOfSalesAccount = "5100";
 
-    /// <summary>Expense categories (expense accounts) and the accounts expenses and opening stock post to.</summary>
+    /// <summary>Expense categories (expense accounts) and the accounts expenses, opening balances and orders not yet received post to.</summary>
     public void SeedExpenseAccounts()
     {
         foreach (var (code, name, type) in new[]
         {
             (ChequesPayableAccount, "شيكات مستحقة الدفع", "liability"), (CapitalAccount, "رأس المال", "equity"),
             ("5200", "الإيجار", "expense"), ("5300", "الكهرباء والمياه", "expense"), ("5400", "الرواتب والأجور", "expense"),
-            ("5500", "الصيانة", "expense"), ("5900", "مصروفات متنوعة", "expense"),
+            ("5500", "الصيانة", "expense"), ("5900", "مصروفات متنوعة", "expense"), (InTransitAccount, "بضاعة لم تُستلم", "asset"),
         })
             if (!Accounts.Any(a => a.Code == code)) Add(Accounts, new Account { Code = code, NameAr = name, Type = type });
     }
@@ -63,6 +63,18 @@ public sealed partial class Store
         (Buckets.TryGetValue(name, out var list) ? list : typeof(Store).GetField(name)?.GetValue(this) as IEnumerable ?? Array.Empty<object>())
             .Cast<object>().Select(r => JsonSerializer.SerializeToElement(r, r.GetType(), Wire.Json)).ToList();
 
+    /// <summary>Sets each account's balance from the ledger (as its own side); a changed one gets a new version, so the next pull sends it.</summary>
+    public void DeriveBalances()
+    {
+        var lines = Ledger().SelectMany(x => x.Lines).ToList();
+        foreach (var a in Accounts)
+            if (AreaEndpoints.Natural(a.Type, lines.Where(l => l.AccountId == a.Id).Sum(l => l.Debit - l.Credit)) is var balance && balance != a.Balance)
+            {
+                a.Balance = balance;
+                Touch(a);
+            }
+    }
+
     private long AccountId(string code) => Accounts.FirstOrDefault(a => a.Code == code)?.Id ?? 0;
 
     /// <summary>Where money of a payment method lands: the drawer for cash, the customer's account for credit, else the bank.</summary>
@@ -72,9 +84,10 @@ public sealed partial class Store
     };
 
     /// <summary>
-    /// Every journal entry, oldest first, derived from the records: opening stock and stock counts,
-    /// sales and refunds (with their cost), customer and supplier payments, purchase orders,
-    /// expenses and their voids.
+    /// Every journal entry, oldest first, derived from the records: opening stock and customer
+    /// balances, stock counts, sales and refunds (with their cost), customer and supplier payments,
+    /// purchase orders (stock comes in as received) and returns, cleared cheques, expenses and their
+    /// voids, gym subscriptions and trainer payouts.
     /// </summary>
     public List<LedgerEntry> Ledger()
     {
@@ -93,6 +106,8 @@ public sealed partial class Store
         {
             var value = opening.Sum(m => m.Change * Cost(m.ProductId));
             Post(opening.Min(m => m.At), "JV-OPEN", "رصيد افتتاحي للمخزون", "stock", 0, L(InventoryAccount, value), L(CapitalAccount, -value));
+            var owed = Customers.Sum(OpeningBalance);
+            Post(opening.Min(m => m.At), "JV-OPEN-AR", "رصيد افتتاحي للعملاء", "customers", 0, L(ReceivablesAccount, owed), L(CapitalAccount, -owed));
         }
         foreach (var (m, i) in Moves.Select((m, i) => (m, i)).Where(x => x.m.Type == "adjustment"))
         {
@@ -109,13 +124,28 @@ public sealed partial class Store
                 L(CostOfSalesAccount, cost), L(InventoryAccount, -cost));
         }
         foreach (var po in PurchaseOrders)
+        {
             Post(po.IssuedAt, "JV-" + po.PoNo, "أمر شراء " + po.PoNo, "purchase_orders", po.Id,
-                L(InventoryAccount, po.Subtotal), L(VatAccount, po.TaxTotal), L(PayablesAccount, -po.GrandTotal));
+                L(InTransitAccount, po.Subtotal), L(VatAccount, po.TaxTotal), L(PayablesAccount, -po.GrandTotal));
+            var received = po.Items.Sum(x => Money.Round(x.ReceivedQty * x.UnitCost));
+            Post(Moves.LastOrDefault(m => m.Type == "purchase_in" && m.RefId == po.Id)?.At ?? po.IssuedAt, $"JV-{po.PoNo}-IN", "استلام أمر الشراء " + po.PoNo,
+                "purchase_orders", po.Id, L(InventoryAccount, received), L(InTransitAccount, -received));
+        }
+        foreach (var r in PurchaseReturns)
+            Post(r.CreatedAt, $"JV-PRT-{r.Id:D6}", "مرتجع مشتريات", "purchase_returns", r.Id,
+                L(PayablesAccount, r.GrandTotal), L(InventoryAccount, -r.Subtotal), L(VatAccount, -r.TaxTotal));
         foreach (var p in Payments)
             if (p.Party == "customer")
                 Post(p.CreatedAt, $"JV-RCV-{p.Id:D6}", "تحصيل من عميل", "payments", p.Id, L(MoneyAccount(p.Method), p.Amount), L(ReceivablesAccount, -p.Amount));
             else
                 Post(p.CreatedAt, $"JV-PAY-{p.Id:D6}", "سداد لمورد", "payments", p.Id, L(PayablesAccount, p.Amount), L(MoneyAccount(p.Method), -p.Amount));
+        // a cleared cheque reaches (in) or leaves (out) the bank under the clearing entry its screen shows
+        foreach (var c in Cheques.Where(c => c.Status == "cleared"))
+        {
+            var (entry, amount) = (c.Journal[^1], c.Direction == "in" ? c.Amount : -c.Amount);
+            Post(entry.EntryDate, entry.EntryNo, entry.Description, "checks", c.Id,
+                L(Accounts.FirstOrDefault(a => a.Id == c.DepositAccountId)?.Code ?? BankAccount, amount), L(ChequesPayableAccount, -amount));
+        }
         foreach (var e in Expenses)
         {
             var category = Accounts.FirstOrDefault(a => a.Id == e.CategoryId)?.Code ?? "";
@@ -125,6 +155,12 @@ public sealed partial class Store
                 Post(e.VoidedAt ?? e.UpdatedAt, "JV-" + e.ExpenseNo + "-R", "عكس قيد المصروف " + e.ExpenseNo, "expenses", e.Id,
                     L(MoneyAccount(e.Method), e.Amount), L(category, -e.Amount));
         }
+        foreach (var g in Records("GymInvoices"))
+            Post(J.Date(g, "issued_at") ?? default, "JV-" + J.S(g, "invoice_no"), "اشتراك " + J.S(g, "invoice_no"), "gym_invoices", J.L(g, "id") ?? 0,
+                L(MoneyAccount(J.S(g, "method") ?? "cash"), J.D(g, "paid_amount")), L(ReceivablesAccount, J.D(g, "grand_total") - J.D(g, "paid_amount")), L(SalesAccount, -J.D(g, "grand_total")));
+        foreach (var p in Records("TrainerPayouts"))
+            Post(J.Date(p, "paid_at") ?? default, $"JV-TPO-{J.L(p, "id"):D6}", "صرف عمولة مدرب", "trainer_payouts", J.L(p, "id") ?? 0,
+                L("5400", J.D(p, "amount")), L(MoneyAccount(J.S(p, "method") ?? "cash"), -J.D(p, "amount")));
         return entries.OrderBy(x => x.At).Select((x, i) => new LedgerEntry(i + 1, x.No, x.At, x.Desc, x.Table, x.Ref, x.Lines)).ToList();
     }
 }

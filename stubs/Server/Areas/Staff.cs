@@ -1,5 +1,7 @@
 // Staff area: follow-up tasks (/escalation/tasks), employees and roles (/employees), company
-// settings, branches and units (/settings), and membership plans (/membership-plans).
+// settings, branches and units (/settings), and membership plans (/membership-plans). Adding a
+// task or changing its status answers a refusal as 200 with {ok:false, error} (Refuse): that
+// screen reads the envelope; the other screens read a 4xx refusal from Refit's error.
 using System.Security.Cryptography;
 using System.Text.Json;
 
@@ -51,13 +53,13 @@ public static partial class AreaEndpoints
         api.MapPost("/escalation/tasks", async (HttpContext ctx) =>
         {
             var body = await Wire.Body(ctx.Request);
-            if (!IsObject(body)) return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
+            if (!IsObject(body)) return Refuse("bad_request", "الطلب ليس JSON صالحًا");
             var b = body!.Value;
             var name = J.S(b, "customer_name")?.Trim(); var cref = J.S(b, "customer_ref")?.Trim(); var note = J.S(b, "note")?.Trim();
             if (string.IsNullOrEmpty(name) && string.IsNullOrEmpty(cref) && string.IsNullOrEmpty(note))
-                return Wire.Fail(422, "validation_error", "اكتب اسم العميل أو رقمه أو وصف المهمة");
+                return Refuse("validation_error", "اكتب اسم العميل أو رقمه أو وصف المهمة");
             var channel = J.S(b, "channel") ?? "whatsapp";
-            if (channel is not ("whatsapp" or "facebook")) return Wire.Fail(422, "validation_error", "القناة يجب أن تكون whatsapp أو facebook");
+            if (channel is not ("whatsapp" or "facebook")) return Refuse("validation_error", "القناة يجب أن تكون whatsapp أو facebook");
             var user = User(ctx);
             var now = DateTime.UtcNow;
             lock (store.Gate)
@@ -76,15 +78,15 @@ public static partial class AreaEndpoints
         api.MapPatch("/escalation/tasks/{id:long}", async (HttpContext ctx, long id) =>
         {
             var body = await Wire.Body(ctx.Request);
-            if (!IsObject(body)) return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
+            if (!IsObject(body)) return Refuse("bad_request", "الطلب ليس JSON صالحًا");
             var status = J.S(body!.Value, "status");
             if (status is not ("open" or "in_progress" or "done" or "cancelled"))
-                return Wire.Fail(422, "validation_error", "حالة غير معروفة: " + status);
+                return Refuse("validation_error", "حالة غير معروفة: " + status);
             var user = User(ctx);
             lock (store.Gate)
             {
                 var task = store.EscalationTasks.FirstOrDefault(t => t.Id == id && t.Tenant == user.Tenant);
-                if (task is null) return Wire.Fail(404, "not_found", "المهمة غير موجودة");
+                if (task is null) return Refuse("not_found", "المهمة غير موجودة");
                 task.Status = status;
                 if (status is "in_progress" or "done" && task.StaffId is null) { task.StaffId = user.Id; task.StaffName = user.FullName; }
                 task.DoneAt = status == "done" ? DateTime.UtcNow : null;

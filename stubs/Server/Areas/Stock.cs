@@ -3,6 +3,8 @@
 //   GET  /purchases              ?status&supplier_id&from&to (yyyy-MM-dd)&page&per_page
 //   GET  /purchases/{id}         header + lines with received_qty and returned_qty
 //   POST /purchases/{id}/return  {lines:[{purchase_order_item_id, quantity}], notes}
+// The list and the order answer a refusal as 200 with {ok:false, error} (Refuse): their screens
+// read the envelope; a refused return answers 4xx, which the return form reads from Refit's error.
 using System.Globalization;
 using System.Text.Json;
 
@@ -18,7 +20,7 @@ public static partial class AreaEndpoints
         api.MapGet("/purchases", (string? status, long? supplier_id, string? from, string? to, int? page, int? per_page) =>
         {
             if ((from is { Length: > 0 } && Day(from) is null) || (to is { Length: > 0 } && Day(to) is null))
-                return Wire.Fail(422, "validation_error", "التاريخ يجب أن يكون بصيغة yyyy-MM-dd");
+                return Refuse("validation_error", "التاريخ يجب أن يكون بصيغة yyyy-MM-dd");
             var p = Math.Max(1, page ?? 1);
             var size = per_page is > 0 and <= 500 ? per_page.Value : 25;
             lock (store.Gate)
@@ -31,7 +33,7 @@ public static partial class AreaEndpoints
         api.MapGet("/purchases/{id:long}", (long id) =>
         {
             lock (store.Gate)
-                return store.PurchaseDetail(id) is { } data ? Wire.Ok(data) : Wire.Fail(404, "not_found", "أمر الشراء غير موجود");
+                return store.PurchaseDetail(id) is { } data ? Wire.Ok(data) : Refuse("not_found", "أمر الشراء غير موجود");
         });
 
         api.MapPost("/purchases/{id:long}/return", async (long id, HttpContext ctx) =>
