@@ -1,7 +1,5 @@
 using System.Diagnostics;
-using System.Net;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Microsoft.Maui.Storage;
@@ -339,7 +337,7 @@ public sealed class StaffTests(AppFixture app)
             app.WaitFor(_ => vm.PrinterTestResult is { } r && !r.StartsWith("جاري"));
             return vm.PrinterTestResult!;
         }
-        var port = FreePort();
+        var port = AppFixture.FreePort();
         var dll = Path.Combine(AppFixture.RepoRoot, "stubs/Printer/bin", AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug", "net10.0/Welnovik.PrinterListener.dll");
         var printer = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {port} \"{Path.Combine(Path.GetTempPath(), "staff-printer-" + Tag())}\"") { RedirectStandardOutput = true })!;
         try
@@ -357,15 +355,6 @@ public sealed class StaffTests(AppFixture app)
             if (!printer.HasExited) printer.Kill(true);
             app.Service<RuntimeSettings>().PrinterHost = null;
         }
-    }
-
-    private static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        var port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
     }
 
     [Fact]

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Welnovik.StubServer;
 
 /// <summary>The screens' endpoints; each app area adds its own Map* part in a file beside this one.</summary>
@@ -28,4 +30,8 @@ public static partial class AreaEndpoints
     /// error.message (Refit would throw on a 4xx status before they could show the message).
     /// </summary>
     private static IResult Refuse(string code, string message) => Wire.Fail(200, code, message);
+
+    /// <summary>A yyyy-MM-dd query date as UTC midnight; null when absent or malformed.</summary>
+    private static DateTime? Day(string? s) =>
+        DateTime.TryParseExact(s, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var d) ? d : null;
 }

@@ -10,7 +10,6 @@
 //   GET  /checks/{id};  POST /checks/{id}/deposit|clear|bounce|cancel|endorse
 // A refusal answers 200 with {ok:false, error} (Refuse in AreaEndpoints.cs): these screens read
 // the envelope's ok and error.message.
-using System.Globalization;
 using System.Text.Json;
 
 namespace Welnovik.StubServer;
@@ -19,8 +18,6 @@ public static partial class AreaEndpoints
 {
     static partial void MapCustomers(RouteGroupBuilder api, Store store)
     {
-        static DateTime? Day(string? s) =>
-            DateTime.TryParseExact(s, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var d) ? d : null;
         static IResult Page(List<Dictionary<string, object?>> rows, int page, int perPage)
         {
             page = Math.Max(1, page);

@@ -5,7 +5,6 @@
 //   POST /purchases/{id}/return  {lines:[{purchase_order_item_id, quantity}], notes}
 // The list and the order answer a refusal as 200 with {ok:false, error} (Refuse): their screens
 // read the envelope; a refused return answers 4xx, which the return form reads from Refit's error.
-using System.Globalization;
 using System.Text.Json;
 
 namespace Welnovik.StubServer;
@@ -14,8 +13,6 @@ public static partial class AreaEndpoints
 {
     static partial void MapStock(RouteGroupBuilder api, Store store)
     {
-        static DateTime? Day(string? s) =>
-            DateTime.TryParseExact(s, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var d) ? d : null;
 
         api.MapGet("/purchases", (string? status, long? supplier_id, string? from, string? to, int? page, int? per_page) =>
         {
