@@ -106,8 +106,8 @@ public partial class AppShell : Shell
     }
 
     /// <summary>
-    /// async void because it is an event handler; only COMException is caught, so any other failure
-    /// is not handled here.
+    /// async void because it is an event handler; any failure is caught here so it does not escape
+    /// the handler.
     /// </summary>
     private async void OnLogoutTapped(object sender, EventArgs e)
     {
@@ -119,7 +119,7 @@ public partial class AppShell : Shell
             // ارجع إلى شاشة الدخول.
             await RootPageSwap.ToAsync(() => new NavigationPage(ServiceLocator.Get<LoginPage>()));
         }
-        catch (System.Runtime.InteropServices.COMException)
+        catch (Exception)
         {
             // safe to ignore.
         }

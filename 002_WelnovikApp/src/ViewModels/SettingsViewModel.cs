@@ -116,7 +116,7 @@ public partial class SettingsViewModel : ObservableObject
                 Microsoft.Maui.IPlatformApplication.Current!.Services
                     .GetRequiredService<Views.LoginPage>()));
         }
-        catch (System.Runtime.InteropServices.COMException)
+        catch (Exception)
         {
         }
     }
