@@ -25,6 +25,13 @@ public partial class WindowLayer : ContentView
         _windows.Changed += OnChanged;
         Rebuild();
         Unloaded += (_, _) => _windows.Changed -= OnChanged;
+        Loaded += (_, _) =>
+        {
+            // Removing first keeps a single subscription when the first load follows construction.
+            _windows.Changed -= OnChanged;
+            _windows.Changed += OnChanged;
+            Rebuild();
+        };
     }
 
     private void OnChanged()
