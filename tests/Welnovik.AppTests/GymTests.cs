@@ -202,7 +202,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM8_EditLoadsOnceAndSavesTheProfile()
+    public void GM8_EditLoadsOnceAndSavesTheProfileAndPlan()
     {
         var (g1, g2) = (Group("أ", null), Group("ب", null));
         var m = Member("وليد", group: g1.Id);
@@ -214,9 +214,11 @@ public sealed class GymTests
         app.Do($"type NewMemberNameEntry وليد شاكر {_tag}");
         app.Do("type NewMemberEmailEntry walid@example.com");
         app.Do($"pick NewMemberGroupPicker {g2.Name}");
+        app.Do("pick NewMemberPlanPicker ربع سنوي");
         app.Do("tap NewMemberSubmitButton");
         app.WaitFor(t => !t.Contains("@NewMemberPage") && t.Contains($"وليد شاكر {_tag}"));
         Assert.Matches($"walid@example.com[^@]+{g2.Name}", app.Do("tap MemberTabInfo"));
+        Assert.Equal("quarterly", Members.ShowAsync(m.Id).Result.Data!.Plan);
     }
 
     [Fact]

@@ -189,11 +189,11 @@ public partial class NewMemberViewModel : ObservableObject, IQueryAttributable
                     phone = string.IsNullOrWhiteSpace(Phone) ? null : Phone.Trim(),
                     email = string.IsNullOrWhiteSpace(Email) ? null : Email.Trim(),
                     gender = Gender,
+                    plan = Plan,
                     group_id = SelectedGroup?.ServerId,
                     notes = string.IsNullOrWhiteSpace(Notes) ? null : Notes,
                 };
-                // The update body has no plan field, so only the profile fields and group are
-                // sent.
+                // The update body carries the profile fields, plan and group.
                 var up = await _api.UpdateAsync(id, body);
                 if (!up.Ok) { ErrorMessage = up.Error?.Message ?? "فشل حفظ التعديلات"; return; }
                 _dialogs.Toast("تم حفظ التعديلات", ToastKind.Success);
