@@ -65,7 +65,16 @@ public partial class ReceiptViewModel : ObservableObject, IQueryAttributable
     {
         // Values that are not a GUID are ignored, and nothing is loaded.
         if (query.TryGetValue("localId", out var val) && Guid.TryParse(val?.ToString(), out var localId))
-            await LoadAsync(localId);
+        {
+            try
+            {
+                await LoadAsync(localId);
+            }
+            catch (Exception ex)
+            {
+                StatusMessage = $"فشل تحميل الفاتورة: {ex.Message}";
+            }
+        }
     }
 
     [RelayCommand]

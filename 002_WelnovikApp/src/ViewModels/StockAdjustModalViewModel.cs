@@ -70,6 +70,7 @@ public partial class StockAdjustModalViewModel : ObservableObject, IQueryAttribu
             CurrentQty = await _stock.CurrentQtyAsync(productId, (int)(_auth.CurrentUser?.BranchId ?? 1));
             NewQty = CurrentQty;
         }
+        catch (Exception ex) { ErrorMessage = ex.Message; }
         finally { IsBusy = false; }
     }
 
