@@ -113,7 +113,7 @@ public partial class RefundViewModel : ObservableObject
                     {
                         // New lines start unselected with quantity 0, so the total is 0 until the
                         // cashier picks items.
-                        Lines.Add(new RefundLine
+                        var line = new RefundLine
                         {
                             ProductId = li.ProductId,
                             Sku = li.Sku ?? "",
@@ -121,7 +121,13 @@ public partial class RefundViewModel : ObservableObject
                             UnitPrice = li.UnitPrice,
                             OriginalQty = li.Quantity,
                             TaxRate = li.TaxRate
-                        });
+                        };
+                        line.PropertyChanged += (_, e) =>
+                        {
+                            if (e.PropertyName == nameof(RefundLine.Refund))
+                                OnPropertyChanged(nameof(TotalRefund));
+                        };
+                        Lines.Add(line);
                     }
                     // The total is recomputed from Lines but has no change notification of its
                     // own, so it is raised here after the lines are rebuilt.
