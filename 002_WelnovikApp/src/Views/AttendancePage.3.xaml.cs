@@ -98,6 +98,7 @@ public partial class AttendancePage : ContentView, IWindowContent
 
         var refreshView = new RefreshView { Content = todayList };
         refreshView.SetBinding(RefreshView.CommandProperty, nameof(AttendanceViewModel.LoadCommand));
+        refreshView.SetBinding(RefreshView.IsRefreshingProperty, nameof(AttendanceViewModel.IsBusy), BindingMode.OneWay);
         refreshView.SetBinding(VisualElement.IsVisibleProperty, nameof(AttendanceViewModel.IsNotKiosk));
 
         var root = new Grid
