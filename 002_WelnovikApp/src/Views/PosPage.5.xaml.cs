@@ -37,5 +37,5 @@ public partial class PosPage : ContentView, IWindowContent
     /// when the pressed button or rebuilt row takes focus.
     /// </summary>
     private void FocusBox() =>
-        Dispatcher.GetForCurrentThread()?.DispatchDelayed(TimeSpan.FromMilliseconds(50), () => BoxTentative.TryFocus());
+        Microsoft.Maui.Dispatching.Dispatcher.GetForCurrentThread()?.DispatchDelayed(TimeSpan.FromMilliseconds(50), () => BoxTentative.TryFocus());
 }
