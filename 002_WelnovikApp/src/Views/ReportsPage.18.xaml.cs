@@ -16,14 +16,19 @@ public partial class ReportsPage : ContentView, IWindowContent
     private readonly IGuildRepository _guildRepository;
     
     // Propiedades públicas para el binding
-    public Realm? NA_Horde_Realms { get; set; }
+    private Realm? _naHordeRealms;
+    private Realm? _naAllianceRealms;
+    private Realm? _laHordeRealms;
+    private Realm? _laAllianceRealms;
+
+    public Realm? NA_Horde_Realms { get => _naHordeRealms; set { _naHordeRealms = value; OnPropertyChanged(); } }
     /// <summary>
-    /// These setters raise no change notification, so a value assigned after the page's bindings
-    /// have read it may not reach the view.
+    /// These setters raise a change notification, so a value assigned after the page's bindings
+    /// have read it reaches the view.
     /// </summary>
-    public Realm? NA_Alliance_Realms { get; set; }
-    public Realm? LA_Horde_Realms { get; set; }
-    public Realm? LA_Alliance_Realms { get; set; }
+    public Realm? NA_Alliance_Realms { get => _naAllianceRealms; set { _naAllianceRealms = value; OnPropertyChanged(); } }
+    public Realm? LA_Horde_Realms { get => _laHordeRealms; set { _laHordeRealms = value; OnPropertyChanged(); } }
+    public Realm? LA_Alliance_Realms { get => _laAllianceRealms; set { _laAllianceRealms = value; OnPropertyChanged(); } }
 
     public ReportsPage(
         IWoWGuildRosterDataSource rosterDataSource,
