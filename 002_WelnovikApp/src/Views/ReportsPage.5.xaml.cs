@@ -33,7 +33,14 @@ public partial class ReportsPage : ContentView, IWindowContent
     protected override async void OnParentSet()
     {
         base.OnParentSet();
-        await LoadAsync();
+        try
+        {
+            await LoadAsync();
+        }
+        catch (Exception ex)
+        {
+            System.Diagnostics.Debug.WriteLine(ex);
+        }
     }
 
     private async Task LoadAsync()
