@@ -75,7 +75,7 @@ public partial class ReportsPage : ContentView, IWindowContent
 			if (day == DateTime.Today)
 				TopStrip.SelectedItem = "Today";
 			else
-				TopStrip.SelectedItem = value.DayOfYear;
+				TopStrip.SelectedItem = (DateTime.Today - day).Days switch { >= 0 and <= 7 => "7", > 7 and <= 30 => "30", _ => "365" };
 		}
 	}
 
