@@ -116,11 +116,20 @@ namespace Welnovik.App.Views
             // from repeated clicks.
             ConnectButton.IsEnabled = false;
             ConnectButton.Text = "Connecting…";
-            // If ConnectAsync throws, the button stays disabled with its busy text, and the
-            // exception escapes an async void handler.
-            await _appwrite.ConnectAsync();
-            ConnectButton.IsEnabled = true;
-            ConnectButton.Text = "Connect";
+            // If ConnectAsync throws, the error is shown and the button is restored.
+            try
+            {
+                await _appwrite.ConnectAsync();
+            }
+            catch (Exception ex)
+            {
+                ShowStatus($"Connection failed: {ex.Message}", "#E74C3C");
+            }
+            finally
+            {
+                ConnectButton.IsEnabled = true;
+                ConnectButton.Text = "Connect";
+            }
             UpdateConnectionStatus();
         }
 
@@ -129,9 +138,19 @@ namespace Welnovik.App.Views
             // Same busy pattern as Connect: no overlapping syncs while one is running.
             SyncButton.IsEnabled = false;
             SyncButton.Text = "Syncing…";
-            await _sync.SyncAsync();
-            SyncButton.IsEnabled = true;
-            SyncButton.Text = "Sync Now";
+            try
+            {
+                await _sync.SyncAsync();
+            }
+            catch (Exception ex)
+            {
+                ShowStatus($"Sync failed: {ex.Message}", "#E74C3C");
+            }
+            finally
+            {
+                SyncButton.IsEnabled = true;
+                SyncButton.Text = "Sync Now";
+            }
             UpdateConnectionStatus();
         }
 
