@@ -57,7 +57,7 @@ namespace Welnovik.Core.Models
         /// Only a null or empty name gets the dash. A whitespace-only name is shown as it stands.
         /// </summary>
         [JsonIgnore] public string GroupOrDash => GroupName is { Length: > 0 } g ? g : "—";
-        [JsonIgnore] public string Initial => Name is { Length: > 0 } n ? n.Trim()[..1] : "?";
+        [JsonIgnore] public string Initial => Name?.Trim() is { Length: > 0 } n ? n[..1] : "?";
 
         /// <summary>تسمية الباقة في القائمة (شهري/أسبوعي/…) — <see cref="GymLabels.Plan"/>.</summary>
         [JsonIgnore] public string PlanLabel => GymLabels.Plan(Plan);
@@ -156,7 +156,7 @@ namespace Welnovik.Core.Models
         [JsonPropertyName("commission_outstanding")] public decimal CommissionOutstanding { get; set; }
 
         [JsonIgnore] public bool IsActive => IsActiveFlag != 0;
-        [JsonIgnore] public string Initial => Name is { Length: > 0 } n ? n.Trim()[..1] : "?";
+        [JsonIgnore] public string Initial => Name?.Trim() is { Length: > 0 } n ? n[..1] : "?";
         [JsonIgnore] public string SpecialtyOrDash => Specialty is { Length: > 0 } s ? s : "—";
         /// <summary>صحيح عندما > 0 (له مال علينا).</summary>
         [JsonIgnore] public bool HasOutstanding => CommissionOutstanding > 0;
@@ -255,6 +255,6 @@ namespace Welnovik.Core.Models
         /// </summary>
         [JsonIgnore] public string PlanLabel => GymLabels.Plan(Plan);
         [JsonIgnore] public string GroupOrDash => GroupName is { Length: > 0 } g ? g : "—";
-        [JsonIgnore] public string Initial => MemberName is { Length: > 0 } n ? n.Trim()[..1] : "?";
+        [JsonIgnore] public string Initial => MemberName?.Trim() is { Length: > 0 } n ? n[..1] : "?";
     }
 }
