@@ -35,11 +35,19 @@ public sealed class SyncOrchestrator
         // The flag is set before starting the workers, so a concurrent call returns early instead
         // of starting twice.
         _started = true;
-        await _outbox.StartAsync(ct);
-        await _delta.StartAsync(ct);
-        // Subscribed last, so a connectivity event cannot trigger a flush before both workers have
-        // started.
-        Micro.Connectivity.Current.ConnectivityChanged += OnConnectivityChanged;
+        try
+        {
+            await _outbox.StartAsync(ct);
+            await _delta.StartAsync(ct);
+            // Subscribed last, so a connectivity event cannot trigger a flush before both workers have
+            // started.
+            Micro.Connectivity.Current.ConnectivityChanged += OnConnectivityChanged;
+        }
+        catch
+        {
+            _started = false;
+            throw;
+        }
     }
 
     public async Task StopAsync(CancellationToken ct = default)
