@@ -7,7 +7,7 @@ namespace Welnovik.App.Views;
 /// <summary>
 /// The member file's layout, built in code: header with photo and status, the action bar, the
 /// visits / invoices / info tabs and the renew overlay. The named controls are bound in
-/// ApplyBindings (MemberDetailPage.2); the rest is bound here.
+/// ApplyBindings (MemberDetailPage.Bindings.xaml.cs); the rest is bound here.
 /// </summary>
 public partial class MemberDetailPage : ContentView, IWindowContent
 {

@@ -241,8 +241,8 @@ public partial class ReportsPage : ContentView, IWindowContent
         return button;
     }
 
-    // Row templates moved from the foreign pieces .5 (plans), .9 (daily sales) and .15 (customer
-    // debts); those files stay out of the build.
+    // Row templates moved from the foreign pieces ReportsPage.MembershipPlans, .DailySalesHistory
+    // and .PrintAndShare (customer debts); those files stay out of the build.
 
     /// <summary>
     /// Builds one five-column row per plan: the plan label takes the remaining width, and the four
