@@ -9,7 +9,7 @@ using ShapePath = Microsoft.Maui.Controls.Shapes.Path;
 namespace Welnovik.App;
 
 /// <summary>
-/// AppShell — Welnovik Sprint 3 desktop shell.
+/// AppShell — Welnovik desktop shell.
 ///
 /// Structure:
 ///   FlyoutHeader  (ColumnDefinition 260-wide flyout)

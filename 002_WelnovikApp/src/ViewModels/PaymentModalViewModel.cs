@@ -106,7 +106,7 @@ public partial class PaymentModalViewModel : ObservableObject, IQueryAttributabl
                     Amount, Method, reference: refNo, notes: note);
             else
                 await _sync.RecordSupplierPaymentAsync(PartyId, Amount, Method, reference: refNo, notes: note);
-            // M18: حركة درج مرتبطة بالشفت.
+            // حركة درج مرتبطة بالشفت.
             if (session is not null)
             {
                 // The payment is already recorded here. A failed drawer movement is ignored, so

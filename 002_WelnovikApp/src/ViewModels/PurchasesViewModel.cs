@@ -34,7 +34,7 @@ public partial class PurchasesViewModel : ObservableObject
     [ObservableProperty] private string totalPurchasesText = "0.00";
     [ObservableProperty] private string debtsText = "0.00"; // مستحقات المورد = الإجمالي − المدفوع
 
-    // WAVE B6: مجاميع من نفس طلبات المشتريات.
+    // مجاميع من نفس طلبات المشتريات.
     private void RecomputeTiles()
     {
         OrdersText = Orders.Count.ToString();
@@ -54,7 +54,7 @@ public partial class PurchasesViewModel : ObservableObject
         Nav.Open<NewPurchaseModalPage>(null, "new-purchase", "modal");
     }
 
-    // شاشة الاستلام الموحّدة (توحيد 3: دمج مخزون+تسلّم) — بدل التوست/الانتقال بلا صفحة.
+    // شاشة الاستلام الموحّدة (دمج مخزون+تسلّم) — بدل التوست/الانتقال بلا صفحة.
     [RelayCommand]
     public void Receive(PurchaseOrderRow row)
     {
@@ -65,7 +65,7 @@ public partial class PurchasesViewModel : ObservableObject
             key: "purchase-receive-" + row.Id, variant: "modal");
     }
 
-    // C4: مرتجع مشتريات.
+    // مرتجع مشتريات.
     [RelayCommand]
     public void Return(PurchaseOrderRow row)
     {

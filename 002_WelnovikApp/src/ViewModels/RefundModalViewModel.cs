@@ -30,7 +30,7 @@ public partial class RefundModalViewModel : ObservableObject, IQueryAttributable
     [ObservableProperty] private string? errorMessage;
 
     [ObservableProperty] private long invoiceId;
-    private Guid? _invoiceLocalId;      // ت [A]: فواتير الأوفلاين
+    private Guid? _invoiceLocalId;      // فواتير الأوفلاين
     private readonly CompanySettingsRepository _settings;
 
     public decimal RefundTotal => Lines.Sum(l => l.Refund);
@@ -136,7 +136,7 @@ public partial class RefundModalViewModel : ObservableObject, IQueryAttributable
 
         var user = _auth.CurrentUser;
         if (user is null) { _dialogs.Toast("لا توجد جلسة مستخدم", ToastKind.Error); return; }
-        // ت [O1]+قفل الدرج: المرتجع النقدي يتطلّب شيفت مفتوح عند تفعيل الدرج
+        // قفل الدرج: المرتجع النقدي يتطلّب شيفت مفتوح عند تفعيل الدرج
         DrawerSession? session = null;
         if (ShiftLockHelper.IsCash(RefundMethod))
         {

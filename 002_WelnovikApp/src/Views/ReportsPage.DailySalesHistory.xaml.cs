@@ -10,7 +10,7 @@ using DailySalesRow = Welnovik.Core.Models.DailySalesRow;
 namespace Welnovik.App.Views;
 
 /// <summary>
-/// v1.4.0 — Widget Laporan: ringkasan penjualan harian + filter rentang tanggal.
+/// Widget Laporan: ringkasan penjualan harian + filter rentang tanggal.
 /// READ-ONLY murni — tidak ada tombol Setor, tidak ada buka/tutup kasir.
 /// Membaca <see cref="ISaleRepository.GetDailySalesBreakdownAsync"/>.
 /// </summary>
@@ -27,7 +27,7 @@ public partial class ReportsPage : ContentView, IWindowContent
 
 	private async void OnLoaded(object? sender, EventArgs e)
 	{
-		// v1.4.2 — semua DatePicker dimatikan native-nya. QuickDate disinkron
+		// Semua DatePicker dimatikan native-nya. QuickDate disinkron
 		// dari default picker.
 		SyncQuickDateSelection();
 		await LoadHistoryAsync();
