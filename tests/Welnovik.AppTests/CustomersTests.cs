@@ -12,7 +12,7 @@ using Welnovik.Sync;
 
 namespace Welnovik.AppTests;
 
-/// <summary>Customers, instalments and cheques (C1-C4, N1-N4, K1-K8) through the host and server stand-ins.</summary>
+/// <summary>Customers, instalments and cheques through the host and server stand-ins.</summary>
 [Collection("app")]
 public sealed class CustomersTests(AppFixture app)
 {
@@ -110,7 +110,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void C1_SearchListsCustomersAndTheFourTilesFollowTheList()
+    public void SearchListsCustomersAndTheFourTilesFollowTheList()
     {
         Login();
         var tag = Tag();
@@ -124,7 +124,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void C2_RowTapOpensTheProfileWithStatsAndRecentInvoices()
+    public void RowTapOpensTheProfileWithStatsAndRecentInvoices()
     {
         Login();
         var name = $"C2 {Tag()}";
@@ -137,7 +137,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void C3_StatementShowsTheRangeAndItsClosingBalance()
+    public void StatementShowsTheRangeAndItsClosingBalance()
     {
         Login();
         var name = $"C3 {Tag()}";
@@ -155,7 +155,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void C4_CollectingAPaymentLowersTheBalanceQueuesItAndPutsCashInTheDrawer()
+    public void CollectingAPaymentLowersTheBalanceQueuesItAndPutsCashInTheDrawer()
     {
         Login();
         var name = $"C4 {Tag()}";
@@ -181,7 +181,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void N1_PlansListWithSearchAndStatusFilter()
+    public void PlansListWithSearchAndStatusFilter()
     {
         Login();
         var name = $"N1 {Tag()}";
@@ -198,7 +198,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void N2_PlanRowOpensItsSchedule()
+    public void PlanRowOpensItsSchedule()
     {
         Login();
         var name = $"N2 {Tag()}";
@@ -209,7 +209,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void N3_CollectingADueInstalmentMarksItPaid()
+    public void CollectingADueInstalmentMarksItPaid()
     {
         Login();
         var name = $"N3 {Tag()}";
@@ -225,7 +225,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void N4_InstalmentSaleFromTheFormMakesThePlan()
+    public void InstalmentSaleFromTheFormMakesThePlan()
     {
         Login();
         var name = $"N4 {Tag()}";
@@ -253,7 +253,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void K1_PortfolioListsChequesByDirection()
+    public void PortfolioListsChequesByDirection()
     {
         Login();
         var tag = Tag();
@@ -268,7 +268,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void K2_RowOpensTheChequeWithItsActionsAndJournal()
+    public void RowOpensTheChequeWithItsActionsAndJournal()
     {
         Login();
         var tag = Tag();
@@ -281,7 +281,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void K3_DepositMovesAnIncomingChequeToDeposited()
+    public void DepositMovesAnIncomingChequeToDeposited()
     {
         Login();
         var tag = Tag();
@@ -294,7 +294,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void K4_ClearPaysAnOutgoingCheque()
+    public void ClearPaysAnOutgoingCheque()
     {
         Login();
         var tag = Tag();
@@ -306,7 +306,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void K5_BounceGivesTheAmountBackToTheCustomerWithTheReason()
+    public void BounceGivesTheAmountBackToTheCustomerWithTheReason()
     {
         Login();
         var tag = Tag();
@@ -319,7 +319,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void K6_CancelVoidsAnOutgoingCheque()
+    public void CancelVoidsAnOutgoingCheque()
     {
         Login();
         var tag = Tag();
@@ -331,7 +331,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void K7_EndorseHandsAnIncomingChequeToASupplier()
+    public void EndorseHandsAnIncomingChequeToASupplier()
     {
         Login();
         var tag = Tag();
@@ -348,7 +348,7 @@ public sealed class CustomersTests(AppFixture app)
     }
 
     [Fact]
-    public void K8_NewChequeFormRecordsAnOutgoingCheque()
+    public void NewChequeFormRecordsAnOutgoingCheque()
     {
         Login();
         var tag = Tag();

@@ -11,7 +11,7 @@ using Welnovik.App.Views;
 
 namespace Welnovik.AppTests;
 
-/// <summary>Expenses E1-E5, accounts A1-A3 and reports R1-R9 through the host and server stand-ins.</summary>
+/// <summary>Expenses, accounts and reports through the host and server stand-ins.</summary>
 [Collection("app")]
 public sealed class ExpensesTests(AppFixture app)
 {
@@ -20,7 +20,7 @@ public sealed class ExpensesTests(AppFixture app)
     // ------------------------------------------------------------ expenses
 
     [Fact]
-    public void E1_ListFiltersByStatusMethodAndSearchWithThePostedTotal()
+    public void ListFiltersByStatusMethodAndSearchWithThePostedTotal()
     {
         var tag = Fresh();
         Expense(100, "5900", "cash", tag);
@@ -42,7 +42,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void E2_RowTapOpensTheExpenseWithItsChequeAndJournal()
+    public void RowTapOpensTheExpenseWithItsChequeAndJournal()
     {
         var tag = Fresh();
         var e = Expense(1800, "5200", "cheque", tag, "CH-" + tag);
@@ -52,7 +52,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void E3_VoidAfterConfirmReversesTheEntryAndTheListReloads()
+    public void VoidAfterConfirmReversesTheEntryAndTheListReloads()
     {
         var tag = Fresh();
         var no = Str(Expense(60, "5900", "cash", tag), "expense_no");
@@ -70,7 +70,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void E4_ChequeButtonOpensTheFundingCheque()
+    public void ChequeButtonOpensTheFundingCheque()
     {
         var tag = Fresh();
         var e = Expense(900, "5500", "cheque", tag, "CH-" + tag);
@@ -81,7 +81,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void E5_NewExpenseIsPostedAndTheWindowClosesIntoTheReloadedList()
+    public void NewExpenseIsPostedAndTheWindowClosesIntoTheReloadedList()
     {
         var tag = Fresh();
         app.Do("open expenses-list");
@@ -103,7 +103,7 @@ public sealed class ExpensesTests(AppFixture app)
     // ------------------------------------------------------------ accounts
 
     [Fact]
-    public void A1_BalancesAndKpisFollowThePostedRecords()
+    public void BalancesAndKpisFollowThePostedRecords()
     {
         var tag = Fresh();
         app.Do("open accounts");
@@ -120,7 +120,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void A2_JournalTabListsThePostedEntries()
+    public void JournalTabListsThePostedEntries()
     {
         var tag = Fresh();
         var no = Str(Expense(33, "5300", "bank_transfer", tag), "expense_no");
@@ -131,7 +131,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void A3_TrialBalanceIsBalancedAndFollowsThePeriod()
+    public void TrialBalanceIsBalancedAndFollowsThePeriod()
     {
         var tag = Fresh();
         Expense(410, "5400", "cash", tag);
@@ -149,7 +149,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void A4_OneJournalTakesClearedChequesReceivedStockGymMoneyAndOpeningDebts()
+    public void OneJournalTakesClearedChequesReceivedStockGymMoneyAndOpeningDebts()
     {
         var tag = Fresh();
         var check = Expense(500, "5900", "cheque", tag, "CH-" + tag).GetProperty("check_id").GetInt64();
@@ -176,7 +176,7 @@ public sealed class ExpensesTests(AppFixture app)
     // ------------------------------------------------------------ reports
 
     [Fact]
-    public void R1_ProfitAndLossFollowsTheRecordedExpenses()
+    public void ProfitAndLossFollowsTheRecordedExpenses()
     {
         var tag = Fresh();
         app.Do("open reports");
@@ -193,7 +193,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void R2_GymTenantSeesTheMembershipBlock()
+    public void GymTenantSeesTheMembershipBlock()
     {
         Fresh("gymadmin", "Qimma-Gym-2025");
         Push(("attendance", "check_in", new { member_id = 1 }), ("attendance", "check_in", new { member_id = 2 }));
@@ -207,7 +207,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void R3_DailySalesCountsThePushedInvoicesAndCloses()
+    public void DailySalesCountsThePushedInvoicesAndCloses()
     {
         Fresh();
         var vm = OpenReport("المبيعات اليومية");
@@ -221,7 +221,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void R4_TopProductsCountTheSoldUnits()
+    public void TopProductsCountTheSoldUnits()
     {
         Fresh();
         var vm = OpenReport("الأكثر مبيعًا");
@@ -233,7 +233,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void R5_VatOfTheFromMonthAddsTheSaleTax()
+    public void VatOfTheFromMonthAddsTheSaleTax()
     {
         Fresh();
         var vm = OpenReport("ضريبة القيمة المضافة", v => v.FromDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1));
@@ -245,7 +245,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void R6_StockValueIsUnitsAtCostPerBranch()
+    public void StockValueIsUnitsAtCostPerBranch()
     {
         Fresh();
         var vm = OpenReport("قيمة المخزون");
@@ -259,7 +259,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void R7_CustomerDebtsShowWhatIsOwedOnCredit()
+    public void CustomerDebtsShowWhatIsOwedOnCredit()
     {
         var tag = Fresh();
         var id = Push(("customer", "create", new { name = "R7 " + tag, phone = "0100" }));
@@ -270,7 +270,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void R8_LoyaltyListsTheCustomersPoints()
+    public void LoyaltyListsTheCustomersPoints()
     {
         var tag = Fresh();
         var id = Push(("customer", "create", new { name = "R8 " + tag }));
@@ -280,7 +280,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void R9_TrainerCommissionsListTheActiveTrainers()
+    public void TrainerCommissionsListTheActiveTrainers()
     {
         var tag = Fresh("gymadmin", "Qimma-Gym-2025");
         var trainer = app.Service<ITrainersApi>().CreateAsync(new { name = "R9 " + tag, commission_pct = 10 }).Result.Data!;
@@ -292,7 +292,7 @@ public sealed class ExpensesTests(AppFixture app)
     }
 
     [Fact]
-    public void E1_A2_R1_ALoadThatFailsShowsItsError()
+    public void ALoadThatFailsShowsItsError()
     {
         Fresh();
         Environment.SetEnvironmentVariable("WELNOVIK_API_BASE", "http://127.0.0.1:9/api");

@@ -6,14 +6,14 @@ using Welnovik.Sync;
 
 namespace Welnovik.AppTests;
 
-/// <summary>Frame jobs F1-F11 through the host and server stand-ins.</summary>
+/// <summary>Frame jobs through the host and server stand-ins.</summary>
 [Collection("app")]
 public sealed class FrameTests(AppFixture app)
 {
     private static string? Token() => SecureStorage.Default.GetAsync("zw_token").Result;
 
     [Fact]
-    public void F1_StartShowsTheLoginForm()
+    public void StartShowsTheLoginForm()
     {
         app.Logout();
         var tree = app.Do("tree");
@@ -23,7 +23,7 @@ public sealed class FrameTests(AppFixture app)
     }
 
     [Fact]
-    public void F2_F6_SignInShowsTheUserAndTheRetailTiles()
+    public void SignInShowsTheUserAndTheRetailTiles()
     {
         var tree = app.Login("admin", "Waha-Admin-2025");
         Assert.Contains("ياسر فهمي", tree);
@@ -33,7 +33,7 @@ public sealed class FrameTests(AppFixture app)
     }
 
     [Fact]
-    public void F2_WrongPasswordShowsTheServerMessage()
+    public void WrongPasswordShowsTheServerMessage()
     {
         app.Logout();
         app.Do("type Username admin");
@@ -44,7 +44,7 @@ public sealed class FrameTests(AppFixture app)
     }
 
     [Fact]
-    public void F3_DemoAccountSignsInWhileTheServerIsDown()
+    public void DemoAccountSignsInWhileTheServerIsDown()
     {
         app.Logout();
         app.StopServer();
@@ -66,7 +66,7 @@ public sealed class FrameTests(AppFixture app)
     }
 
     [Fact]
-    public void F4_StoredSessionIsRestoredAtStartAndABadOneGoesBackToLogin()
+    public void StoredSessionIsRestoredAtStartAndABadOneGoesBackToLogin()
     {
         var data = Path.Combine(Path.GetTempPath(), "welnovik-f4-" + Guid.NewGuid().ToString("N"));
         var first = app.RunHost(data, "type Username cashier", "type Password Waha-Cash-2025", "tap تسجيل الدخول", "wait 1500");
@@ -87,7 +87,7 @@ public sealed class FrameTests(AppFixture app)
         System.Text.Json.JsonDocument.Parse(File.ReadAllText(secureFile)).RootElement.GetProperty("zw_token").GetString()!;
 
     [Fact]
-    public void F5_SignOutStopsSyncForgetsTheTokenAndClosesTheWindows()
+    public void SignOutStopsSyncForgetsTheTokenAndClosesTheWindows()
     {
         app.Login("admin", "Waha-Admin-2025");
         app.Do("open accounts");
@@ -99,7 +99,7 @@ public sealed class FrameTests(AppFixture app)
     }
 
     [Fact]
-    public void F6_F9_GymTenantGetsTheGymTiles()
+    public void GymTenantGetsTheGymTiles()
     {
         var tree = app.Login("gymadmin", "Qimma-Gym-2025");
         Assert.Equal("gym", Preferences.Default.Get(LocalizationManager.BusinessTypeKey, ""));
@@ -108,7 +108,7 @@ public sealed class FrameTests(AppFixture app)
     }
 
     [Fact]
-    public void F7_ScreensOpenAsWindowsOnceAndClose()
+    public void ScreensOpenAsWindowsOnceAndClose()
     {
         app.Login("admin", "Waha-Admin-2025");
         app.Do("open sales");
@@ -125,7 +125,7 @@ public sealed class FrameTests(AppFixture app)
     }
 
     [Fact]
-    public void F8_ThemeToggleSwapsThePaletteAndRebuildsTheShell()
+    public void ThemeToggleSwapsThePaletteAndRebuildsTheShell()
     {
         app.Login("admin", "Waha-Admin-2025");
         var before = ThemeService.Current;
@@ -138,7 +138,7 @@ public sealed class FrameTests(AppFixture app)
     }
 
     [Fact]
-    public void F10_RailToggleIsRememberedAndTilesShowOnlyWhileCollapsed()
+    public void RailToggleIsRememberedAndTilesShowOnlyWhileCollapsed()
     {
         app.Login("admin", "Waha-Admin-2025");
         var collapsed = Preferences.Default.Get(NavRail.CollapsedPreferenceKey, true);
@@ -149,7 +149,7 @@ public sealed class FrameTests(AppFixture app)
     }
 
     [Fact]
-    public void F11_ConfirmationWaitsForTheAnswerAndToastsShow()
+    public void ConfirmationWaitsForTheAnswerAndToastsShow()
     {
         app.Login("admin", "Waha-Admin-2025");
         var dialogs = app.Service<IDialogService>();

@@ -12,7 +12,7 @@ using Welnovik.Sync;
 
 namespace Welnovik.AppTests;
 
-/// <summary>Gym jobs GM1-GM11, GT1-GT4, GG1-GG3, GA1-GA5 through the host and server stand-ins.</summary>
+/// <summary>Gym jobs (members, trainers, groups, attendance) through the host and server stand-ins.</summary>
 [Collection("app")]
 public sealed class GymTests
 {
@@ -89,7 +89,7 @@ public sealed class GymTests
     // ---------------------------------------------------------------- members
 
     [Fact]
-    public void GM1_SearchFindsMembersByNameOrPhone()
+    public void SearchFindsMembersByNameOrPhone()
     {
         Member("سارة", "0111" + _tag); Member("عمر");
         Open("members");
@@ -109,7 +109,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM2_StatusPickerAndInactiveToggleReloadTheList()
+    public void StatusPickerAndInactiveToggleReloadTheList()
     {
         var (frozen, off) = (Member("مجمد"), Member("معطل"));
         Member("نشط");
@@ -127,7 +127,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM3_PagerMovesThroughPagesOf25()
+    public void PagerMovesThroughPagesOf25()
     {
         var total = Members.ListAsync(per_page: 1).Result.Meta!.Total ?? 0;
         for (; total < 27; total++) Member("صفحات");
@@ -140,7 +140,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM4_RegisterAMemberWithPlanGroupAndFirstPayment()
+    public void RegisterAMemberWithPlanGroupAndFirstPayment()
     {
         var group = Group("لياقة", null);
         Open("members");
@@ -159,7 +159,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM5_SelectingARowOpensTheMemberFile()
+    public void SelectingARowOpensTheMemberFile()
     {
         var m = Member("ليلى", "0122" + _tag, gender: "f", paid: 300);
         Open("members");
@@ -173,7 +173,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM6_RenewExtendsThePeriodAndAddsTheInvoice()
+    public void RenewExtendsThePeriodAndAddsTheInvoice()
     {
         OpenFile(Member("رامي"));
         app.Do("tap MemberRenew");
@@ -189,7 +189,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM7_FreezeAndUnfreeze()
+    public void FreezeAndUnfreeze()
     {
         OpenFile(Member("نادر"));
         app.Do("tap MemberFreeze");
@@ -202,7 +202,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM8_EditLoadsOnceAndSavesTheProfileAndPlan()
+    public void EditLoadsOnceAndSavesTheProfileAndPlan()
     {
         var (g1, g2) = (Group("أ", null), Group("ب", null));
         var m = Member("وليد", group: g1.Id);
@@ -222,7 +222,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM9_DeactivateAndReactivate()
+    public void DeactivateAndReactivate()
     {
         OpenFile(Member("حازم"));
         app.Do("tap MemberDeactivate");
@@ -234,7 +234,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM10_ChangeAndRemoveThePhoto()
+    public void ChangeAndRemoveThePhoto()
     {
         var png = Path.Combine(Path.GetTempPath(), $"member-{_tag}.png");
         File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
@@ -252,7 +252,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GM11_SendCardOpensTheCardLink()
+    public void SendCardOpensTheCardLink()
     {
         var m = Member("بطاقة");
         OpenFile(m);
@@ -264,7 +264,7 @@ public sealed class GymTests
     // ---------------------------------------------------------------- trainers and groups
 
     [Fact]
-    public void GT1_TrainerCardsShowCountsAndTheBalanceToPay()
+    public void TrainerCardsShowCountsAndTheBalanceToPay()
     {
         var t = Trainer("كوتش سعاد", 10);
         Member("مشتركة", group: Group("زومبا", t.Id).Id, paid: 500);
@@ -272,7 +272,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GT2_AddATrainer()
+    public void AddATrainer()
     {
         Open("trainers");
         app.Do("tap NewTrainerButton");
@@ -286,7 +286,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GT3_TapACardToEditTheTrainer()
+    public void TapACardToEditTheTrainer()
     {
         var t = Trainers.CreateAsync(new { name = $"كوتش هاني {_tag}", specialty = "سباحة", commission_pct = 12.5 }).Result.Data!;
         app.Do("tap " + Ref(Open("trainers"), t.Name, "tappable VerticalStackLayout", before: true));
@@ -297,7 +297,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GT4_PayTheCommissionAndTheBalanceClears()
+    public void PayTheCommissionAndTheBalanceClears()
     {
         var t = Trainer("كوتش أيمن", 20);
         Member("لاعب", group: Group("ملاكمة", t.Id).Id, paid: 400);
@@ -309,7 +309,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GG1_GroupCardsShowTrainerScheduleAndFill()
+    public void GroupCardsShowTrainerScheduleAndFill()
     {
         var t = Trainer("كوتش رنا");
         var g = Group("بيلاتس", t.Id, 2, "الثلاثاء 5 مساءً");
@@ -319,7 +319,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GG2_AddAGroupWithATrainer()
+    public void AddAGroupWithATrainer()
     {
         var t = Trainer("كوتش 1");
         Open("groups");
@@ -335,7 +335,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GG3_TapACardToEditTheGroupLoadedOnce()
+    public void TapACardToEditTheGroupLoadedOnce()
     {
         var (t1, t2) = (Trainer("كوتش 1"), Trainer("كوتش 2"));
         var g = Group("كارديو", t1.Id, 15);
@@ -351,7 +351,7 @@ public sealed class GymTests
     // ---------------------------------------------------------------- attendance
 
     [Fact]
-    public void GA1_TodaysListAndCountsComeFromTheServer()
+    public void TodaysListAndCountsComeFromTheServer()
     {
         var (a, b) = (Member("زائر"), Member("زائرة", gender: "f"));
         Attendance.CheckInAsync(new { member_id = a.Id }).Wait();
@@ -363,7 +363,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GA2_CheckInByCodeAndByPhone()
+    public void CheckInByCodeAndByPhone()
     {
         var (a, b) = (Member("داخل"), Member("داخلة", "0155" + _tag, gender: "f"));
         var total = int.Parse(Regex.Match(Open("attendance"), "\"حضور اليوم\"\\s+\"(\\d+)\"").Groups[1].Value);
@@ -376,7 +376,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GA2_ASessionsMemberSeesTheSessionTheVisitUsedAndThePlanName()
+    public void ASessionsMemberSeesTheSessionTheVisitUsedAndThePlanName()
     {
         var m = Members.CreateAsync(new { name = $"حصص {_tag}", gender = "m", plan = "sessions-8" }).Result.Data!;
         GymLabels.SetCatalog(MembershipPlan.Legacy()); // as before the members screen is first opened
@@ -387,7 +387,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GA3_OfflineCheckInIsKeptLocallyAndSentLater()
+    public void OfflineCheckInIsKeptLocallyAndSentLater()
     {
         var m = Member("بدون شبكة");
         Open("attendance");
@@ -406,7 +406,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GA4_UndoRemovesTheRowAndGivesTheVisitBack()
+    public void UndoRemovesTheRowAndGivesTheVisitBack()
     {
         var m = Member("تراجع");
         Open("attendance");
@@ -417,7 +417,7 @@ public sealed class GymTests
     }
 
     [Fact]
-    public void GA5_KioskShowsOnlyTheScanBoxAndRefocusesItOnce()
+    public void KioskShowsOnlyTheScanBoxAndRefocusesItOnce()
     {
         var m = Member("كشك");
         Open("attendance");

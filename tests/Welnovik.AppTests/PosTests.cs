@@ -15,7 +15,7 @@ using Welnovik.Sync;
 
 namespace Welnovik.AppTests;
 
-/// <summary>Dashboard, POS, receipt, drawer, refund and sales jobs D1-D2, P1-P6, V1-V2 through the host and server stand-ins.</summary>
+/// <summary>Dashboard, POS, receipt, drawer, refund and sales jobs through the host and server stand-ins.</summary>
 [Collection("app")]
 public sealed class PosTests(AppFixture app)
 {
@@ -98,7 +98,7 @@ public sealed class PosTests(AppFixture app)
     // ---------------------------------------------------------------- jobs
 
     [Fact]
-    public void D1_DashboardShowsTodayAgainstYesterdayRecentInvoicesLowStockAndTopProducts()
+    public void DashboardShowsTodayAgainstYesterdayRecentInvoicesLowStockAndTopProducts()
     {
         Start();
         PushSale(DateTime.UtcNow.AddDays(-1), 300, (1, 2));
@@ -120,7 +120,7 @@ public sealed class PosTests(AppFixture app)
     }
 
     [Fact]
-    public void D2_RefreshButtonAndPullEachReloadOnce()
+    public void RefreshButtonAndPullEachReloadOnce()
     {
         Start();
         app.Do("open dashboard");
@@ -138,7 +138,7 @@ public sealed class PosTests(AppFixture app)
     }
 
     [Fact]
-    public void P1_SaleFromTheLocalCatalogueIsRecordedSentAndOpensTheReceipt()
+    public void SaleFromTheLocalCatalogueIsRecordedSentAndOpensTheReceipt()
     {
         Start();
         var receipt = Sale("Cash", "300", null, "WA-202", "WA-101", "WA-202");
@@ -155,7 +155,7 @@ public sealed class PosTests(AppFixture app)
     }
 
     [Fact]
-    public void P2_CustomerIsShownClearedAndSentWithTheSale()
+    public void CustomerIsShownClearedAndSentWithTheSale()
     {
         Start();
         app.Do("open pos");
@@ -180,7 +180,7 @@ public sealed class PosTests(AppFixture app)
     }
 
     [Fact]
-    public void P3_ReceiptPrintsToThePrinterOpensTheDrawerAndStartsANewSale()
+    public void ReceiptPrintsToThePrinterOpensTheDrawerAndStartsANewSale()
     {
         Start();
         var folder = Directory.CreateTempSubdirectory("welnovik-printer").FullName;
@@ -218,7 +218,7 @@ public sealed class PosTests(AppFixture app)
     }
 
     [Fact]
-    public void P4_DrawerShiftOpensTakesCashInAndOutCountsTheSaleAndClosesWithItsVariance()
+    public void DrawerShiftOpensTakesCashInAndOutCountsTheSaleAndClosesWithItsVariance()
     {
         Start();
         var user = app.Service<IAuthService>().CurrentUser!;
@@ -245,7 +245,7 @@ public sealed class PosTests(AppFixture app)
     }
 
     [Fact]
-    public void P5_RefundFromTheInvoiceDetailIsRecordedAndSent()
+    public void RefundFromTheInvoiceDetailIsRecordedAndSent()
     {
         Start();
         Sale("Card", null, null, "WA-101", "WA-202");
@@ -272,7 +272,7 @@ public sealed class PosTests(AppFixture app)
     }
 
     [Fact]
-    public void P6_InstallmentControlOpensTheInstallmentSale()
+    public void InstallmentControlOpensTheInstallmentSale()
     {
         Start();
         app.Do("open pos");
@@ -281,7 +281,7 @@ public sealed class PosTests(AppFixture app)
     }
 
     [Fact]
-    public void V1_SalesListSearchesFiltersAndCountsTheTiles()
+    public void SalesListSearchesFiltersAndCountsTheTiles()
     {
         Start();
         Sale("Cash", "50", "أحمد", "WA-101");
@@ -307,7 +307,7 @@ public sealed class PosTests(AppFixture app)
     }
 
     [Fact]
-    public void V2_RowTapOpensTheInvoiceDetails()
+    public void RowTapOpensTheInvoiceDetails()
     {
         Start();
         Sale("Transfer", null, "الفجر", "WA-301", "WA-202");

@@ -11,7 +11,7 @@ using Welnovik.Sync;
 
 namespace Welnovik.AppTests;
 
-/// <summary>Follow-up tasks T1-T4, employees EM1-EM5 and settings ST1-ST12 through the host and server stand-ins.</summary>
+/// <summary>Follow-up tasks, employees and settings through the host and server stand-ins.</summary>
 [Collection("app")]
 public sealed class StaffTests(AppFixture app)
 {
@@ -75,7 +75,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void T1_FiltersShowTasksByStatusWithCounts()
+    public void FiltersShowTasksByStatusWithCounts()
     {
         var vm = Tasks();
         var (a, b) = ("عميل أ " + Tag(), "عميل ب " + Tag());
@@ -96,7 +96,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void T2_StartShowsTheTaskInProgress()
+    public void StartShowsTheTaskInProgress()
     {
         var (vm, name) = ShownTask();
         TapInRow(name, "@EscalationStartButton");
@@ -106,7 +106,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void T3_DoneFinishesTheTask()
+    public void DoneFinishesTheTask()
     {
         var (vm, name) = ShownTask();
         var done = vm.DoneCount;
@@ -116,7 +116,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void T4_AddTaskSendsTheCustomerAndGoesBackToOpen()
+    public void AddTaskSendsTheCustomerAndGoesBackToOpen()
     {
         var vm = Tasks();
         app.Do("tap EscalationFilterDone");
@@ -135,7 +135,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void T4_EmptyTaskFormShowsItsMessageAndSendsNothing()
+    public void EmptyTaskFormShowsItsMessageAndSendsNothing()
     {
         var vm = Tasks();
         var count = vm.OpenCount;
@@ -162,7 +162,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void EM1_ListShowsStaffRolesAndBranches()
+    public void ListShowsStaffRolesAndBranches()
     {
         var vm = Employees();
         var tree = app.Do("tree");
@@ -175,7 +175,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void EM2_NewEmployeeIsSavedAndCanSignIn()
+    public void NewEmployeeIsSavedAndCanSignIn()
     {
         var vm = Employees();
         app.Do("tap NewEmployeeButton");
@@ -193,7 +193,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void EM3_EditChangesRoleAndKeepsThePassword()
+    public void EditChangesRoleAndKeepsThePassword()
     {
         var (vm, name, user) = NewEmployee();
         TapInRow(name, "@EmployeeEditButton");
@@ -208,7 +208,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void EM4_DeactivateAndReactivateAfterConfirming()
+    public void DeactivateAndReactivateAfterConfirming()
     {
         var (vm, name, user) = NewEmployee();
         TapInRow(name, "@EmployeeToggleActiveButton");
@@ -225,7 +225,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void EM5_ResetPasswordShowsANewPasswordThatSignsIn()
+    public void ResetPasswordShowsANewPasswordThatSignsIn()
     {
         var (_, name, user) = NewEmployee();
         TapInRow(name, "@EmployeeResetPasswordButton");
@@ -239,7 +239,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void EM_FormChecksRequiredFieldsAndShowsServerRejections()
+    public void FormChecksRequiredFieldsAndShowsServerRejections()
     {
         var (vm, _, user) = NewEmployee();
         app.Do("tap NewEmployeeButton");
@@ -260,7 +260,7 @@ public sealed class StaffTests(AppFixture app)
         Open<SettingsViewModel>("settings", t => t.Contains("BR-01") && t.Contains("\"pcs\""), user, pass);
 
     [Fact]
-    public void ST1_LanguageSwitchIsStoredAndShown()
+    public void LanguageSwitchIsStoredAndShown()
     {
         Settings();
         try
@@ -273,7 +273,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST2_CountrySwitchChangesCurrencyAndVat()
+    public void CountrySwitchChangesCurrencyAndVat()
     {
         Settings();
         var before = app.L10n.Country;
@@ -290,7 +290,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST3_ServerUrlIsCheckedStoredAndAFreshInstallShowsTheUsedDefault()
+    public void ServerUrlIsCheckedStoredAndAFreshInstallShowsTheUsedDefault()
     {
         var vm = Settings();
         try
@@ -312,7 +312,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST4_PrinterSettingsAreStored()
+    public void PrinterSettingsAreStored()
     {
         Settings();
         try
@@ -327,7 +327,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST5_PrinterTestReachesThePrinterStandIn()
+    public void PrinterTestReachesThePrinterStandIn()
     {
         var vm = Settings();
         string Test()
@@ -358,7 +358,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST6_SyncNowPushesTheOutboxAndPullsAndTakesAnUnreachableServerInItsStride()
+    public void SyncNowPushesTheOutboxAndPullsAndTakesAnUnreachableServerInItsStride()
     {
         var vm = Settings();
         var name = "عميل مزامنة " + Tag();
@@ -376,7 +376,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST7_LogoutGoesBackToTheLoginForm()
+    public void LogoutGoesBackToTheLoginForm()
     {
         Settings();
         app.Do("tap SettingsLogout");
@@ -386,7 +386,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST8_CompanyProfileIsSavedWhole()
+    public void CompanyProfileIsSavedWhole()
     {
         var vm = Settings();
         var original = vm.CompanyName;
@@ -407,7 +407,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST9_AddBranchReloadsTheBranches()
+    public void AddBranchReloadsTheBranches()
     {
         var vm = Settings();
         Assert.Contains("اسم الفرع مطلوب", app.Do("tap SettingsAddBranch"));
@@ -420,7 +420,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST10_AddUnitReloadsTheUnitsAndARepeatedCodeIsRefused()
+    public void AddUnitReloadsTheUnitsAndARepeatedCodeIsRefused()
     {
         var vm = Settings();
         var code = "u" + Tag();
@@ -443,7 +443,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST11_PlanIsAddedThenEditedThroughTheOverlay()
+    public void PlanIsAddedThenEditedThroughTheOverlay()
     {
         var vm = GymSettings();
         var code = "eve-" + Tag();
@@ -465,7 +465,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST12_StopAndReactivateAPlan()
+    public void StopAndReactivateAPlan()
     {
         var vm = GymSettings();
         var code = "stop-" + Tag();
@@ -486,7 +486,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST11_PlanFormChecksItsFieldsAndShowsServerRejections()
+    public void PlanFormChecksItsFieldsAndShowsServerRejections()
     {
         var vm = GymSettings();
         Run(() => { vm.NewPlan(); vm.PlanNameAr = ""; return vm.SavePlanAsync(); });
@@ -502,7 +502,7 @@ public sealed class StaffTests(AppFixture app)
     }
 
     [Fact]
-    public void ST_PlansStayHiddenForARetailTenant()
+    public void PlansStayHiddenForARetailTenant()
     {
         var vm = Settings();
         Assert.False(vm.ShowPlans);

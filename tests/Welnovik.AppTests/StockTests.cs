@@ -10,7 +10,7 @@ using Welnovik.Sync;
 
 namespace Welnovik.AppTests;
 
-/// <summary>Stock and purchases jobs I1-I3, U1-U5 through the host and server stand-ins.</summary>
+/// <summary>Stock and purchases jobs through the host and server stand-ins.</summary>
 [Collection("app")]
 public sealed class StockTests(AppFixture app)
 {
@@ -112,7 +112,7 @@ public sealed class StockTests(AppFixture app)
     }
 
     [Fact]
-    public void I1_InventoryTilesAndTheCategoryLowAndOutFilters()
+    public void InventoryTilesAndTheCategoryLowAndOutFilters()
     {
         SignIn();
         SetStock(4, 1, 0); SetStock(4, 2, 0); SetStock(5, 1, 3); SetStock(5, 2, 0);
@@ -136,7 +136,7 @@ public sealed class StockTests(AppFixture app)
     }
 
     [Fact]
-    public void I2_RowTapSetsTheCountedQuantityAndThePullBringsTheNewFigure()
+    public void RowTapSetsTheCountedQuantityAndThePullBringsTheNewFigure()
     {
         SignIn();
         SetStock(1, 1, 40);
@@ -163,7 +163,7 @@ public sealed class StockTests(AppFixture app)
     }
 
     [Fact]
-    public void I3_TransferMovesTwoItemsFromTheUsersBranchToAnother()
+    public void TransferMovesTwoItemsFromTheUsersBranchToAnother()
     {
         SignIn();
         SetStock(8, 1, 50); SetStock(8, 2, 0); SetStock(9, 1, 100); SetStock(9, 2, 0);
@@ -191,7 +191,7 @@ public sealed class StockTests(AppFixture app)
     }
 
     [Fact]
-    public void U1_PurchasesListShowsTheServersOrdersAndTiles()
+    public void PurchasesListShowsTheServersOrdersAndTiles()
     {
         SignIn();
         var (id, poNo) = NewOrder(1, (2, 5, 14m), (3, 2, 55m));
@@ -209,7 +209,7 @@ public sealed class StockTests(AppFixture app)
     }
 
     [Fact]
-    public void U2_NewOrderWithTwoLinesIsKeptLocallyAndListedAfterThePush()
+    public void NewOrderWithTwoLinesIsKeptLocallyAndListedAfterThePush()
     {
         SignIn();
         app.Do("open purchases");
@@ -245,7 +245,7 @@ public sealed class StockTests(AppFixture app)
     }
 
     [Fact]
-    public void U3_RowTapReceivesGoodsIntoTheBranchStock()
+    public void RowTapReceivesGoodsIntoTheBranchStock()
     {
         SignIn();
         var (id, poNo) = NewOrder(1, (2, 10, 14m), (3, 4, 55m));
@@ -265,7 +265,7 @@ public sealed class StockTests(AppFixture app)
     }
 
     [Fact]
-    public void U4_ReturnButtonSendsReceivedGoodsBackToTheSupplier()
+    public void ReturnButtonSendsReceivedGoodsBackToTheSupplier()
     {
         SignIn();
         var (id, poNo) = NewOrder(2, (7, 6, 35m), (6, 2, 160m));
@@ -287,7 +287,7 @@ public sealed class StockTests(AppFixture app)
     }
 
     [Fact]
-    public void U5_PayButtonPaysTheRowsSupplier()
+    public void PayButtonPaysTheRowsSupplier()
     {
         SignIn();
         var (_, poNo) = NewOrder(3, (9, 20, 3m));

@@ -5,7 +5,7 @@ using Welnovik.Sync;
 
 namespace Welnovik.AppTests;
 
-/// <summary>Sync jobs S1-S4 through the app's SyncService, OutboxProcessor and DeltaPullWorker.</summary>
+/// <summary>Sync jobs through the app's SyncService, OutboxProcessor and DeltaPullWorker.</summary>
 [Collection("app")]
 public sealed class SyncTests(AppFixture app)
 {

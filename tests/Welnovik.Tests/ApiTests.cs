@@ -11,7 +11,7 @@ public class ApiErrorTests
     static async Task<Exception> LoginFails(LocalApi api) =>
         await Assert.ThrowsAnyAsync<Exception>(() => api.Client<IAuthApi>().LoginAsync(new LoginRequest { Username = "u" }));
 
-    [Fact] // L2
+    [Fact]
     public async Task Server_error_envelope_text_reaches_the_screen()
     {
         using var api = new LocalApi((_, _) => (422, """{"ok":false,"error":{"code":"bad_login","message":"كلمة المرور غير صحيحة"}}"""));
@@ -62,7 +62,7 @@ public class ApiErrorTests
 
 public class ApiBaseTests
 {
-    [Fact] // L3
+    [Fact]
     public async Task Requests_go_to_the_saved_base_with_the_stored_token()
     {
         using var api = new LocalApi((_, _) => (200, """{"ok":true,"data":{"id":"5","username":"u","role_perms":["*"]}}"""));

@@ -10,7 +10,7 @@ public class JsonRulesTests
 {
     static T Read<T>(string json) => JsonSerializer.Deserialize<T>(json, WelnovikJson.Options)!;
 
-    [Fact] // L1
+    [Fact]
     public void Api_json_uses_wire_names_case_insensitive_numbers_from_strings_and_drops_nulls()
     {
         var plan = Read<MembershipPlan>("""{"ID":"7","Name_Ar":"شهري","price":"12.5","is_active":"yes"}""");
@@ -57,7 +57,7 @@ public class JsonRulesTests
 
 public class RoutingAndMathTests
 {
-    [Theory] // L4
+    [Theory]
     [InlineData("acme", "https://acme.welnovik.com/api")]
     [InlineData(" ACME.welnovik.com ", "https://acme.welnovik.com/api")]
     [InlineData("http://10.0.2.2:5100", "http://10.0.2.2:5100/api")]
@@ -87,7 +87,7 @@ public class RoutingAndMathTests
     public void Rebase_moves_only_requests_under_the_startup_base(string startup, string request, string expected) =>
         Assert.Equal(expected, ApiBaseRouting.Rebase(new Uri(startup), new Uri("https://b.welnovik.com/api"), new Uri(request)).AbsoluteUri);
 
-    [Fact] // L5
+    [Fact]
     public void Tax_splits_gross_adds_to_net_and_sums_per_line()
     {
         Assert.Equal((100m, 14m), TaxCalculator.ExtractFromGross(114m, 14m));
@@ -106,7 +106,7 @@ public class RoutingAndMathTests
         Assert.Equal((0m, 10.02m), TaxCalculator.AddToNet(10.015m, pct));
     }
 
-    [Fact] // L6
+    [Fact]
     public void Installments_split_evenly_last_takes_remainder_dates_step_by_months()
     {
         var rows = InstallmentScheduler.BuildSchedule(100m, 3, new DateOnly(2026, 1, 31));
@@ -131,7 +131,7 @@ public class RoutingAndMathTests
 
 public class LifecycleTests
 {
-    [Theory] // L7 (in/deposited as the server stand-in's cheque endpoints allow it)
+    [Theory] // in/deposited as the server stand-in's cheque endpoints allow it
     [InlineData("in", "pending", "bounce,cancel,deposit,endorse")]
     [InlineData("in", "deposited", "bounce,cancel,clear")]
     [InlineData("out", "pending", "bounce,cancel,clear")]
@@ -150,7 +150,7 @@ public class LifecycleTests
             (ChecksLifecycle.StatusLabel("pending"), ChecksLifecycle.StatusLabel("bounced"), ChecksLifecycle.StatusLabel("weird"),
              ChecksLifecycle.DirectionLabel("in"), ChecksLifecycle.DirectionLabel("x")));
 
-    [Fact] // L8
+    [Fact]
     public void Expense_rules_methods_cheque_number_amount_and_labels()
     {
         Assert.All(["cash", "card", "bank_transfer", "wallet", "cheque"], m => Assert.True(ExpensesLifecycle.IsValidMethod(m)));
@@ -167,7 +167,7 @@ public class LifecycleTests
     public void Expense_void_needs_posted_and_an_unpaid_cheque(string status, string? cheque, bool ok) =>
         Assert.Equal(ok, ExpensesLifecycle.CanVoid(status, cheque!));
 
-    [Fact] // L9
+    [Fact]
     public void Member_rows_show_catalog_plan_status_and_countdown()
     {
         try
@@ -219,7 +219,7 @@ public class LifecycleTests
 
 public class MoneyAndGateTests
 {
-    [Theory] // L10
+    [Theory]
     [InlineData("١٢٣٫٥", 123.5)] [InlineData("۱۲", 12)] [InlineData("12,5", 12.5)] [InlineData("1,234", 1234)]
     [InlineData("١٬٢٣٤", 1234)] [InlineData(" 1 234.50 ", 1234.5)] [InlineData("-7", -7)]
     public void Typed_amounts_parse_arabic_persian_and_latin(string text, decimal expected)
@@ -247,7 +247,7 @@ public class MoneyAndGateTests
         finally { CultureInfo.CurrentCulture = saved; }
     }
 
-    [Theory] // L11
+    [Theory]
     [InlineData(false, 50, false, true, true)]   // drawer disabled
     [InlineData(true, 50, false, false, true)]   // user does not hold the drawer
     [InlineData(true, 0.004, false, true, true)] // rounds to zero
@@ -283,7 +283,7 @@ public class MoneyAndGateTests
 
 public class WindowStackTests
 {
-    [Fact] // L20
+    [Fact]
     public void Screens_open_maximized_focus_raises_and_close_goes_through_the_veto()
     {
         var s = new WindowStack<string>();

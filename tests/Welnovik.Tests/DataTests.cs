@@ -11,7 +11,7 @@ public class LocalStoreTests
 
     static Task<int> Count(SQLiteAsyncConnection c, string sql, params object[] args) => c.ExecuteScalarAsync<int>(sql, args);
 
-    [Fact] // L12
+    [Fact]
     public async Task Each_company_opens_its_own_prepared_file_under_documents()
     {
         var db = TestEnv.NewDb(" Acme.Welnovik.COM ");
@@ -69,7 +69,7 @@ public class LocalStoreTests
         Assert.Equal("4", (await reopened.FindAsync<SyncCursor>("_payload_version"))!.ServerTs);
     }
 
-    [Fact] // L13
+    [Fact]
     public async Task Demo_seed_fills_an_empty_store_with_synced_rows_and_stock()
     {
         var db = TestEnv.NewDb();
@@ -103,7 +103,7 @@ public class LocalStoreTests
 
 public class RepositoryTests
 {
-    [Fact] // L14
+    [Fact]
     public async Task Local_writes_are_marked_local_and_conflicts_stay_flagged()
     {
         var repo = new CustomerRepository(TestEnv.NewDb());

@@ -41,7 +41,7 @@ public class PrinterTests
         PaymentMethod = "card", QrPayload = qr!,
     };
 
-    [Fact] // L19
+    [Fact]
     public async Task Receipt_and_drawer_pulse_reach_the_network_printer()
     {
         var (port, received) = Listen(3);

@@ -22,7 +22,7 @@ public class SyncTests
 
     static JsonElement Payload(OutboxEntry e) => JsonDocument.Parse(e.PayloadJson).RootElement;
 
-    [Fact] // L15
+    [Fact]
     public async Task Records_write_locally_and_queue_snake_case_ops()
     {
         var db = TestEnv.NewDb();
@@ -71,7 +71,7 @@ public class SyncTests
         Assert.Equal((0, 0, 0), (await c.Table<OutboxEntry>().CountAsync(), await c.Table<StockMovement>().CountAsync(), await c.Table<Invoice>().CountAsync()));
     }
 
-    [Fact] // L16
+    [Fact]
     public async Task Flush_pushes_oldest_fifty_writes_server_ids_back_and_then_resolves_local_refs()
     {
         using var api = new LocalApi((_, body) => LocalApi.Applied(body, 77));
@@ -140,7 +140,7 @@ public class SyncTests
          "stock":[{"product_id":1,"branch_id":1,"quantity":9}],"server_ts":"2026-01-01 00:00:02","has_more":false}}
         """;
 
-    [Fact] // L17
+    [Fact]
     public async Task Pull_upserts_pages_by_server_id_until_caught_up()
     {
         using var api = new LocalApi((path, _) => (200, path.Contains("since=") ? Page2 : Page1));
@@ -167,7 +167,7 @@ public class SyncTests
         Assert.NotNull(worker.LastPulledAt);
     }
 
-    [Fact] // L17, U3
+    [Fact]
     public async Task Pulled_order_lines_take_the_place_of_the_devices_own_lines()
     {
         using var api = new LocalApi((path, body) => path.Contains("/sync/pull")
@@ -199,7 +199,7 @@ public class SyncTests
         Assert.Equal(cursorWritten, await db.ConnectionAsync().Result.FindAsync<SyncCursor>("_all") is not null);
     }
 
-    [Fact] // L18
+    [Fact]
     public async Task Orchestrator_runs_both_loops_flushes_on_demand_and_on_reconnect()
     {
         using var api = new LocalApi((path, body) => path.Contains("/sync/pull")
