@@ -9,14 +9,14 @@ namespace Welnovik.App;
 
 public partial class AppShell : Shell
 {
-    private sealed partial class au
+    private sealed partial class FlyoutItemTemplate
     {
         internal object? LoadDataTemplate()
         {
             // Columns are icon (Auto), title (Star, so it takes the leftover width and truncates)
             // and badge (Auto). The 10 padding on each side is what the highlight bar's negative
             // margin cancels.
-            var grid1 = new Grid
+            var rowGrid = new Grid
             {
                 ColumnDefinitions={ new ColumnDefinition(GridLength.Auto), new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto), },
                 ColumnSpacing=10,
@@ -28,12 +28,12 @@ public partial class AppShell : Shell
             // The visual-state setters below find their targets by name, so "ActiveRule" and
             // "RowLabel" must be registered in this scope on this grid.
             INameScope nameScope = new NameScope();
-            NameScope.SetNameScope(grid1, nameScope);
+            NameScope.SetNameScope(rowGrid, nameScope);
             // Each row's AutomationId is its Route, so rows can be told apart by route.
-            grid1.SetBinding(Element.AutomationIdProperty, new Binding("Route"));
+            rowGrid.SetBinding(Element.AutomationIdProperty, new Binding("Route"));
             // The state names must be "Normal" and "Selected", the names the list applies to a row
             // as its selection changes. Any other name would never be applied.
-            VisualStateManager.SetVisualStateGroups(grid1, new VisualStateGroupList
+            VisualStateManager.SetVisualStateGroups(rowGrid, new VisualStateGroupList
             {
                 new VisualStateGroup
                 {
@@ -66,7 +66,7 @@ public partial class AppShell : Shell
             // The -10 left margin pulls the bar past the grid's 10 padding, so it sits flush with
             // the row's left edge. It shares column 0 with the icon, and its 3 width lets it
             // overlap the icon's cell.
-            var boxView1 = new BoxView
+            var activeRule = new BoxView
             {
                 Margin=new Thickness(-10,0,0,0),
                 HorizontalOptions=LayoutOptions.Start,
@@ -74,15 +74,15 @@ public partial class AppShell : Shell
                 Opacity=0,
             };
             // Opacity starts at 0 to match the "Normal" state until a state is applied.
-            boxView1.SetValue(BoxView.ColorProperty, FindResource("Brand500"));
-            nameScope.RegisterName("ActiveRule", boxView1);
-            if (boxView1.StyleId == null)
+            activeRule.SetValue(BoxView.ColorProperty, FindResource("Brand500"));
+            nameScope.RegisterName("ActiveRule", activeRule);
+            if (activeRule.StyleId == null)
             {
-                boxView1.StyleId = "ActiveRule";
+                activeRule.StyleId = "ActiveRule";
             }
-            Grid.SetColumn(boxView1, 0);
-            grid1.Children.Add(boxView1);
-            var border1 = new Border
+            Grid.SetColumn(activeRule, 0);
+            rowGrid.Children.Add(activeRule);
+            var iconFrame = new Border
             {
                 BackgroundColor=Colors.Transparent,
                 Stroke=Brush.Transparent,
@@ -106,30 +106,30 @@ public partial class AppShell : Shell
             // If "RouteIconConverter" is not in the application resources, the cast yields null
             // and the binding runs with no converter.
             routePath.SetBinding(Path.DataProperty, new Binding("Route", converter: FindResource("RouteIconConverter") as IValueConverter));
-            border1.Content = routePath;
-            Grid.SetColumn(border1, 0);
-            grid1.Children.Add(border1);
-            var label1 = new Label
+            iconFrame.Content = routePath;
+            Grid.SetColumn(iconFrame, 0);
+            rowGrid.Children.Add(iconFrame);
+            var titleLabel = new Label
             {
                 VerticalOptions=LayoutOptions.Center,
                 HorizontalOptions=LayoutOptions.Start,
                 FontSize=13,
                 LineBreakMode=LineBreakMode.TailTruncation,
             };
-            nameScope.RegisterName("RowLabel", label1);
-            if (label1.StyleId == null)
+            nameScope.RegisterName("RowLabel", titleLabel);
+            if (titleLabel.StyleId == null)
             {
-                label1.StyleId = "RowLabel";
+                titleLabel.StyleId = "RowLabel";
             }
-            label1.SetBinding(Label.TextProperty, new Binding("Title"));
+            titleLabel.SetBinding(Label.TextProperty, new Binding("Title"));
             // This starting colour matches the "Normal" setter, so the label looks the same before
             // any state is applied.
-            label1.SetValue(Label.TextColorProperty, FindResource("TextSecondary"));
-            Grid.SetColumn(label1, 1);
-            grid1.Children.Add(label1);
+            titleLabel.SetValue(Label.TextColorProperty, FindResource("TextSecondary"));
+            Grid.SetColumn(titleLabel, 1);
+            rowGrid.Children.Add(titleLabel);
             // A corner radius of 999 is larger than any half-height this badge reaches, so it
             // always draws as a pill.
-            var border2 = new Border
+            var liveBadge = new Border
             {
                 VerticalOptions=LayoutOptions.Center,
                 Padding=new Thickness(7,2),
@@ -137,34 +137,34 @@ public partial class AppShell : Shell
                 Stroke=Brush.Transparent,
             };
             // Shows the badge when "RouteLiveBadgeConverter" returns true for the row's route.
-            border2.SetBinding(Border.IsVisibleProperty, new Binding("Route", converter: FindResource("RouteLiveBadgeConverter") as IValueConverter));
-            border2.SetValue(VisualElement.BackgroundColorProperty, FindResource("SuccessBg"));
+            liveBadge.SetBinding(Border.IsVisibleProperty, new Binding("Route", converter: FindResource("RouteLiveBadgeConverter") as IValueConverter));
+            liveBadge.SetValue(VisualElement.BackgroundColorProperty, FindResource("SuccessBg"));
 
-            var horizontalStackLayout1 = new HorizontalStackLayout
+            var liveBadgeContent = new HorizontalStackLayout
             {
                 Spacing=4,
             };
-            var ellipse1 = new Ellipse
+            var liveDot = new Ellipse
             {
                 VerticalOptions=LayoutOptions.Center,
                 WidthRequest=5,
                 HeightRequest=5,
             };
-            ellipse1.SetValue(Shape.FillProperty, FindResource("Brand400"));
-            horizontalStackLayout1.Children.Add(ellipse1);
-            var label2 = new Label
+            liveDot.SetValue(Shape.FillProperty, FindResource("Brand400"));
+            liveBadgeContent.Children.Add(liveDot);
+            var liveLabel = new Label
             {
                 Text="حي",
                 FontSize=10,
                 FontAttributes=FontAttributes.Bold,
                 VerticalOptions=LayoutOptions.Center,
             };
-            label2.SetValue(Label.TextColorProperty, FindResource("Success"));
-            horizontalStackLayout1.Children.Add(label2);
-            border2.Content = horizontalStackLayout1;
-            Grid.SetColumn(border2, 2);
-            grid1.Children.Add(border2);
-            return grid1;
+            liveLabel.SetValue(Label.TextColorProperty, FindResource("Success"));
+            liveBadgeContent.Children.Add(liveLabel);
+            liveBadge.Content = liveBadgeContent;
+            Grid.SetColumn(liveBadge, 2);
+            rowGrid.Children.Add(liveBadge);
+            return rowGrid;
         }
 
         /// <summary>

@@ -55,11 +55,11 @@ public partial class InstallmentsListViewModel : ObservableObject
             Plans.Clear();
             // Data items arrive untyped. Each one is written back to JSON and read as
             // InstallmentPlanRow so the snake_case names apply. A null Data gives an empty list.
-            foreach (var row in (res.Data ?? Enumerable.Empty<object>()))
+            foreach (var item in (res.Data ?? Enumerable.Empty<object>()))
             {
-                var row2 = JsonSerializer.Deserialize<InstallmentPlanRow>(
-                    JsonSerializer.Serialize(row), Core.Serialization.WelnovikJson.Options);
-                if (row2 is not null) Plans.Add(row2);
+                var row = JsonSerializer.Deserialize<InstallmentPlanRow>(
+                    JsonSerializer.Serialize(item), Core.Serialization.WelnovikJson.Options);
+                if (row is not null) Plans.Add(row);
             }
         }
         catch (Exception ex)

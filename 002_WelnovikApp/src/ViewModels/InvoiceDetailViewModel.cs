@@ -56,7 +56,7 @@ public partial class InvoiceDetailViewModel : ObservableObject, IQueryAttributab
 
     public async void ApplyQueryAttributes(IDictionary<string, object> query)
     {
-        if (query.TryGetValue("id", out var nd) && long.TryParse(nd?.ToString(), out var id))
+        if (query.TryGetValue("id", out var idValue) && long.TryParse(idValue?.ToString(), out var id))
         {
             _id = id;
             // Through the command, so a pull that starts meanwhile does not run a second load.

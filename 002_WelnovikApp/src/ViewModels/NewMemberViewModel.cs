@@ -183,7 +183,7 @@ public partial class NewMemberViewModel : ObservableObject, IQueryAttributable
             if (EditId is { } id)
             {
                 // Edit mode — PUT the profile (plan change does not bill).
-                var body = new
+                var updateBody = new
                 {
                     name = Name.Trim(),
                     phone = string.IsNullOrWhiteSpace(Phone) ? null : Phone.Trim(),
@@ -194,8 +194,8 @@ public partial class NewMemberViewModel : ObservableObject, IQueryAttributable
                     notes = string.IsNullOrWhiteSpace(Notes) ? null : Notes,
                 };
                 // The update body carries the profile fields, plan and group.
-                var up = await _api.UpdateAsync(id, body);
-                if (!up.Ok) { ErrorMessage = up.Error?.Message ?? "فشل حفظ التعديلات"; return; }
+                var updated = await _api.UpdateAsync(id, updateBody);
+                if (!updated.Ok) { ErrorMessage = updated.Error?.Message ?? "فشل حفظ التعديلات"; return; }
                 _dialogs.Toast("تم حفظ التعديلات", ToastKind.Success);
                 await GoBackAsync();
                 return;
@@ -203,7 +203,7 @@ public partial class NewMemberViewModel : ObservableObject, IQueryAttributable
 
             // Register mode — POST; charge the first period right away when asked.
             var initial = ChargeNow ? (object)new { method = Method, amount = Amount > 0 ? (object)Amount : null } : null;
-            var body2 = new
+            var createBody = new
             {
                 name = Name.Trim(),
                 phone = string.IsNullOrWhiteSpace(Phone) ? null : Phone.Trim(),
@@ -214,7 +214,7 @@ public partial class NewMemberViewModel : ObservableObject, IQueryAttributable
                 notes = string.IsNullOrWhiteSpace(Notes) ? null : Notes,
                 initial_payment = initial,
             };
-            var env = await _api.CreateAsync(body2);
+            var env = await _api.CreateAsync(createBody);
             if (!env.Ok) { ErrorMessage = env.Error?.Message ?? "فشل تسجيل العضو"; return; }
             _dialogs.Toast("تم تسجيل العضو", ToastKind.Success);
             await GoBackAsync();

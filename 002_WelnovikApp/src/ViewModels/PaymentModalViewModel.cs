@@ -59,9 +59,9 @@ public partial class PaymentModalViewModel : ObservableObject, IQueryAttributabl
     {
         if (query.TryGetValue("kind", out var k)) IsCustomer = string.Equals(k?.ToString(), "customer", StringComparison.OrdinalIgnoreCase);
         if (query.TryGetValue("id", out var id) && long.TryParse(id?.ToString(), out var pid)) PartyId = pid;
-        if (query.TryGetValue("localId", out var ld) && Guid.TryParse(ld?.ToString(), out var lg)) _partyLocalId = lg;
-        if (query.TryGetValue("name", out var nm)) PartyName = nm?.ToString() ?? "";
-        if (query.TryGetValue("balance", out var bl) && decimal.TryParse(bl?.ToString(), out var bv)) CurrentBalance = bv;
+        if (query.TryGetValue("localId", out var localIdValue) && Guid.TryParse(localIdValue?.ToString(), out var partyLocalId)) _partyLocalId = partyLocalId;
+        if (query.TryGetValue("name", out var nameValue)) PartyName = nameValue?.ToString() ?? "";
+        if (query.TryGetValue("balance", out var balanceValue) && decimal.TryParse(balanceValue?.ToString(), out var balance)) CurrentBalance = balance;
         OnPropertyChanged(nameof(Title));
     }
 

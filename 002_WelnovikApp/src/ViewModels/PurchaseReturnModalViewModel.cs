@@ -95,14 +95,14 @@ public partial class PurchaseReturnModalViewModel : ObservableObject, IQueryAttr
             Lines.Clear();
             // Only lines with a received quantity above zero can be returned. Each starts at 0, so
             // nothing is returned unless the user enters a quantity.
-            foreach (var from in po.Items.Where(i => i.ReceivedQty > 0))
+            foreach (var item in po.Items.Where(i => i.ReceivedQty > 0))
             {
                 Lines.Add(new ReturnLine
                 {
-                    PoItemServerId = from.Id,
-                    Sku = from.Sku ?? "",
-                    Name = from.ProductName ?? "",
-                    Receivable = from.ReceivedQty,
+                    PoItemServerId = item.Id,
+                    Sku = item.Sku ?? "",
+                    Name = item.ProductName ?? "",
+                    Receivable = item.ReceivedQty,
                     QtyToReturn = 0
                 });
             }

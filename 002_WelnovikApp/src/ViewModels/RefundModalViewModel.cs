@@ -56,9 +56,9 @@ public partial class RefundModalViewModel : ObservableObject, IQueryAttributable
     public async void ApplyQueryAttributes(IDictionary<string, object> query)
     {
         // A local id takes precedence over a server id when both are passed.
-        if (query.TryGetValue("localId", out var ndLocal) && Guid.TryParse(ndLocal?.ToString(), out var gl))
-        { _invoiceLocalId = gl; await LoadAsync(); return; }
-        if (query.TryGetValue("id", out var nd) && long.TryParse(nd?.ToString(), out var id))
+        if (query.TryGetValue("localId", out var localIdValue) && Guid.TryParse(localIdValue?.ToString(), out var invoiceLocalId))
+        { _invoiceLocalId = invoiceLocalId; await LoadAsync(); return; }
+        if (query.TryGetValue("id", out var idValue) && long.TryParse(idValue?.ToString(), out var id))
         { InvoiceId = id; await LoadAsync(); }
     }
 

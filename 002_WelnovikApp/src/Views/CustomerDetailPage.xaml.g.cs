@@ -212,14 +212,14 @@ public partial class CustomerDetailPage : ContentView, global::Welnovik.App.Serv
         };
         invoicesCard.SetValue(VisualElement.StyleProperty, Resource("ZwCard"));
 
-        var invoicesStack = new VerticalStackLayout
+        var contentStack = new VerticalStackLayout
         {
             Padding = new Thickness(20),
             Spacing = 14,
             Children = { headerCard, statsGrid, balanceCard, actionsGrid, invoicesCard }
         };
 
-        var refreshView = new RefreshView { Content = new ScrollView { Content = invoicesStack } };
+        var refreshView = new RefreshView { Content = new ScrollView { Content = contentStack } };
         refreshView.SetBinding(RefreshView.CommandProperty, new Binding("LoadCommand"));
         refreshView.SetBinding(RefreshView.IsRefreshingProperty, new Binding("IsBusy", BindingMode.OneWay));
 

@@ -9,7 +9,7 @@ namespace Welnovik.App.Views;
 
 public partial class InstallmentSalePage : ContentView, IWindowContent
 {
-    private sealed partial class bw
+    private sealed partial class CartRowTemplate
     {
         internal object LoadDataTemplate()
         {

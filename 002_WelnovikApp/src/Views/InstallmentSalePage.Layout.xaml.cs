@@ -71,7 +71,7 @@ public partial class InstallmentSalePage : ContentView, IWindowContent
         };
         products.SetBinding(ItemsView.ItemsSourceProperty, nameof(InstallmentSaleViewModel.VisibleProducts));
 
-        var cart = new CollectionView { HeightRequest = 160, ItemTemplate = new DataTemplate(new bw().LoadDataTemplate) };
+        var cart = new CollectionView { HeightRequest = 160, ItemTemplate = new DataTemplate(new CartRowTemplate().LoadDataTemplate) };
         cart.SetBinding(ItemsView.ItemsSourceProperty, nameof(InstallmentSaleViewModel.Cart));
 
         Entry NumberEntry(string path, string placeholder)

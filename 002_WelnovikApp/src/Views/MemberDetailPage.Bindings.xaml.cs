@@ -16,12 +16,12 @@ public partial class MemberDetailPage : ContentView, IWindowContent
     /// </summary>
     private new void ApplyBindings()
     {
-        forEdit.SetBinding(Button.CommandProperty, nameof(MemberDetailViewModel.EditCommand));
-        forDeactivate.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.CanDeactivate));
-        forDeactivate.SetBinding(Button.CommandProperty, nameof(MemberDetailViewModel.DeactivateCommand));
-        forReactivate.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.CanReactivate));
-        forReactivate.SetBinding(Button.CommandProperty, nameof(MemberDetailViewModel.ReactivateCommand));
-        forSend.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.HasMember));
+        editButton.SetBinding(Button.CommandProperty, nameof(MemberDetailViewModel.EditCommand));
+        deactivateButton.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.CanDeactivate));
+        deactivateButton.SetBinding(Button.CommandProperty, nameof(MemberDetailViewModel.DeactivateCommand));
+        reactivateButton.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.CanReactivate));
+        reactivateButton.SetBinding(Button.CommandProperty, nameof(MemberDetailViewModel.ReactivateCommand));
+        sendCardButton.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.HasMember));
 
         // All three tabs share SelectTabCommand, so the tab chosen depends on each button's
         // CommandParameter.
@@ -35,12 +35,12 @@ public partial class MemberDetailPage : ContentView, IWindowContent
         panelAttendance.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.IsAttendanceTab));
         // Visible only when there are no visits. The list itself is bound separately and is not
         // hidden here.
-        attendanceArea.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.NoVisits));
-        collectionView1.SetBinding(ItemsView.ItemsSourceProperty, nameof(MemberDetailViewModel.Visits));
+        noVisitsArea.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.NoVisits));
+        visitsList.SetBinding(ItemsView.ItemsSourceProperty, nameof(MemberDetailViewModel.Visits));
 
         panelInvoices.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.IsInvoicesTab));
-        invoicesArea.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.NoInvoices));
-        collectionView2.SetBinding(ItemsView.ItemsSourceProperty, nameof(MemberDetailViewModel.Invoices));
+        noInvoicesArea.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.NoInvoices));
+        invoicesList.SetBinding(ItemsView.ItemsSourceProperty, nameof(MemberDetailViewModel.Invoices));
 
         panelInfo.SetBinding(VisualElement.IsVisibleProperty, nameof(MemberDetailViewModel.IsInfoTab));
         fPhone.SetBinding(Label.TextProperty, nameof(MemberDetailViewModel.PhoneText));
@@ -74,7 +74,7 @@ public partial class MemberDetailPage : ContentView, IWindowContent
         }
 
         fRenewAmount.SetBinding(Entry.TextProperty, nameof(MemberDetailViewModel.RenewAmountText), BindingMode.TwoWay);
-        forCancelRenew.SetBinding(Button.CommandProperty, nameof(MemberDetailViewModel.CancelRenewCommand));
+        cancelRenewButton.SetBinding(Button.CommandProperty, nameof(MemberDetailViewModel.CancelRenewCommand));
     }
 
     /// <summary>

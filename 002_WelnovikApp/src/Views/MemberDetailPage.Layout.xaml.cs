@@ -12,12 +12,12 @@ namespace Welnovik.App.Views;
 public partial class MemberDetailPage : ContentView, IWindowContent
 {
     private Label fName = null!;
-    private Button forEdit = null!, forDeactivate = null!, forReactivate = null!, forSend = null!;
+    private Button editButton = null!, deactivateButton = null!, reactivateButton = null!, sendCardButton = null!;
     private Button tabAttendance = null!, tabInvoices = null!, tabInfo = null!;
-    private View panelAttendance = null!, attendanceArea = null!;
-    private CollectionView collectionView1 = null!;
-    private View panelInvoices = null!, invoicesArea = null!;
-    private CollectionView collectionView2 = null!;
+    private View panelAttendance = null!, noVisitsArea = null!;
+    private CollectionView visitsList = null!;
+    private View panelInvoices = null!, noInvoicesArea = null!;
+    private CollectionView invoicesList = null!;
     private View panelInfo = null!;
     private Label fPhone = null!, fEmail = null!, fGender = null!, fGroup = null!, fSince = null!, fNotes = null!;
     private View renewOverlay = null!, renewDuration = null!;
@@ -25,7 +25,7 @@ public partial class MemberDetailPage : ContentView, IWindowContent
     private Label renewSessions = null!;
     private Entry fRenewMonths = null!, fRenewAmount = null!;
     private HorizontalStackLayout renewMethod = null!;
-    private Button forCancelRenew = null!;
+    private Button cancelRenewButton = null!;
 
     private void InitializeComponent()
     {
@@ -65,10 +65,10 @@ public partial class MemberDetailPage : ContentView, IWindowContent
         root.Add(tabs, 0, 3);
 
         var panels = new Grid();
-        panelAttendance = BuildListPanel("لا توجد زيارات مسجلة", out attendanceArea, out collectionView1);
-        collectionView1.ItemTemplate = VisitTemplate;
-        panelInvoices = BuildListPanel("لا توجد فواتير لهذا العضو", out invoicesArea, out collectionView2);
-        collectionView2.ItemTemplate = InvoiceItemTemplate;
+        panelAttendance = BuildListPanel("لا توجد زيارات مسجلة", out noVisitsArea, out visitsList);
+        visitsList.ItemTemplate = VisitTemplate;
+        panelInvoices = BuildListPanel("لا توجد فواتير لهذا العضو", out noInvoicesArea, out invoicesList);
+        invoicesList.ItemTemplate = InvoiceItemTemplate;
         panelInfo = BuildInfoPanel();
         panels.Add(panelAttendance);
         panels.Add(panelInvoices);
@@ -163,15 +163,15 @@ public partial class MemberDetailPage : ContentView, IWindowContent
         bar.Add(ActionButton("MemberUnfreeze", "فك التجميد", "SecondaryButton",
             nameof(MemberDetailViewModel.UnfreezeCommand), nameof(MemberDetailViewModel.CanUnfreeze)));
 
-        forEdit = ActionButton("MemberEdit", "تعديل", "SecondaryButton", null, null);
-        bar.Add(forEdit);
-        forSend = ActionButton("MemberSendCard", "إرسال البطاقة", "SecondaryButton",
+        editButton = ActionButton("MemberEdit", "تعديل", "SecondaryButton", null, null);
+        bar.Add(editButton);
+        sendCardButton = ActionButton("MemberSendCard", "إرسال البطاقة", "SecondaryButton",
             nameof(MemberDetailViewModel.SendCardCommand), null);
-        bar.Add(forSend);
-        forDeactivate = ActionButton("MemberDeactivate", "تعطيل", "DangerButton", null, null);
-        bar.Add(forDeactivate);
-        forReactivate = ActionButton("MemberReactivate", "إعادة التفعيل", "PrimaryButton", null, null);
-        bar.Add(forReactivate);
+        bar.Add(sendCardButton);
+        deactivateButton = ActionButton("MemberDeactivate", "تعطيل", "DangerButton", null, null);
+        bar.Add(deactivateButton);
+        reactivateButton = ActionButton("MemberReactivate", "إعادة التفعيل", "PrimaryButton", null, null);
+        bar.Add(reactivateButton);
 
         return bar;
     }
@@ -272,8 +272,8 @@ public partial class MemberDetailPage : ContentView, IWindowContent
             ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Star) },
             ColumnSpacing = 10
         };
-        forCancelRenew = new Button { AutomationId = "MemberRenewCancel", Text = "إلغاء", Style = StyleOf("SecondaryButton") };
-        footer.Add(forCancelRenew, 0);
+        cancelRenewButton = new Button { AutomationId = "MemberRenewCancel", Text = "إلغاء", Style = StyleOf("SecondaryButton") };
+        footer.Add(cancelRenewButton, 0);
         var confirm = new Button { AutomationId = "MemberRenewConfirm", Text = "تأكيد التجديد", Style = StyleOf("PrimaryButton") };
         confirm.SetBinding(Button.CommandProperty, new Binding(nameof(MemberDetailViewModel.ConfirmRenewCommand)));
         confirm.SetBinding(VisualElement.IsEnabledProperty, new Binding(nameof(MemberDetailViewModel.IsBusy),

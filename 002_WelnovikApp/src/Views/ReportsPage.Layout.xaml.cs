@@ -179,7 +179,7 @@ public partial class ReportsPage : ContentView, IWindowContent
             Children =
             {
                 reportHeader,
-                ReportPart(nameof(ReportsViewModel.ShowDaily), ReportList(nameof(ReportsViewModel.DailySales), CreateHistoryRowTemplate())),
+                ReportPart(nameof(ReportsViewModel.ShowDaily), ReportList(nameof(ReportsViewModel.DailySales), CreateDailySalesRowTemplate())),
                 ReportPart(nameof(ReportsViewModel.ShowTop), ReportList(nameof(ReportsViewModel.TopProducts), CreateTopProductRowTemplate())),
                 // wrapped: vatValues' own context is Vat, the flag lives on the view model
                 ReportPart(nameof(ReportsViewModel.ShowVat), new ContentView { Content = vatValues }),
@@ -289,7 +289,7 @@ public partial class ReportsPage : ContentView, IWindowContent
     }
 
     /// <summary>Daily sales row: date, invoice count, grand total, tax.</summary>
-    private static DataTemplate CreateHistoryRowTemplate() => new(() =>
+    private static DataTemplate CreateDailySalesRowTemplate() => new(() =>
     {
         var grid = new Grid
         {
