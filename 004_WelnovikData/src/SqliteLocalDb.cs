@@ -313,7 +313,7 @@ public class SqliteLocalDb
         {
             // This uses the synchronous connection to read the mapped table name, so attribute
             // renames are honoured.
-            var table = ((SQLite.SQLiteConnection)conn.GetConnection())
+            var table = conn.GetConnection()
                 .GetMapping(type, SQLite.CreateFlags.None).TableName;
             try
             {

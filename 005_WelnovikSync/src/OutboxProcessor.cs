@@ -10,7 +10,7 @@ using Welnovik.Core;
 using Welnovik.Core.Models;
 using Welnovik.Data.Entities;
 using Welnovik.Data.Repos;
-using Micro = Microsoft.Maui.Networking;
+using Microsoft.Maui.Networking;
 
 namespace Welnovik.Sync;
 
@@ -76,7 +76,7 @@ public sealed class OutboxProcessor : IOutboxProcessor
             try
             {
                 // Offline ticks are skipped, not counted as failures; rows stay pending.
-                if (Micro.Connectivity.Current.NetworkAccess == Micro.NetworkAccess.Internet)
+                if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
                     await FlushOnceAsync(ct);
             }
             catch

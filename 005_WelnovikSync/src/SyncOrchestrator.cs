@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Welnovik.Core;
-using Micro = Microsoft.Maui.Networking;
+using Microsoft.Maui.Networking;
 
 namespace Welnovik.Sync;
 
@@ -41,7 +41,7 @@ public sealed class SyncOrchestrator
             await _delta.StartAsync(ct);
             // Subscribed last, so a connectivity event cannot trigger a flush before both workers have
             // started.
-            Micro.Connectivity.Current.ConnectivityChanged += OnConnectivityChanged;
+            Connectivity.Current.ConnectivityChanged += OnConnectivityChanged;
         }
         catch
         {
@@ -57,7 +57,7 @@ public sealed class SyncOrchestrator
 
         _started = false;
         // Unsubscribed first, so no reconnect flush starts while the workers are shutting down.
-        Micro.Connectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
+        Connectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
         await _outbox.StopAsync(ct);
         await _delta.StopAsync(ct);
     }
@@ -69,7 +69,7 @@ public sealed class SyncOrchestrator
     {
         if (!_started)
             return;
-        if (Micro.Connectivity.Current.NetworkAccess != Micro.NetworkAccess.Internet)
+        if (Connectivity.Current.NetworkAccess != NetworkAccess.Internet)
             return;
 
         // Push comes before pull, so pulled data already reflects the changes just sent.
@@ -82,9 +82,9 @@ public sealed class SyncOrchestrator
     public int NeedsAttentionOutboxCount => _outbox.NeedsAttentionCount;
     public DateTime? LastPulledAt => _delta.LastPulledAt;
 
-    private void OnConnectivityChanged(object? sender, Micro.ConnectivityChangedEventArgs e)
+    private void OnConnectivityChanged(object? sender, ConnectivityChangedEventArgs e)
     {
-        if (e.NetworkAccess == Micro.NetworkAccess.Internet)
+        if (e.NetworkAccess == NetworkAccess.Internet)
             _ = Task.Run(() => FlushNowAsync());
     }
 }

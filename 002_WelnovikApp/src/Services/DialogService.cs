@@ -87,6 +87,6 @@ public sealed class DialogService : IDialogService
         var window = app.Windows[0];
         // A Shell with no current page yields the Shell itself; only the first window is ever
         // consulted.
-        return window.Page is Shell shell ? shell.CurrentPage ?? (Page?)shell : window.Page;
+        return window.Page is Shell shell ? shell.CurrentPage ?? shell : window.Page;
     }
 }

@@ -23,15 +23,13 @@ public sealed class TranslateExtension : IMarkupExtension<BindingBase>
 
         // Binding to Language makes the converter run again on each Language change notification,
         // which refreshes the text.
-        var binding = new Binding
+        return new Binding
         {
             Source = l10n,
             Path = nameof(LocalizationManager.Language),
             Mode = BindingMode.OneWay,
             Converter = new TranslateConverter(l10n, Key),
         };
-
-        return binding;
     }
 
     object IMarkupExtension.ProvideValue(IServiceProvider sp) => ProvideValue(sp);

@@ -80,7 +80,7 @@ public partial class PaymentModalViewModel : ObservableObject, IQueryAttributabl
             // The drawer session is looked up only for cash methods. For other methods it stays
             // null, so no drawer movement is logged.
             var session = ShiftLockHelper.IsCash(Method)
-                ? await _drawer.CurrentForCashierAsync(user.Id, (long)(user.BranchId ?? 0))
+                ? await _drawer.CurrentForCashierAsync(user.Id, user.BranchId ?? 0)
                 : null;
             var drawerActive = await _settings.DrawerEnabledAsync();
             var drawerOpen = session is not null;

@@ -86,7 +86,7 @@ public partial class SalesViewModel : ObservableObject
     {
         IsOffline = true;
         // With no signed-in user, branch 1 is used.
-        var branch = (int)(_auth.CurrentUser?.BranchId ?? 1);
+        var branch = _auth.CurrentUser?.BranchId ?? 1;
         var local = await _invoices.TodaysSalesAsync(branch);
         Invoices.Clear();
         foreach (var inv in local)

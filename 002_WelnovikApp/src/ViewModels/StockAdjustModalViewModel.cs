@@ -67,7 +67,7 @@ public partial class StockAdjustModalViewModel : ObservableObject, IQueryAttribu
         {
             Product = await _products.GetByServerIdAsync(productId);
             if (Product is null) { ErrorMessage = "الصنف غير موجود"; return; }
-            CurrentQty = await _stock.CurrentQtyAsync(productId, (int)(_auth.CurrentUser?.BranchId ?? 1));
+            CurrentQty = await _stock.CurrentQtyAsync(productId, _auth.CurrentUser?.BranchId ?? 1);
             NewQty = CurrentQty;
         }
         catch (Exception ex) { ErrorMessage = ex.Message; }
@@ -92,7 +92,7 @@ public partial class StockAdjustModalViewModel : ObservableObject, IQueryAttribu
             // The line carries the target quantity, not Delta: current 10 and new 7 records 7,
             // confirmed as a deduction of 3.
             await _sync.RecordStockAdjustmentAsync(
-                (int)(_auth.CurrentUser?.BranchId ?? 1),
+                _auth.CurrentUser?.BranchId ?? 1,
                 new[] { new StockCountLine(Product!.ServerId!.Value, NewQty) },
                 string.IsNullOrWhiteSpace(Reason) ? null : Reason,
                 _auth.CurrentUser?.Id);

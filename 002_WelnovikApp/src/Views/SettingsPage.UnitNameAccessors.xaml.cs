@@ -12,21 +12,17 @@ public partial class SettingsPage : ContentView, IWindowContent
         /// false), so callers must check the flag rather than the name.
         /// </summary>
         private static (string, bool) GetNameAr(UnitDto unit) {
-            UnitDto source = unit;
             if(unit != null) {
-                (string, bool) result = ValueTuple.Create(source.NameAr, true);
-                return result;
+                return ValueTuple.Create(unit.NameAr, true);
             }
             return default;
         } private static void SetNameAr(UnitDto unit,string value) {
-            UnitDto source = unit;
             // A null unit makes the write a no-op.
             if(unit != null) {
-                source.NameAr = value;
+                unit.NameAr = value;
             }
         } private static object GetSource(UnitDto unit) {
-            object result = unit;
-            return result;
+            return unit;
         }
     }
 }
