@@ -114,8 +114,8 @@ api.MapPost("/auth/login", async (HttpRequest req) =>
 {
     var body = await Wire.Body(req);
     if (body is not JsonElement b) return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
-    var username = J.S(b, "username")?.Trim() ?? "";
-    var password = J.S(b, "password") ?? "";
+    var username = JsonRead.String(b, "username")?.Trim() ?? "";
+    var password = JsonRead.String(b, "password") ?? "";
     if (username == "" || password == "") return Wire.Fail(422, "validation_error", "اسم المستخدم وكلمة المرور مطلوبان");
     var user = config.Users.FirstOrDefault(u => string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase) && u.Password == password);
     if (user is null) return Wire.Fail(401, "invalid_credentials", "اسم المستخدم أو كلمة المرور غير صحيحة");
@@ -149,7 +149,7 @@ api.MapPost("/sync/push", async (HttpContext ctx) =>
         foreach (var op in ops.EnumerateArray()) results.Add(store.Push(op, user));
         serverTs = store.Cursor;
     }
-    app.Logger.LogInformation("push from {Device}: {Results}", J.S(b, "device_id"), JsonSerializer.Serialize(results, Wire.Json));
+    app.Logger.LogInformation("push from {Device}: {Results}", JsonRead.String(b, "device_id"), JsonSerializer.Serialize(results, Wire.Json));
     return Wire.Ok(new { results, server_ts = serverTs });
 });
 

@@ -206,14 +206,14 @@ public sealed partial class Store
         Add(Customers, new Customer { Code = "C-0002", Name = "مؤسسة الفجر للتجارة", Phone = "+20 112 300 4002", Tier = "wholesale", CreditLimit = 10000, CurrentBalance = 1500, TaxNo = "300-221-778", CreatedAt = DateTime.UtcNow.Date });
         Add(Customers, new Customer { Code = "C-0003", Name = "هبة عادل", Phone = "+20 112 300 4003", Tier = "vip", LoyaltyPoints = 860, CreatedAt = DateTime.UtcNow.Date });
 
-        Add(Accounts, new Account { Code = "1100", NameAr = "الصندوق", Type = "asset" });
-        Add(Accounts, new Account { Code = "1110", NameAr = "البنك", Type = "asset" });
-        Add(Accounts, new Account { Code = "1200", NameAr = "العملاء", Type = "asset" });
-        Add(Accounts, new Account { Code = "1300", NameAr = "المخزون", Type = "asset" });
-        Add(Accounts, new Account { Code = "2100", NameAr = "الموردون", Type = "liability" });
-        Add(Accounts, new Account { Code = "2200", NameAr = "ضريبة القيمة المضافة", Type = "liability" });
-        Add(Accounts, new Account { Code = "4100", NameAr = "المبيعات", Type = "revenue" });
-        Add(Accounts, new Account { Code = "5100", NameAr = "تكلفة المبيعات", Type = "expense" });
+        Add(Accounts, new Account { Code = CashAccount, NameAr = "الصندوق", Type = "asset" });
+        Add(Accounts, new Account { Code = BankAccount, NameAr = "البنك", Type = "asset" });
+        Add(Accounts, new Account { Code = ReceivablesAccount, NameAr = "العملاء", Type = "asset" });
+        Add(Accounts, new Account { Code = InventoryAccount, NameAr = "المخزون", Type = "asset" });
+        Add(Accounts, new Account { Code = PayablesAccount, NameAr = "الموردون", Type = "liability" });
+        Add(Accounts, new Account { Code = VatAccount, NameAr = "ضريبة القيمة المضافة", Type = "liability" });
+        Add(Accounts, new Account { Code = SalesAccount, NameAr = "المبيعات", Type = "revenue" });
+        Add(Accounts, new Account { Code = CostOfSalesAccount, NameAr = "تكلفة المبيعات", Type = "expense" });
 
         Add(Roles, new Role { Code = "admin", NameAr = "مدير النظام", Permissions = new() { "*" }, IsSystem = true });
         Add(Roles, new Role { Code = "manager", NameAr = "مدير فرع", Permissions = new() { "pos.*", "sales.*", "inventory.*", "purchases.*", "customers.*", "reports.read", "employees.read" }, IsSystem = true });
@@ -248,17 +248,17 @@ public sealed partial class Store
     /// <summary>Applies one op, or answers "duplicate" for a client_op_id already applied.</summary>
     public object Push(JsonElement op, UserCfg user)
     {
-        var opId = J.S(op, "client_op_id") ?? "";
+        var opId = JsonRead.String(op, "client_op_id") ?? "";
         if (!Guid.TryParse(opId, out _))
             return new { client_op_id = opId, status = "rejected", server_id = (long?)null, original_status = (string?)null, error = "client_op_id is missing or not a GUID" };
         var key = opId.ToLowerInvariant();
         if (_appliedOps.TryGetValue(key, out var prior))
             return new { client_op_id = opId, status = "duplicate", server_id = prior, original_status = (string?)"applied", error = (string?)null };
 
-        var entity = J.S(op, "entity") ?? "";
-        var kind = J.S(op, "op") ?? "";
+        var entity = JsonRead.String(op, "entity") ?? "";
+        var kind = JsonRead.String(op, "op") ?? "";
         var payload = op.TryGetProperty("payload", out var pl) && pl.ValueKind == JsonValueKind.Object ? pl : default;
-        var at = J.Date(op, "client_ts") ?? DateTime.UtcNow;
+        var at = JsonRead.Date(op, "client_ts") ?? DateTime.UtcNow;
         OpResult result;
         if (payload.ValueKind != JsonValueKind.Object)
             result = new OpResult("rejected", null, "payload must be an object");
@@ -291,16 +291,16 @@ public sealed partial class Store
 
     private OpResult InvoiceCreate(JsonElement p, UserCfg user, DateTime at)
     {
-        var branchId = J.Pos(p, "branch_id") ?? user.BranchId ?? 1;
-        var customerId = J.Pos(p, "customer_id");
-        var inv = new Invoice { BranchId = branchId, CustomerId = customerId, CashierId = user.Id, IssuedAt = at, Notes = J.S(p, "notes") };
-        foreach (var it in J.Arr(p, "items"))
+        var branchId = JsonRead.PositiveId(p, "branch_id") ?? user.BranchId ?? 1;
+        var customerId = JsonRead.PositiveId(p, "customer_id");
+        var inv = new Invoice { BranchId = branchId, CustomerId = customerId, CashierId = user.Id, IssuedAt = at, Notes = JsonRead.String(p, "notes") };
+        foreach (var it in JsonRead.Array(p, "items"))
         {
-            var pid = J.L(it, "product_id") ?? 0;
+            var pid = JsonRead.Long(it, "product_id") ?? 0;
             var prod = Products.FirstOrDefault(x => x.Id == pid);
-            var qty = J.D(it, "quantity");
-            var unit = J.Dn(it, "unit_price") ?? prod?.SalePrice ?? 0;
-            var disc = J.D(it, "discount_pct");
+            var qty = JsonRead.Decimal(it, "quantity");
+            var unit = JsonRead.DecimalOrNull(it, "unit_price") ?? prod?.SalePrice ?? 0;
+            var disc = JsonRead.Decimal(it, "discount_pct");
             var rate = prod?.TaxRate ?? Settings.VatRate;
             var gross = Money.LineGross(unit, qty, disc);
             var (net, tax) = Money.ExtractFromGross(gross, rate);
@@ -308,8 +308,8 @@ public sealed partial class Store
             inv.Subtotal += net; inv.TaxTotal += tax; inv.GrandTotal += gross;
             inv.DiscountTotal += Money.Round(unit * qty) - gross;
         }
-        foreach (var pm in J.Arr(p, "payments"))
-            inv.Payments.Add(new InvoicePayment { Method = J.S(pm, "method") ?? "cash", Amount = J.D(pm, "amount"), Reference = J.S(pm, "reference", "ref") });
+        foreach (var pm in JsonRead.Array(p, "payments"))
+            inv.Payments.Add(new InvoicePayment { Method = JsonRead.String(pm, "method") ?? "cash", Amount = JsonRead.Decimal(pm, "amount"), Reference = JsonRead.String(pm, "reference", "ref") });
 
         // "credit" (on account) is not money received; the rest goes on the customer's balance.
         var paid = inv.Payments.Where(x => x.Method != "credit").Sum(x => x.Amount);
@@ -336,18 +336,18 @@ public sealed partial class Store
 
     private OpResult InvoiceRefundOp(JsonElement p, UserCfg user, DateTime at)
     {
-        var origId = J.L(p, "original_invoice_id") ?? 0;
+        var origId = JsonRead.Long(p, "original_invoice_id") ?? 0;
         if (origId <= 0) return Reject(MissingRef(p, "original_invoice_id"));
         var orig = Invoices.FirstOrDefault(x => x.Id == origId);
         if (orig is null) return Reject($"invoice {origId} not found");
 
-        var method = J.S(p, "refund_method") ?? "cash";
-        var reason = J.S(p, "reason");
+        var method = JsonRead.String(p, "refund_method") ?? "cash";
+        var reason = JsonRead.String(p, "reason");
         var refund = new Invoice { BranchId = orig.BranchId, CustomerId = orig.CustomerId, CashierId = user.Id, IssuedAt = at, Status = "refunded", PaymentMethod = method, Notes = reason, OriginalInvoiceId = orig.Id };
-        foreach (var it in J.Arr(p, "items"))
+        foreach (var it in JsonRead.Array(p, "items"))
         {
-            var pid = J.L(it, "product_id") ?? 0;
-            var qty = Math.Abs(J.D(it, "quantity"));
+            var pid = JsonRead.Long(it, "product_id") ?? 0;
+            var qty = Math.Abs(JsonRead.Decimal(it, "quantity"));
             var sold = orig.Items.FirstOrDefault(x => x.ProductId == pid);
             var prod = Products.FirstOrDefault(x => x.Id == pid);
             var unit = sold?.UnitPrice ?? prod?.SalePrice ?? 0;
@@ -384,13 +384,13 @@ public sealed partial class Store
 
     private OpResult CustomerPayment(JsonElement p, UserCfg user)
     {
-        var customerId = J.L(p, "customer_id") ?? 0;
+        var customerId = JsonRead.Long(p, "customer_id") ?? 0;
         if (customerId <= 0) return Reject(MissingRef(p, "customer_id"));
         var cust = Customers.FirstOrDefault(x => x.Id == customerId);
         if (cust is null) return Reject($"customer {customerId} not found");
-        var amount = J.D(p, "amount");
-        var invoiceId = J.Pos(p, "invoice_id");
-        var pay = Add(Payments, new Payment { Party = "customer", PartyId = customerId, InvoiceId = invoiceId, Method = J.S(p, "method") ?? "cash", Amount = amount, Reference = J.S(p, "ref", "reference"), Notes = J.S(p, "notes"), CreatedBy = user.Id, CreatedAt = DateTime.UtcNow });
+        var amount = JsonRead.Decimal(p, "amount");
+        var invoiceId = JsonRead.PositiveId(p, "invoice_id");
+        var pay = Add(Payments, new Payment { Party = "customer", PartyId = customerId, InvoiceId = invoiceId, Method = JsonRead.String(p, "method") ?? "cash", Amount = amount, Reference = JsonRead.String(p, "ref", "reference"), Notes = JsonRead.String(p, "notes"), CreatedBy = user.Id, CreatedAt = DateTime.UtcNow });
         cust.CurrentBalance -= amount;
         Touch(cust);
         var inv = Invoices.FirstOrDefault(x => x.Id == invoiceId);
@@ -405,13 +405,13 @@ public sealed partial class Store
 
     private OpResult SupplierPayment(JsonElement p, UserCfg user)
     {
-        var supplierId = J.L(p, "supplier_id") ?? 0;
+        var supplierId = JsonRead.Long(p, "supplier_id") ?? 0;
         if (supplierId <= 0) return Reject(MissingRef(p, "supplier_id"));
         var sup = Suppliers.FirstOrDefault(x => x.Id == supplierId);
         if (sup is null) return Reject($"supplier {supplierId} not found");
-        var amount = J.D(p, "amount");
-        var poId = J.Pos(p, "po_id");
-        var pay = Add(Payments, new Payment { Party = "supplier", PartyId = supplierId, PoId = poId, Method = J.S(p, "method") ?? "cash", Amount = amount, Reference = J.S(p, "reference", "ref"), Notes = J.S(p, "notes"), CreatedBy = user.Id, CreatedAt = DateTime.UtcNow });
+        var amount = JsonRead.Decimal(p, "amount");
+        var poId = JsonRead.PositiveId(p, "po_id");
+        var pay = Add(Payments, new Payment { Party = "supplier", PartyId = supplierId, PoId = poId, Method = JsonRead.String(p, "method") ?? "cash", Amount = amount, Reference = JsonRead.String(p, "reference", "ref"), Notes = JsonRead.String(p, "notes"), CreatedBy = user.Id, CreatedAt = DateTime.UtcNow });
         sup.CurrentBalance -= amount;
         Touch(sup);
         var po = PurchaseOrders.FirstOrDefault(x => x.Id == poId);
@@ -426,19 +426,19 @@ public sealed partial class Store
 
     private OpResult PurchaseOrderCreate(JsonElement p, UserCfg user, DateTime at)
     {
-        var supplierId = J.L(p, "supplier_id") ?? 0;
+        var supplierId = JsonRead.Long(p, "supplier_id") ?? 0;
         if (supplierId <= 0) return Reject(MissingRef(p, "supplier_id"));
         var sup = Suppliers.FirstOrDefault(x => x.Id == supplierId);
         if (sup is null) return Reject($"supplier {supplierId} not found");
-        var po = new PurchaseOrder { SupplierId = supplierId, BranchId = J.Pos(p, "branch_id") ?? user.BranchId ?? 1, IssuedAt = at, ExpectedAt = J.Date(p, "expected_at"), Notes = J.S(p, "notes"), CreatedBy = user.Id };
+        var po = new PurchaseOrder { SupplierId = supplierId, BranchId = JsonRead.PositiveId(p, "branch_id") ?? user.BranchId ?? 1, IssuedAt = at, ExpectedAt = JsonRead.Date(p, "expected_at"), Notes = JsonRead.String(p, "notes"), CreatedBy = user.Id };
         var nextItemId = PurchaseOrders.SelectMany(x => x.Items).Select(x => x.Id).DefaultIfEmpty(0).Max();
-        foreach (var it in J.Arr(p, "items"))
+        foreach (var it in JsonRead.Array(p, "items"))
         {
-            var pid = J.L(it, "product_id") ?? 0;
+            var pid = JsonRead.Long(it, "product_id") ?? 0;
             var prod = Products.FirstOrDefault(x => x.Id == pid);
-            var qty = J.D(it, "quantity");
-            var cost = J.Dn(it, "unit_cost") ?? prod?.CostPrice ?? 0;
-            var rate = J.Dn(it, "tax_rate") ?? prod?.TaxRate ?? 0;
+            var qty = JsonRead.Decimal(it, "quantity");
+            var cost = JsonRead.DecimalOrNull(it, "unit_cost") ?? prod?.CostPrice ?? 0;
+            var rate = JsonRead.DecimalOrNull(it, "tax_rate") ?? prod?.TaxRate ?? 0;
             var line = Money.Round(qty * cost);
             var (tax, _) = Money.AddToNet(line, rate);
             po.Items.Add(new PoItem { Id = ++nextItemId, ProductId = pid, Sku = prod?.Sku ?? "", ProductName = prod?.NameAr ?? "", Quantity = qty, UnitCost = cost, TaxRate = rate, LineTotal = line });
@@ -455,14 +455,14 @@ public sealed partial class Store
     /// <summary>Answers with the PO's own id (the client writes server_id back onto the order).</summary>
     private OpResult PurchaseOrderReceive(JsonElement p)
     {
-        var poId = J.L(p, "po_id", "purchase_order_id") ?? 0;
+        var poId = JsonRead.Long(p, "po_id", "purchase_order_id") ?? 0;
         if (poId <= 0) return Reject(MissingRef(p, "po_id"));
         var po = PurchaseOrders.FirstOrDefault(x => x.Id == poId);
         if (po is null) return Reject($"purchase order {poId} not found");
-        foreach (var line in J.Arr(p, "lines"))
+        foreach (var line in JsonRead.Array(p, "lines"))
         {
-            var itemId = J.L(line, "po_item_id", "purchase_order_item_id") ?? 0;
-            var qty = J.Dn(line, "qty_received") ?? J.D(line, "quantity");
+            var itemId = JsonRead.Long(line, "po_item_id", "purchase_order_item_id") ?? 0;
+            var qty = JsonRead.DecimalOrNull(line, "qty_received") ?? JsonRead.Decimal(line, "quantity");
             var item = po.Items.FirstOrDefault(x => x.Id == itemId);
             if (item is null || qty <= 0) continue;
             item.ReceivedQty += qty;
@@ -476,23 +476,23 @@ public sealed partial class Store
 
     private OpResult StockAdjustment(JsonElement p)
     {
-        var branchId = J.L(p, "branch_id") ?? 0;
+        var branchId = JsonRead.Long(p, "branch_id") ?? 0;
         if (!Branches.Any(x => x.Id == branchId)) return Reject($"branch {branchId} not found");
-        foreach (var it in J.Arr(p, "items"))
-            SetStock(J.L(it, "product_id") ?? 0, branchId, J.D(it, "quantity"), "adjustment", "manual");
+        foreach (var it in JsonRead.Array(p, "items"))
+            SetStock(JsonRead.Long(it, "product_id") ?? 0, branchId, JsonRead.Decimal(it, "quantity"), "adjustment", "manual");
         return new OpResult("applied", null, null);
     }
 
     private OpResult StockTransfer(JsonElement p)
     {
-        var from = J.L(p, "from_branch_id") ?? 0;
-        var to = J.L(p, "to_branch_id") ?? 0;
+        var from = JsonRead.Long(p, "from_branch_id") ?? 0;
+        var to = JsonRead.Long(p, "to_branch_id") ?? 0;
         if (!Branches.Any(x => x.Id == from) || !Branches.Any(x => x.Id == to) || from == to)
             return Reject($"branches {from} -> {to} are not two known branches");
-        foreach (var it in J.Arr(p, "items"))
+        foreach (var it in JsonRead.Array(p, "items"))
         {
-            var pid = J.L(it, "product_id") ?? 0;
-            var qty = J.D(it, "quantity");
+            var pid = JsonRead.Long(it, "product_id") ?? 0;
+            var qty = JsonRead.Decimal(it, "quantity");
             MoveStock(pid, from, -qty, "transfer_out", "stock_transfers", 0);
             MoveStock(pid, to, qty, "transfer_in", "stock_transfers", 0);
         }
@@ -501,10 +501,10 @@ public sealed partial class Store
 
     private OpResult AttendanceCheckIn(JsonElement p, UserCfg user, DateTime at)
     {
-        var memberId = J.L(p, "member_id") ?? 0;
+        var memberId = JsonRead.Long(p, "member_id") ?? 0;
         if (memberId <= 0) return Reject(MissingRef(p, "member_id"));
         if (!Members.Any(m => m.Id == memberId)) return Reject($"member {memberId} not found");
-        var row = Add(Attendance, new AttendanceRow { MemberId = memberId, EnteredAt = at, RecordedBy = user.Id, Notes = J.S(p, "notes"), Forced = J.B(p, "force") });
+        var row = Add(Attendance, new AttendanceRow { MemberId = memberId, EnteredAt = at, RecordedBy = user.Id, Notes = JsonRead.String(p, "notes"), Forced = JsonRead.Bool(p, "force") });
         CountVisit(row);
         return new OpResult("applied", row.Id, null);
     }
@@ -513,8 +513,8 @@ public sealed partial class Store
     {
         var c = Add(Customers, new Customer
         {
-            Name = J.S(p, "name") ?? "", Phone = J.S(p, "phone"), PhoneAlt = J.S(p, "phone_alt"), Email = J.S(p, "email"), Address = J.S(p, "address"),
-            Tier = J.S(p, "tier") ?? "regular", TaxNo = J.S(p, "tax_no"), CreditLimit = J.D(p, "credit_limit"), Notes = J.S(p, "notes"), CreatedAt = DateTime.UtcNow,
+            Name = JsonRead.String(p, "name") ?? "", Phone = JsonRead.String(p, "phone"), PhoneAlt = JsonRead.String(p, "phone_alt"), Email = JsonRead.String(p, "email"), Address = JsonRead.String(p, "address"),
+            Tier = JsonRead.String(p, "tier") ?? "regular", TaxNo = JsonRead.String(p, "tax_no"), CreditLimit = JsonRead.Decimal(p, "credit_limit"), Notes = JsonRead.String(p, "notes"), CreatedAt = DateTime.UtcNow,
         });
         c.Code = $"C-{c.Id:D4}";
         return new OpResult("applied", c.Id, null);
@@ -573,8 +573,8 @@ public sealed partial class Store
         if (bucket == "stock")
         {
             if (!Products.Any(x => x.Id == id)) return (null, $"product {id} not found");
-            var branchId = J.L(body, "branch_id") ?? 1;
-            SetStock(id, branchId, J.D(body, "quantity"), "adjustment", "stub");
+            var branchId = JsonRead.Long(body, "branch_id") ?? 1;
+            SetStock(id, branchId, JsonRead.Decimal(body, "quantity"), "adjustment", "stub");
             return (Stock.First(s => s.ProductId == id && s.BranchId == branchId), null);
         }
         if (!Editable.Contains(bucket) || !Buckets.TryGetValue(bucket, out var list))
@@ -625,7 +625,7 @@ public static class Money
 }
 
 /// <summary>Lenient readers for request JSON: numbers may also come as strings, several key spellings are accepted.</summary>
-public static class J
+public static class JsonRead
 {
     private static bool Get(JsonElement e, string[] keys, out JsonElement v)
     {
@@ -636,22 +636,22 @@ public static class J
         return false;
     }
 
-    public static string? S(JsonElement e, params string[] keys) =>
+    public static string? String(JsonElement e, params string[] keys) =>
         Get(e, keys, out var v) ? (v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText()) : null;
 
-    public static decimal? Dn(JsonElement e, params string[] keys)
+    public static decimal? DecimalOrNull(JsonElement e, params string[] keys)
     {
         if (!Get(e, keys, out var v)) return null;
         if (v.ValueKind == JsonValueKind.Number) return v.GetDecimal();
         return v.ValueKind == JsonValueKind.String && decimal.TryParse(v.GetString(), NumberStyles.Number, CultureInfo.InvariantCulture, out var d) ? d : null;
     }
 
-    public static decimal D(JsonElement e, params string[] keys) => Dn(e, keys) ?? 0m;
-    public static long? L(JsonElement e, params string[] keys) => Dn(e, keys) is decimal d ? (long)d : null;
+    public static decimal Decimal(JsonElement e, params string[] keys) => DecimalOrNull(e, keys) ?? 0m;
+    public static long? Long(JsonElement e, params string[] keys) => DecimalOrNull(e, keys) is decimal d ? (long)d : null;
     /// <summary>A positive id, else null (0 means "none" in the app's payloads).</summary>
-    public static long? Pos(JsonElement e, params string[] keys) => L(e, keys) is long v && v > 0 ? v : null;
+    public static long? PositiveId(JsonElement e, params string[] keys) => Long(e, keys) is long v && v > 0 ? v : null;
 
-    public static bool B(JsonElement e, params string[] keys) =>
+    public static bool Bool(JsonElement e, params string[] keys) =>
         Get(e, keys, out var v) && v.ValueKind switch
         {
             JsonValueKind.True => true,
@@ -661,9 +661,9 @@ public static class J
         };
 
     public static DateTime? Date(JsonElement e, params string[] keys) =>
-        S(e, keys) is { } s && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var d) ? d : null;
+        String(e, keys) is { } s && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var d) ? d : null;
 
-    public static IEnumerable<JsonElement> Arr(JsonElement e, string key) =>
+    public static IEnumerable<JsonElement> Array(JsonElement e, string key) =>
         e.ValueKind == JsonValueKind.Object && e.TryGetProperty(key, out var v) && v.ValueKind == JsonValueKind.Array
             ? v.EnumerateArray() : Enumerable.Empty<JsonElement>();
 }

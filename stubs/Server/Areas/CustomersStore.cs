@@ -59,27 +59,27 @@ public sealed partial class Store
     /// </summary>
     public (object? Data, string? Error) PartyPayment(string party, long partyId, JsonElement b, UserCfg user)
     {
-        var amount = J.D(b, "amount");
-        var method = J.S(b, "method") ?? "cash";
-        var checkNo = J.S(b, "check_no", "check_number")?.Trim();
+        var amount = JsonRead.Decimal(b, "amount");
+        var method = JsonRead.String(b, "method") ?? "cash";
+        var checkNo = JsonRead.String(b, "check_no", "check_number")?.Trim();
         if (amount <= 0) return (null, "المبلغ غير صحيح");
         if (method == "cheque" && string.IsNullOrEmpty(checkNo)) return (null, "رقم الشيك مطلوب");
-        var invoiceId = party == "customer" ? J.Pos(b, "invoice_id") : null;
+        var invoiceId = party == "customer" ? JsonRead.PositiveId(b, "invoice_id") : null;
         var inv = Invoices.FirstOrDefault(x => x.Id == invoiceId);
         if (invoiceId is not null && (inv?.CustomerId != partyId || inv.OriginalInvoiceId is not null)) return (null, $"الفاتورة {invoiceId} لا تخص هذا العميل");
-        var poId = party == "supplier" ? J.Pos(b, "po_id") : null;
+        var poId = party == "supplier" ? JsonRead.PositiveId(b, "po_id") : null;
         var po = PurchaseOrders.FirstOrDefault(x => x.Id == poId);
         if (poId is not null && po?.SupplierId != partyId) return (null, $"أمر الشراء {poId} لا يخص هذا المورد");
 
-        var pay = PostPayment(party, partyId, amount, method, checkNo ?? J.S(b, "reference", "ref"), J.S(b, "notes"), user.Id, invoiceId, poId);
+        var pay = PostPayment(party, partyId, amount, method, checkNo ?? JsonRead.String(b, "reference", "ref"), JsonRead.String(b, "notes"), user.Id, invoiceId, poId);
         Cheque? cheque = null;
         if (method == "cheque")
         {
             cheque = Add(Cheques, new Cheque
             {
-                Direction = party == "customer" ? "in" : "out", CheckNumber = checkNo!, BankName = J.S(b, "check_bank", "bank_name"),
-                Amount = amount, DueDate = J.Date(b, "check_due", "due_date"), CustomerId = party == "customer" ? partyId : null,
-                SupplierId = party == "supplier" ? partyId : null, PaymentId = pay.Id, Notes = J.S(b, "notes"), CreatedAt = DateTime.UtcNow,
+                Direction = party == "customer" ? "in" : "out", CheckNumber = checkNo!, BankName = JsonRead.String(b, "check_bank", "bank_name"),
+                Amount = amount, DueDate = JsonRead.Date(b, "check_due", "due_date"), CustomerId = party == "customer" ? partyId : null,
+                SupplierId = party == "supplier" ? partyId : null, PaymentId = pay.Id, Notes = JsonRead.String(b, "notes"), CreatedAt = DateTime.UtcNow,
             });
             ChequeJournal(cheque, party == "customer" ? $"استلام شيك من {CustName(partyId)}" : $"إصدار شيك لـ {SupName(partyId)}");
         }
@@ -189,22 +189,22 @@ public sealed partial class Store
     /// </summary>
     public (object? Data, string? Error) InstallmentSale(JsonElement b, UserCfg user)
     {
-        var customerId = J.Pos(b, "customer_id");
+        var customerId = JsonRead.PositiveId(b, "customer_id");
         if (!Customers.Any(c => c.Id == customerId)) return (null, "البيع بالتقسيط يتطلب اختيار عميل");
         var baseTotal = 0m;
-        foreach (var it in J.Arr(b, "items"))
+        foreach (var it in JsonRead.Array(b, "items"))
         {
-            var prod = Products.FirstOrDefault(p => p.Id == (J.L(it, "product_id") ?? 0));
-            var qty = J.D(it, "quantity");
+            var prod = Products.FirstOrDefault(p => p.Id == (JsonRead.Long(it, "product_id") ?? 0));
+            var qty = JsonRead.Decimal(it, "quantity");
             if (prod is null || qty <= 0) return (null, "صنف غير معروف أو كمية غير صحيحة");
-            baseTotal += Money.LineGross(J.Dn(it, "unit_price") ?? prod.SalePrice, qty, J.D(it, "discount_pct"));
+            baseTotal += Money.LineGross(JsonRead.DecimalOrNull(it, "unit_price") ?? prod.SalePrice, qty, JsonRead.Decimal(it, "discount_pct"));
         }
         if (baseTotal <= 0) return (null, "أضف صنفًا واحدًا على الأقل");
         var terms = b.GetProperty("installment");
-        var down = J.D(terms, "down_payment");
-        var periods = (int)(J.L(terms, "periods") ?? 0);
-        var months = (int)(J.L(terms, "period_length_months") ?? 1);
-        var pct = J.D(terms, "extra_pct");
+        var down = JsonRead.Decimal(terms, "down_payment");
+        var periods = (int)(JsonRead.Long(terms, "periods") ?? 0);
+        var months = (int)(JsonRead.Long(terms, "period_length_months") ?? 1);
+        var pct = JsonRead.Decimal(terms, "extra_pct");
         if (periods <= 0 || months <= 0) return (null, "عدد الأقساط ومدة القسط يجب أن تكون 1 أو أكثر");
         var markup = Math.Round(Math.Max(0, baseTotal - down) * pct / 100m, 2, MidpointRounding.AwayFromZero);
         if (down < 0 || down >= baseTotal + markup) return (null, "المقدم يجب أن يكون أقل من إجمالي الفاتورة");
@@ -213,7 +213,7 @@ public sealed partial class Store
         var inv = Invoices.First(x => x.Id == created.ServerId);
         inv.Subtotal += markup;
         inv.GrandTotal += markup;
-        if (down > 0) inv.Payments.Add(new InvoicePayment { Method = J.S(terms, "first_payment_method") ?? "cash", Amount = down });
+        if (down > 0) inv.Payments.Add(new InvoicePayment { Method = JsonRead.String(terms, "first_payment_method") ?? "cash", Amount = down });
         inv.PaidAmount = down;
         inv.Status = InvoiceStatus(inv);
         inv.PaymentMethod = "installment";
@@ -223,7 +223,7 @@ public sealed partial class Store
         Touch(cust);
 
         var financed = inv.GrandTotal - down;
-        var first = J.Date(terms, "initial_date")?.Date ?? DateTime.UtcNow.Date.AddMonths(1);
+        var first = JsonRead.Date(terms, "initial_date")?.Date ?? DateTime.UtcNow.Date.AddMonths(1);
         var each = Math.Round(financed / periods, 2, MidpointRounding.AwayFromZero);
         var plan = Add(InstallmentPlans, new InstallmentPlan
         {
@@ -331,16 +331,16 @@ public sealed partial class Store
             return $"لا يمكن {target.Label} شيك {ChequeStatusLabels.GetValueOrDefault(c.Status, c.Status)}";
         var party = c.Direction == "in" ? "customer" : "supplier";
         var partyId = c.CustomerId ?? c.SupplierId ?? 0;
-        var reason = J.S(b, "notes", "reason");
+        var reason = JsonRead.String(b, "notes", "reason");
         string description;
         switch (action)
         {
             case "deposit":
-                c.DepositAccountId = J.Pos(b, "account_id") ?? Accounts.FirstOrDefault(a => a.Code == "1110")?.Id;
+                c.DepositAccountId = JsonRead.PositiveId(b, "account_id") ?? Accounts.FirstOrDefault(a => a.Code == BankAccount)?.Id;
                 description = "إيداع الشيك في " + Accounts.FirstOrDefault(a => a.Id == c.DepositAccountId)?.NameAr;
                 break;
             case "endorse":
-                var supplierId = J.Pos(b, "supplier_id", "person_id");
+                var supplierId = JsonRead.PositiveId(b, "supplier_id", "person_id");
                 if (!Suppliers.Any(s => s.Id == supplierId)) return "اختر المورد الذي يُظهَّر له الشيك";
                 c.EndorsedToSupplierId = supplierId;
                 PostPayment("supplier", supplierId!.Value, c.Amount, "cheque", c.CheckNumber, $"تظهير شيك رقم {c.CheckNumber}", user.Id);

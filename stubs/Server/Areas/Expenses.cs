@@ -55,28 +55,28 @@ public static partial class AreaEndpoints
             if (await Wire.Body(ctx.Request) is not JsonElement b || b.ValueKind != JsonValueKind.Object)
                 return Refuse("bad_request", "الطلب ليس JSON صالحًا");
             var user = User(ctx);
-            var amount = J.D(b, "amount");
-            var method = J.S(b, "method") ?? "cash";
-            var checkNo = J.S(b, "check_number")?.Trim();
+            var amount = JsonRead.Decimal(b, "amount");
+            var method = JsonRead.String(b, "method") ?? "cash";
+            var checkNo = JsonRead.String(b, "check_number")?.Trim();
             lock (store.Gate)
             {
                 if (amount <= 0) return Refuse("validation_error", "المبلغ يجب أن يكون أكبر من صفر");
-                var category = ExpenseCategories(store).FirstOrDefault(a => a.Id == J.L(b, "category_id"));
+                var category = ExpenseCategories(store).FirstOrDefault(a => a.Id == JsonRead.Long(b, "category_id"));
                 if (category is null) return Refuse("validation_error", "اختر تصنيف مصروف صحيحًا");
                 if (!ExpenseMethods.Contains(method)) return Refuse("validation_error", $"طريقة الدفع '{method}' غير معروفة");
                 if (method == "cheque" && string.IsNullOrEmpty(checkNo)) return Refuse("validation_error", "رقم الشيك مطلوب عند الدفع بشيك");
                 var branchId = user.BranchId ?? 1;
                 var e = store.AddExpense(new Expense
                 {
-                    ExpenseDate = (J.Date(b, "expense_date") ?? DateTime.UtcNow).Date, Amount = amount, Method = method,
-                    Beneficiary = J.S(b, "beneficiary"), Notes = J.S(b, "notes"), CategoryId = category.Id, BranchId = branchId,
+                    ExpenseDate = (JsonRead.Date(b, "expense_date") ?? DateTime.UtcNow).Date, Amount = amount, Method = method,
+                    Beneficiary = JsonRead.String(b, "beneficiary"), Notes = JsonRead.String(b, "notes"), CategoryId = category.Id, BranchId = branchId,
                     DrawerSessionId = method == "cash" ? OpenDrawerSession(store, branchId) : null,
                     CreatedBy = user.Id, CreatedByName = user.FullName, CreatedAt = DateTime.UtcNow,
                 });
                 if (method == "cheque")
                     e.CheckId = store.AddExpenseCheque(new Cheque
                     {
-                        Direction = "out", CheckNumber = checkNo!, BankName = J.S(b, "bank_name"), Amount = amount, DueDate = J.Date(b, "due_date"),
+                        Direction = "out", CheckNumber = checkNo!, BankName = JsonRead.String(b, "bank_name"), Amount = amount, DueDate = JsonRead.Date(b, "due_date"),
                         Notes = e.Beneficiary, CreatedAt = DateTime.UtcNow,
                     }).Id;
                 return Wire.Ok(ExpenseDetail(store, e));
@@ -96,7 +96,7 @@ public static partial class AreaEndpoints
                 if (cheque is not null && cheque.Status != "pending")
                     return Refuse("check_not_pending", "لا يمكن إلغاء مصروف شيكه لم يعد معلّقًا");
                 e.Status = "void";
-                e.VoidReason = body is JsonElement b ? J.S(b, "reason") : null;
+                e.VoidReason = body is JsonElement b ? JsonRead.String(b, "reason") : null;
                 e.VoidedByName = user.FullName;
                 e.VoidedAt = DateTime.UtcNow;
                 store.Touch(e);
@@ -262,38 +262,38 @@ public static partial class AreaEndpoints
                 var invoices = store.Records("GymInvoices");
                 var visits = store.Attendance.Where(a => a.EnteredAt >= f && a.EnteredAt < t).ToList();
                 var now = DateTime.UtcNow;
-                bool In(JsonElement r, string key) => J.Date(r, key) is { } d && d >= f && d < t;
-                string? Status(JsonElement m) => J.S(m, "status");
+                bool In(JsonElement r, string key) => JsonRead.Date(r, key) is { } d && d >= f && d < t;
+                string? Status(JsonElement m) => JsonRead.String(m, "status");
                 // a subscription invoice after the member's first one is a renewal
-                bool Renewal(JsonElement i) => invoices.Any(x => J.L(x, "member_id") == J.L(i, "member_id") && J.L(x, "id") < J.L(i, "id"));
+                bool Renewal(JsonElement i) => invoices.Any(x => JsonRead.Long(x, "member_id") == JsonRead.Long(i, "member_id") && JsonRead.Long(x, "id") < JsonRead.Long(i, "id"));
                 var period = invoices.Where(i => In(i, "issued_at")).ToList();
-                var current = members.Where(m => J.B(m, "is_active")).ToList();
-                long? GroupOf(long memberId) => J.L(members.FirstOrDefault(m => J.L(m, "id") == memberId), "group_id");
+                var current = members.Where(m => JsonRead.Bool(m, "is_active")).ToList();
+                long? GroupOf(long memberId) => JsonRead.Long(members.FirstOrDefault(m => JsonRead.Long(m, "id") == memberId), "group_id");
                 return Wire.Ok(new
                 {
                     new_members = members.Count(m => In(m, "created_at")),
                     renewals = period.Count(Renewal),
-                    revenue = period.Sum(i => J.D(i, "grand_total")),
-                    collected = period.Sum(i => J.D(i, "paid_amount")),
-                    outstanding = period.Sum(i => J.D(i, "grand_total") - J.D(i, "paid_amount")),
+                    revenue = period.Sum(i => JsonRead.Decimal(i, "grand_total")),
+                    collected = period.Sum(i => JsonRead.Decimal(i, "paid_amount")),
+                    outstanding = period.Sum(i => JsonRead.Decimal(i, "grand_total") - JsonRead.Decimal(i, "paid_amount")),
                     snapshot = new
                     {
                         total = current.Count, active = current.Count(m => Status(m) == "active"),
                         expired = current.Count(m => Status(m) == "expired"), frozen = current.Count(m => Status(m) == "frozen"),
-                        expiring_7d = current.Count(m => Status(m) == "active" && J.Date(m, "expires_at") is { } e && e < now.AddDays(7)),
+                        expiring_7d = current.Count(m => Status(m) == "active" && JsonRead.Date(m, "expires_at") is { } e && e < now.AddDays(7)),
                     },
-                    by_plan = period.GroupBy(i => J.S(i, "plan") ?? "").Select(g => new
+                    by_plan = period.GroupBy(i => JsonRead.String(i, "plan") ?? "").Select(g => new
                     {
                         plan = g.Key, invoices = g.Count(), renewals = g.Count(Renewal),
-                        revenue = g.Sum(i => J.D(i, "grand_total")), collected = g.Sum(i => J.D(i, "paid_amount")),
+                        revenue = g.Sum(i => JsonRead.Decimal(i, "grand_total")), collected = g.Sum(i => JsonRead.Decimal(i, "paid_amount")),
                     }).ToList(),
                     attendance = new { visits = visits.Count, visitors = visits.Select(a => a.MemberId).Distinct().Count() },
                     by_group = groups.Select(g => new
                     {
-                        name = J.S(g, "name") ?? "",
-                        trainer_name = J.S(trainers.FirstOrDefault(tr => J.L(tr, "id") == J.L(g, "trainer_id")), "name"),
-                        enrolled = current.Count(m => J.L(m, "group_id") == J.L(g, "id") && Status(m) != "expired"),
-                        visits = visits.Count(a => GroupOf(a.MemberId) == J.L(g, "id")),
+                        name = JsonRead.String(g, "name") ?? "",
+                        trainer_name = JsonRead.String(trainers.FirstOrDefault(tr => JsonRead.Long(tr, "id") == JsonRead.Long(g, "trainer_id")), "name"),
+                        enrolled = current.Count(m => JsonRead.Long(m, "group_id") == JsonRead.Long(g, "id") && Status(m) != "expired"),
+                        visits = visits.Count(a => GroupOf(a.MemberId) == JsonRead.Long(g, "id")),
                     }).ToList(),
                 });
             }
@@ -304,16 +304,16 @@ public static partial class AreaEndpoints
             if (!TryRange(from, to, out var f, out var t)) return BadDate();
             lock (store.Gate)
             {
-                var invoices = store.Records("GymInvoices").Where(i => J.Date(i, "issued_at") is { } d && d >= f && d < t).ToList();
-                var payouts = store.Records("TrainerPayouts").Where(p => J.Date(p, "paid_at") is { } d && d >= f && d < t).ToList();
+                var invoices = store.Records("GymInvoices").Where(i => JsonRead.Date(i, "issued_at") is { } d && d >= f && d < t).ToList();
+                var payouts = store.Records("TrainerPayouts").Where(p => JsonRead.Date(p, "paid_at") is { } d && d >= f && d < t).ToList();
                 return Wire.Ok(new
                 {
-                    trainers = store.Records("trainers").Where(tr => J.B(tr, "is_active")).Select(tr =>
+                    trainers = store.Records("trainers").Where(tr => JsonRead.Bool(tr, "is_active")).Select(tr =>
                     {
-                        var pct = J.D(tr, "commission_pct");
-                        var accrued = Money.Round(invoices.Where(i => J.L(i, "trainer_id") == J.L(tr, "id")).Sum(i => J.D(i, "paid_amount")) * pct / 100m);
-                        var paid = payouts.Where(p => J.L(p, "trainer_id") == J.L(tr, "id")).Sum(p => J.D(p, "amount"));
-                        return new { name = J.S(tr, "name") ?? "", commission_pct = pct, accrued, paid, outstanding = accrued - paid };
+                        var pct = JsonRead.Decimal(tr, "commission_pct");
+                        var accrued = Money.Round(invoices.Where(i => JsonRead.Long(i, "trainer_id") == JsonRead.Long(tr, "id")).Sum(i => JsonRead.Decimal(i, "paid_amount")) * pct / 100m);
+                        var paid = payouts.Where(p => JsonRead.Long(p, "trainer_id") == JsonRead.Long(tr, "id")).Sum(p => JsonRead.Decimal(p, "amount"));
+                        return new { name = JsonRead.String(tr, "name") ?? "", commission_pct = pct, accrued, paid, outstanding = accrued - paid };
                     }).ToList(),
                 });
             }
@@ -325,8 +325,8 @@ public static partial class AreaEndpoints
 
     /// <summary>The open drawer session of the branch, when the POS area keeps drawer sessions.</summary>
     private static long? OpenDrawerSession(Store store, long branchId) =>
-        store.Records("drawer_sessions").Where(d => J.S(d, "status") == "open" && J.L(d, "branch_id") == branchId)
-            .Select(d => J.L(d, "id")).FirstOrDefault();
+        store.Records("drawer_sessions").Where(d => JsonRead.String(d, "status") == "open" && JsonRead.Long(d, "branch_id") == branchId)
+            .Select(d => JsonRead.Long(d, "id")).FirstOrDefault();
 
     private static Dictionary<string, object?> ExpenseRow(Store store, Expense e)
     {

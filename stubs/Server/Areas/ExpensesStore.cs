@@ -156,11 +156,11 @@ public sealed partial class Store
                     L(MoneyAccount(e.Method), e.Amount), L(category, -e.Amount));
         }
         foreach (var g in Records("GymInvoices"))
-            Post(J.Date(g, "issued_at") ?? default, "JV-" + J.S(g, "invoice_no"), "اشتراك " + J.S(g, "invoice_no"), "gym_invoices", J.L(g, "id") ?? 0,
-                L(MoneyAccount(J.S(g, "method") ?? "cash"), J.D(g, "paid_amount")), L(ReceivablesAccount, J.D(g, "grand_total") - J.D(g, "paid_amount")), L(SalesAccount, -J.D(g, "grand_total")));
+            Post(JsonRead.Date(g, "issued_at") ?? default, "JV-" + JsonRead.String(g, "invoice_no"), "اشتراك " + JsonRead.String(g, "invoice_no"), "gym_invoices", JsonRead.Long(g, "id") ?? 0,
+                L(MoneyAccount(JsonRead.String(g, "method") ?? "cash"), JsonRead.Decimal(g, "paid_amount")), L(ReceivablesAccount, JsonRead.Decimal(g, "grand_total") - JsonRead.Decimal(g, "paid_amount")), L(SalesAccount, -JsonRead.Decimal(g, "grand_total")));
         foreach (var p in Records("TrainerPayouts"))
-            Post(J.Date(p, "paid_at") ?? default, $"JV-TPO-{J.L(p, "id"):D6}", "صرف عمولة مدرب", "trainer_payouts", J.L(p, "id") ?? 0,
-                L("5400", J.D(p, "amount")), L(MoneyAccount(J.S(p, "method") ?? "cash"), -J.D(p, "amount")));
+            Post(JsonRead.Date(p, "paid_at") ?? default, $"JV-TPO-{JsonRead.Long(p, "id"):D6}", "صرف عمولة مدرب", "trainer_payouts", JsonRead.Long(p, "id") ?? 0,
+                L("5400", JsonRead.Decimal(p, "amount")), L(MoneyAccount(JsonRead.String(p, "method") ?? "cash"), -JsonRead.Decimal(p, "amount")));
         return entries.OrderBy(x => x.At).Select((x, i) => new LedgerEntry(i + 1, x.No, x.At, x.Desc, x.Table, x.Ref, x.Lines)).ToList();
     }
 }

@@ -17,7 +17,7 @@ public static partial class AreaEndpoints
 
         static IResult Invalid(string message) => Wire.Fail(422, "validation_error", message);
         static IResult Missing(string what) => Wire.Fail(404, "not_found", what);
-        static string? Text(JsonElement b, string key) => J.S(b, key) is { } s && s.Trim() is { Length: > 0 } t ? t : null;
+        static string? Text(JsonElement b, string key) => JsonRead.String(b, key) is { } s && s.Trim() is { Length: > 0 } t ? t : null;
         static bool Has(JsonElement b, string key) => b.TryGetProperty(key, out _);
 
         // Notes the caller's name for "recorded by" and answers with the signed-in user's id.
@@ -99,18 +99,18 @@ public static partial class AreaEndpoints
                 if (Text(b, "name") is not { } name) return Invalid("اسم العضو مطلوب");
                 var code = Text(b, "plan") ?? "monthly";
                 if (store.Plan(code) is not { } plan) return Invalid($"خطة الاشتراك «{code}» غير معروفة");
-                var groupId = J.Pos(b, "group_id");
+                var groupId = JsonRead.PositiveId(b, "group_id");
                 if (GroupProblem(groupId, null) is { } problem) return Invalid(problem);
                 var m = new GymMember
                 {
-                    Name = name, Phone = Text(b, "phone"), Email = Text(b, "email"), Gender = J.S(b, "gender") == "f" ? "f" : "m",
-                    GroupId = groupId, Notes = Text(b, "notes"), BirthDate = J.Date(b, "birth_date"), CreatedAt = DateTime.UtcNow,
+                    Name = name, Phone = Text(b, "phone"), Email = Text(b, "email"), Gender = JsonRead.String(b, "gender") == "f" ? "f" : "m",
+                    GroupId = groupId, Notes = Text(b, "notes"), BirthDate = JsonRead.Date(b, "birth_date"), CreatedAt = DateTime.UtcNow,
                 };
                 store.StartPeriod(m, plan, null);
                 store.AddMember(m);
                 m.CardUrl = $"{ctx.Request.Scheme}://{ctx.Request.Host}/api/members/{m.Id}/card";
                 if (b.TryGetProperty("initial_payment", out var pay) && pay.ValueKind == JsonValueKind.Object)
-                    store.Charge(m, plan, J.S(pay, "method") ?? "cash", J.Dn(pay, "amount"));
+                    store.Charge(m, plan, JsonRead.String(pay, "method") ?? "cash", JsonRead.DecimalOrNull(pay, "amount"));
                 return Wire.Ok(Detail(m));
             }
         });
@@ -124,7 +124,7 @@ public static partial class AreaEndpoints
                 var m = store.Members.FirstOrDefault(x => x.Id == id);
                 if (m is null) return Missing("العضو غير موجود");
                 if (Has(b, "name") && Text(b, "name") is null) return Invalid("اسم العضو مطلوب");
-                if (Has(b, "group_id") && GroupProblem(J.Pos(b, "group_id"), m) is { } problem) return Invalid(problem);
+                if (Has(b, "group_id") && GroupProblem(JsonRead.PositiveId(b, "group_id"), m) is { } problem) return Invalid(problem);
                 var plan = Text(b, "plan") is { } code ? store.Plan(code) : null;
                 if (Text(b, "plan") is { } unknown && plan is null) return Invalid($"خطة الاشتراك «{unknown}» غير معروفة");
                 if (Text(b, "name") is { } name) m.Name = name;
@@ -132,10 +132,10 @@ public static partial class AreaEndpoints
                 if (plan is not null) { m.Plan = plan.Code; m.PlanId = plan.Id; }
                 if (Has(b, "phone")) m.Phone = Text(b, "phone");
                 if (Has(b, "email")) m.Email = Text(b, "email");
-                if (Has(b, "gender")) m.Gender = J.S(b, "gender") == "f" ? "f" : "m";
-                if (Has(b, "group_id")) m.GroupId = J.Pos(b, "group_id");
+                if (Has(b, "gender")) m.Gender = JsonRead.String(b, "gender") == "f" ? "f" : "m";
+                if (Has(b, "group_id")) m.GroupId = JsonRead.PositiveId(b, "group_id");
                 if (Has(b, "notes")) m.Notes = Text(b, "notes");
-                if (Has(b, "is_active")) m.IsActive = J.B(b, "is_active") ? 1 : 0;
+                if (Has(b, "is_active")) m.IsActive = JsonRead.Bool(b, "is_active") ? 1 : 0;
                 store.Touch(m);
                 return Wire.Ok(Detail(m));
             }
@@ -153,11 +153,11 @@ public static partial class AreaEndpoints
                 if (m.Status == "frozen") return Invalid("الاشتراك مجمّد — فك التجميد أولاً");
                 var code = Text(b, "plan") ?? m.Plan;
                 if (store.Plan(code) is not { } plan) return Invalid($"خطة الاشتراك «{code}» غير معروفة");
-                var months = J.L(b, "months") is long mo ? (int?)mo : null;
+                var months = JsonRead.Long(b, "months") is long mo ? (int?)mo : null;
                 if (months is <= 0) return Invalid("عدد الشهور غير صحيح");
                 store.StartPeriod(m, plan, months);
                 store.Touch(m);
-                store.Charge(m, plan, J.S(b, "method") ?? "cash", J.Dn(b, "amount"));
+                store.Charge(m, plan, JsonRead.String(b, "method") ?? "cash", JsonRead.DecimalOrNull(b, "amount"));
                 return Wire.Ok(Detail(m));
             }
         });
@@ -266,7 +266,7 @@ public static partial class AreaEndpoints
         {
             Seen(ctx);
             if ((t is null || Has(b, "name")) && Text(b, "name") is null) return Invalid("اسم المدرب مطلوب");
-            var pct = J.Dn(b, "commission_pct");
+            var pct = JsonRead.DecimalOrNull(b, "commission_pct");
             if (pct is < 0 or > 100) return Invalid("نسبة العمولة بين 0 و 100");
             t ??= store.AddGym(store.Trainers, new GymTrainer());
             if (Text(b, "name") is { } name) t.Name = name;
@@ -274,7 +274,7 @@ public static partial class AreaEndpoints
             if (Has(b, "phone")) t.Phone = Text(b, "phone");
             if (Has(b, "email")) t.Email = Text(b, "email");
             if (pct is decimal p) t.CommissionPct = p;
-            if (Has(b, "is_active")) t.IsActive = J.B(b, "is_active") ? 1 : 0;
+            if (Has(b, "is_active")) t.IsActive = JsonRead.Bool(b, "is_active") ? 1 : 0;
             store.Touch(t);
             store.DeriveGym();
             return Wire.Ok(t);
@@ -308,7 +308,7 @@ public static partial class AreaEndpoints
                 var t = store.Trainers.FirstOrDefault(x => x.Id == id);
                 if (t is null) return Missing("المدرب غير موجود");
                 if (t.CommissionOutstanding <= 0) return Invalid("لا توجد عمولة مستحقة لهذا المدرب");
-                var method = b is JsonElement body ? J.S(body, "method") ?? "cash" : "cash";
+                var method = b is JsonElement body ? JsonRead.String(body, "method") ?? "cash" : "cash";
                 var payout = store.AddGym(store.TrainerPayouts, new TrainerPayout { TrainerId = t.Id, Amount = t.CommissionOutstanding, Method = method, PaidBy = who, PaidAt = DateTime.UtcNow });
                 store.DeriveGym();
                 return Wire.Ok(new { id = payout.Id, trainer_id = t.Id, amount = payout.Amount, method, commission_outstanding = t.CommissionOutstanding });
@@ -337,16 +337,16 @@ public static partial class AreaEndpoints
         {
             Seen(ctx);
             if ((g is null || Has(b, "name")) && Text(b, "name") is null) return Invalid("اسم المجموعة مطلوب");
-            var trainerId = J.Pos(b, "trainer_id");
+            var trainerId = JsonRead.PositiveId(b, "trainer_id");
             if (trainerId is long tid && !store.Trainers.Any(t => t.Id == tid)) return Invalid("المدرب غير موجود");
-            if (J.L(b, "capacity") is < 0) return Invalid("السعة لا تكون سالبة");
+            if (JsonRead.Long(b, "capacity") is < 0) return Invalid("السعة لا تكون سالبة");
             g ??= store.AddGym(store.Groups, new GymGroup());
             if (Text(b, "name") is { } name) g.Name = name;
             if (Has(b, "trainer_id")) g.TrainerId = trainerId;
             if (Has(b, "schedule")) g.Schedule = Text(b, "schedule");
-            if (J.L(b, "capacity") is long cap) g.Capacity = (int)cap;
+            if (JsonRead.Long(b, "capacity") is long cap) g.Capacity = (int)cap;
             if (Has(b, "color_hex")) g.ColorHex = Text(b, "color_hex");
-            if (Has(b, "is_active")) g.IsActive = J.B(b, "is_active") ? 1 : 0;
+            if (Has(b, "is_active")) g.IsActive = JsonRead.Bool(b, "is_active") ? 1 : 0;
             store.Touch(g);
             store.DeriveGym();
             foreach (var m in store.Members.Where(m => m.GroupId == g.Id)) store.Touch(m); // their group name changes with it
@@ -396,12 +396,12 @@ public static partial class AreaEndpoints
             lock (store.Gate)
             {
                 var who = Seen(ctx);
-                var m = store.Members.FirstOrDefault(x => x.Id == (J.L(b, "member_id") ?? 0));
+                var m = store.Members.FirstOrDefault(x => x.Id == (JsonRead.Long(b, "member_id") ?? 0));
                 if (m is null) return Missing("العضو غير موجود");
                 if (m.IsActive == 0) return Invalid("العضو غير مفعّل");
                 if (m.Status != "active") return Invalid(m.Status == "frozen" ? "الاشتراك مجمّد — فك التجميد أولاً" : "الاشتراك منتهي — يحتاج تجديد");
                 if (m.SessionsTotal is > 0 && (m.SessionsRemaining ?? 0) <= 0) return Invalid("انتهت حصص الاشتراك — جدّد الباقة قبل الدخول");
-                var groupId = J.Pos(b, "group_id");
+                var groupId = JsonRead.PositiveId(b, "group_id");
                 if (groupId is long gid && !store.Groups.Any(g => g.Id == gid)) return Invalid("المجموعة غير موجودة");
                 var row = store.AddGym(store.Attendance, new AttendanceRow { MemberId = m.Id, EnteredAt = DateTime.UtcNow, RecordedBy = who, Notes = Text(b, "notes") });
                 if (groupId is long g2) store.AttendanceGroups[row.Id] = g2;

@@ -55,10 +55,10 @@ public static partial class AreaEndpoints
             var body = await Wire.Body(ctx.Request);
             if (!IsObject(body)) return Refuse("bad_request", "الطلب ليس JSON صالحًا");
             var b = body!.Value;
-            var name = J.S(b, "customer_name")?.Trim(); var cref = J.S(b, "customer_ref")?.Trim(); var note = J.S(b, "note")?.Trim();
+            var name = JsonRead.String(b, "customer_name")?.Trim(); var cref = JsonRead.String(b, "customer_ref")?.Trim(); var note = JsonRead.String(b, "note")?.Trim();
             if (string.IsNullOrEmpty(name) && string.IsNullOrEmpty(cref) && string.IsNullOrEmpty(note))
                 return Refuse("validation_error", "اكتب اسم العميل أو رقمه أو وصف المهمة");
-            var channel = J.S(b, "channel") ?? "whatsapp";
+            var channel = JsonRead.String(b, "channel") ?? "whatsapp";
             if (channel is not ("whatsapp" or "facebook")) return Refuse("validation_error", "القناة يجب أن تكون whatsapp أو facebook");
             var user = User(ctx);
             var now = DateTime.UtcNow;
@@ -66,9 +66,9 @@ public static partial class AreaEndpoints
             {
                 var task = store.StaffAdd(store.EscalationTasks, new EscalationTaskRow
                 {
-                    Tenant = user.Tenant, TaskType = J.S(b, "source") ?? "manual", Channel = channel,
+                    Tenant = user.Tenant, TaskType = JsonRead.String(b, "source") ?? "manual", Channel = channel,
                     CustomerName = string.IsNullOrEmpty(name) ? null : name, CustomerRef = string.IsNullOrEmpty(cref) ? null : cref,
-                    TriggerMessage = string.IsNullOrEmpty(note) ? null : note, Notify = J.B(b, "notify"), CreatedBy = user.Id, CreatedAt = now,
+                    TriggerMessage = string.IsNullOrEmpty(note) ? null : note, Notify = JsonRead.Bool(b, "notify"), CreatedBy = user.Id, CreatedAt = now,
                     DailySeq = store.EscalationTasks.Count(t => t.Tenant == user.Tenant && t.CreatedAt.Date == now.Date) + 1,
                 });
                 return Wire.Ok(task);
@@ -79,7 +79,7 @@ public static partial class AreaEndpoints
         {
             var body = await Wire.Body(ctx.Request);
             if (!IsObject(body)) return Refuse("bad_request", "الطلب ليس JSON صالحًا");
-            var status = J.S(body!.Value, "status");
+            var status = JsonRead.String(body!.Value, "status");
             if (status is not ("open" or "in_progress" or "done" or "cancelled"))
                 return Refuse("validation_error", "حالة غير معروفة: " + status);
             var user = User(ctx);
@@ -112,28 +112,28 @@ public static partial class AreaEndpoints
         // Applies the employee fields present in the body; answers an error message or null.
         string? ApplyEmployee(UserCfg u, JsonElement b)
         {
-            if (Has(b, "full_name")) u.FullName = J.S(b, "full_name")?.Trim() ?? "";
-            if (Has(b, "username")) u.Username = J.S(b, "username")?.Trim() ?? "";
+            if (Has(b, "full_name")) u.FullName = JsonRead.String(b, "full_name")?.Trim() ?? "";
+            if (Has(b, "username")) u.Username = JsonRead.String(b, "username")?.Trim() ?? "";
             if (u.FullName == "") return "الاسم مطلوب";
             if (u.Username == "") return "اسم المستخدم مطلوب";
             if (store.Users.Any(x => x.Id != u.Id && string.Equals(x.Username, u.Username, StringComparison.OrdinalIgnoreCase)))
                 return "اسم المستخدم مستخدم من قبل";
             if (Has(b, "role_id"))
             {
-                var role = store.Roles.FirstOrDefault(r => r.Id == J.L(b, "role_id"));
+                var role = store.Roles.FirstOrDefault(r => r.Id == JsonRead.Long(b, "role_id"));
                 if (role is null) return "الدور الوظيفي غير موجود";
                 u.RoleId = role.Id; u.RoleCode = role.Code; u.RolePerms = role.Permissions.ToList();
             }
             if (Has(b, "branch_id"))
             {
-                var branchId = J.Pos(b, "branch_id");
+                var branchId = JsonRead.PositiveId(b, "branch_id");
                 if (branchId is not null && !store.Branches.Any(x => x.Id == branchId)) return "الفرع غير موجود";
                 u.BranchId = branchId;
             }
-            if (Has(b, "email")) u.Email = J.S(b, "email");
-            if (Has(b, "phone")) u.Phone = J.S(b, "phone");
-            if (J.S(b, "password") is { Length: > 0 } pwd) u.Password = pwd;
-            if (Has(b, "is_active")) { if (J.B(b, "is_active")) store.InactiveUsers.Remove(u.Id); else store.InactiveUsers.Add(u.Id); }
+            if (Has(b, "email")) u.Email = JsonRead.String(b, "email");
+            if (Has(b, "phone")) u.Phone = JsonRead.String(b, "phone");
+            if (JsonRead.String(b, "password") is { Length: > 0 } pwd) u.Password = pwd;
+            if (Has(b, "is_active")) { if (JsonRead.Bool(b, "is_active")) store.InactiveUsers.Remove(u.Id); else store.InactiveUsers.Add(u.Id); }
             return null;
         }
 
@@ -166,7 +166,7 @@ public static partial class AreaEndpoints
             var body = await Wire.Body(ctx.Request);
             if (!IsObject(body)) return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
             var b = body!.Value;
-            if (string.IsNullOrWhiteSpace(J.S(b, "password"))) return Wire.Fail(422, "validation_error", "كلمة السر مطلوبة للموظف الجديد");
+            if (string.IsNullOrWhiteSpace(JsonRead.String(b, "password"))) return Wire.Fail(422, "validation_error", "كلمة السر مطلوبة للموظف الجديد");
             if (!Has(b, "role_id")) return Wire.Fail(422, "validation_error", "اختر الدور الوظيفي");
             lock (store.Gate)
             {
@@ -213,7 +213,7 @@ public static partial class AreaEndpoints
         {
             var body = await Wire.Body(req);
             if (!IsObject(body)) return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
-            if (Has(body!.Value, "name_ar") && string.IsNullOrWhiteSpace(J.S(body.Value, "name_ar")))
+            if (Has(body!.Value, "name_ar") && string.IsNullOrWhiteSpace(JsonRead.String(body.Value, "name_ar")))
                 return Wire.Fail(422, "validation_error", "اسم المنشأة مطلوب");
             lock (store.Gate) return Wire.Ok(store.AdminPatch("company_settings", 1, body.Value).Row);
         });
@@ -224,12 +224,12 @@ public static partial class AreaEndpoints
         {
             var body = await Wire.Body(req);
             if (!IsObject(body)) return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
-            var name = J.S(body!.Value, "name_ar")?.Trim();
+            var name = JsonRead.String(body!.Value, "name_ar")?.Trim();
             if (string.IsNullOrEmpty(name)) return Wire.Fail(422, "validation_error", "اسم الفرع مطلوب");
             lock (store.Gate)
             {
                 if (store.Branches.Any(x => x.NameAr == name)) return Wire.Fail(422, "validation_error", "يوجد فرع بهذا الاسم");
-                var branch = store.StaffAdd(store.Branches, new Branch { NameAr = name, NameEn = J.S(body.Value, "name_en") });
+                var branch = store.StaffAdd(store.Branches, new Branch { NameAr = name, NameEn = JsonRead.String(body.Value, "name_en") });
                 branch.Code = $"BR-{branch.Id:D2}";
                 return Wire.Ok(branch);
             }
@@ -241,8 +241,8 @@ public static partial class AreaEndpoints
         {
             var body = await Wire.Body(req);
             if (!IsObject(body)) return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
-            var name = J.S(body!.Value, "name_ar")?.Trim();
-            var code = J.S(body.Value, "code")?.Trim() ?? "";
+            var name = JsonRead.String(body!.Value, "name_ar")?.Trim();
+            var code = JsonRead.String(body.Value, "code")?.Trim() ?? "";
             if (string.IsNullOrEmpty(name)) return Wire.Fail(422, "validation_error", "اسم الوحدة مطلوب");
             lock (store.Gate)
             {
@@ -257,13 +257,13 @@ public static partial class AreaEndpoints
         // Applies the plan fields present in the body; answers an error message or null.
         string? ApplyPlan(MembershipPlan p, JsonElement b)
         {
-            if (Has(b, "name_ar")) p.NameAr = J.S(b, "name_ar")?.Trim() ?? "";
-            if (Has(b, "kind")) p.Kind = J.S(b, "kind") ?? "";
-            if (Has(b, "price")) p.Price = J.D(b, "price");
-            if (Has(b, "duration_months")) p.DurationMonths = (int?)J.L(b, "duration_months");
-            if (Has(b, "session_count")) p.SessionCount = (int?)J.L(b, "session_count");
-            if (Has(b, "validity_days")) p.ValidityDays = (int?)J.L(b, "validity_days");
-            if (Has(b, "is_active")) p.IsActive = J.B(b, "is_active");
+            if (Has(b, "name_ar")) p.NameAr = JsonRead.String(b, "name_ar")?.Trim() ?? "";
+            if (Has(b, "kind")) p.Kind = JsonRead.String(b, "kind") ?? "";
+            if (Has(b, "price")) p.Price = JsonRead.Decimal(b, "price");
+            if (Has(b, "duration_months")) p.DurationMonths = (int?)JsonRead.Long(b, "duration_months");
+            if (Has(b, "session_count")) p.SessionCount = (int?)JsonRead.Long(b, "session_count");
+            if (Has(b, "validity_days")) p.ValidityDays = (int?)JsonRead.Long(b, "validity_days");
+            if (Has(b, "is_active")) p.IsActive = JsonRead.Bool(b, "is_active");
             if (p.NameAr == "") return "اسم الخطة مطلوب";
             if (p.Price < 0) return "السعر غير صحيح";
             if (p.Kind == "sessions")
@@ -291,7 +291,7 @@ public static partial class AreaEndpoints
             if (!IsObject(body)) return Wire.Fail(400, "bad_request", "الطلب ليس JSON صالحًا");
             var plan = new MembershipPlan();
             if (ApplyPlan(plan, body!.Value) is { } error) return Wire.Fail(422, "validation_error", error);
-            var code = J.S(body.Value, "code")?.Trim() ?? "";
+            var code = JsonRead.String(body.Value, "code")?.Trim() ?? "";
             lock (store.Gate)
             {
                 if (code != "" && store.Plans.Any(p => string.Equals(p.Code, code, StringComparison.OrdinalIgnoreCase)))

@@ -65,11 +65,11 @@ public sealed partial class Store
     {
         var po = PurchaseOrders.FirstOrDefault(x => x.Id == poId);
         if (po is null) return (null, 404, "أمر الشراء غير موجود");
-        var ret = new PurchaseReturn { PoId = po.Id, SupplierId = po.SupplierId, BranchId = po.BranchId, Notes = J.S(body, "notes"), CreatedBy = user.Id, CreatedAt = DateTime.UtcNow };
-        foreach (var l in J.Arr(body, "lines"))
+        var ret = new PurchaseReturn { PoId = po.Id, SupplierId = po.SupplierId, BranchId = po.BranchId, Notes = JsonRead.String(body, "notes"), CreatedBy = user.Id, CreatedAt = DateTime.UtcNow };
+        foreach (var l in JsonRead.Array(body, "lines"))
         {
-            var itemId = J.L(l, "purchase_order_item_id", "po_item_id") ?? 0;
-            var qty = J.D(l, "quantity");
+            var itemId = JsonRead.Long(l, "purchase_order_item_id", "po_item_id") ?? 0;
+            var qty = JsonRead.Decimal(l, "quantity");
             var item = po.Items.FirstOrDefault(x => x.Id == itemId);
             if (item is null) return (null, 422, $"البند {itemId} ليس من أمر الشراء {po.PoNo}");
             if (qty <= 0) return (null, 422, "كمية المرتجع يجب أن تكون موجبة");
