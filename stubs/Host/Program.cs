@@ -1,4 +1,4 @@
-// Headless host: a stand-in for the Windows host (002_WelnovikApp/src/WinUI), which can't run here.
+// Headless host: a stand-in for the Windows host (Welnovik.App/src/WinUI), which can't run here.
 // It starts the app on HeadlessPlatform and offers a plain text interface on stdin/stdout.
 // Data (preferences, secure storage, local database) lives under WELNOVIK_HOST_DATA (default .data/host).
 using Welnovik.App.Services;
