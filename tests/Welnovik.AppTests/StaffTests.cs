@@ -389,7 +389,7 @@ public sealed class StaffTests(AppFixture app)
     public void CompanyProfileIsSavedWhole()
     {
         var vm = Settings();
-        var original = vm.CompanyName;
+        var original = (vm.CompanyName, vm.CompanyPhone, vm.CompanyTaxNo);
         try
         {
             app.Do("type SettingsCompanyName");
@@ -403,7 +403,7 @@ public sealed class StaffTests(AppFixture app)
             Assert.Equal((vm.CompanyName, "+20 2 2555 0199", "512-884-999"), (saved.GetProperty("name_ar").GetString(), saved.GetProperty("phone").GetString(), saved.GetProperty("tax_no").GetString()));
             Assert.Equal("Al Waha Markets", saved.GetProperty("name_en").GetString());
         }
-        finally { Run(() => { vm.CompanyName = original; return vm.SaveCompanyAsync(); }); }
+        finally { Run(() => { (vm.CompanyName, vm.CompanyPhone, vm.CompanyTaxNo) = original; return vm.SaveCompanyAsync(); }); }
     }
 
     [Fact]
