@@ -125,8 +125,9 @@ public static partial class AreaEndpoints
                 if (m is null) return Missing("العضو غير موجود");
                 if (Has(b, "name") && Text(b, "name") is null) return Invalid("اسم العضو مطلوب");
                 if (Has(b, "group_id") && GroupProblem(JsonRead.PositiveId(b, "group_id"), m) is { } problem) return Invalid(problem);
-                var plan = Text(b, "plan") is { } code ? store.Plan(code) : null;
-                if (Text(b, "plan") is { } unknown && plan is null) return Invalid($"خطة الاشتراك «{unknown}» غير معروفة");
+                var planCode = Text(b, "plan");
+                var plan = planCode is null ? null : store.Plan(planCode);
+                if (planCode is not null && plan is null) return Invalid($"خطة الاشتراك «{planCode}» غير معروفة");
                 if (Text(b, "name") is { } name) m.Name = name;
                 // A plan change takes effect without a charge; the next renewal bills it.
                 if (plan is not null) { m.Plan = plan.Code; m.PlanId = plan.Id; }
