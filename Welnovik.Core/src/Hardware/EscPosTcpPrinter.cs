@@ -94,7 +94,7 @@ public sealed class EscPosTcpPrinter : IReceiptPrinter
         WriteLine(ms, new string('-', _columns));
         ms.Write(EscPos.AlignLeft);
         WriteLine(ms, "فاتورة: " + d.InvoiceNo);
-        WriteLine(ms, $"التاريخ: {d.IssuedAt:yyyy-MM-dd HH:mm}");
+        WriteLine(ms, $"التاريخ: {d.IssuedAt.ToLocalTime():yyyy-MM-dd HH:mm}");
         if (!string.IsNullOrEmpty(d.CashierName)) WriteLine(ms, "كاشير: " + d.CashierName);
         if (!string.IsNullOrEmpty(d.CustomerName)) WriteLine(ms, "عميل: " + d.CustomerName);
         WriteLine(ms, new string('-', _columns));
