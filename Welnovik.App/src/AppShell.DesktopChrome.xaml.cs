@@ -472,7 +472,7 @@ public partial class AppShell : Shell
             : PathData.Moon;
 
         // Stroke re-applied per theme so the icon always contrasts with the bg.
-        ThemeIcon.Stroke = (Brush)Application.Current!.Resources["TextSecondary"];
+        ThemeIcon.Stroke = (Color)Application.Current!.Resources["TextSecondary"];
 
         // User info chip.
         UserNameLabel.Text = session.FullName;
