@@ -199,7 +199,7 @@ public partial class PosPage : ContentView, IWindowContent
     private void OnNumberPadClick(object sender, EventArgs e) {}
     private void OnCompanySearchClick(object sender, EventArgs e) {}
     private void OnLocationChanged(object sender, EventArgs e) {}
-    private async void OnCustomerSearchClick(object sender, EventArgs e) => await _viewModel.BrowseProductsCommand.ExecuteAsync(null);
+    private async void OnCustomerSearchClick(object sender, EventArgs e) => await _viewModel.SearchCustomersCommand.ExecuteAsync(null);
     private void OnCustomerNameChanged(object sender, EventArgs e) {}
     private void OnCustomerBalanceChanged(object sender, EventArgs e) {}
     private void OnChequeNumberChanged(object sender, EventArgs e) {}
