@@ -20,7 +20,7 @@ public partial class ReportsPage : ContentView, IWindowContent
 	{
 		InitializeComponent();
 		History = [];
-		Resources["HistoryRowTemplate"] = CreateHistoryRowTemplate();
+		Resources["HistoryRowTemplate"] = CreateDailySalesRowTemplate();
 	}
 
 	public ObservableCollection<DailySalesRow> History { get; }
