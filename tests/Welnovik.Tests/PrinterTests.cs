@@ -33,9 +33,11 @@ public class PrinterTests
         return (((IPEndPoint)listener.LocalEndpoint).Port, Run());
     }
 
+    static readonly DateTime IssuedUtc = new(2026, 1, 2, 3, 4, 0, DateTimeKind.Utc);
+
     static ReceiptDocument Doc(string? qr, decimal change) => new()
     {
-        Header = "Welnovik", InvoiceNo = "INV-1", IssuedAt = new DateTime(2026, 1, 2, 3, 4, 0, DateTimeKind.Utc),
+        Header = "Welnovik", InvoiceNo = "INV-1", IssuedAt = IssuedUtc,
         Lines = [new ReceiptLine { Name = "كولا", Quantity = 2.5m, UnitPrice = 12m, LineTotal = 30m }],
         Subtotal = 26.32m, TaxTotal = 3.68m, GrandTotal = 30m, Paid = 30m + change, Change = change,
         PaymentMethod = "card", QrPayload = qr!,
@@ -54,7 +56,7 @@ public class PrinterTests
         var receipt = sent[1];
         var text = Encoding.UTF8.GetString(receipt);
         Assert.Equal([0x1B, 0x40, 0x1B, 0x74, 0x16], receipt[..5]);
-        foreach (var part in new[] { "Welnovik", "فاتورة: INV-1", $"التاريخ: {new DateTime(2026, 1, 2, 3, 4, 0, DateTimeKind.Utc).ToLocalTime():yyyy-MM-dd HH:mm}", "كولا", "2.5", "30.00",
+        foreach (var part in new[] { "Welnovik", "فاتورة: INV-1", $"التاريخ: {IssuedUtc.ToLocalTime():yyyy-MM-dd HH:mm}", "كولا", "2.5", "30.00",
                                      "الإجمالي: 30.00 ج.م", "الضريبة: 3.68 ج.م", "الباقي: 20.00 ج.م", "طريقة الدفع: بطاقة", "QR-DATA" })
             Assert.Contains(part, text);
         Assert.Contains("\u001d(k\u000a\u0000" + "1P0QR-DATA", text); // GS ( k, store 7+3 bytes
